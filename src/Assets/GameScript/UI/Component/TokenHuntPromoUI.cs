@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class TokenHuntPromoUI : MonoBehaviour
+{
+
+	private void OnEnable()
+    {
+    }
+
+	private void OnDisable()
+    {
+    }
+}

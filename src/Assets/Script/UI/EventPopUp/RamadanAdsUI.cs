@@ -1,0 +1,128 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+using DG.Tweening;
+
+public class RamadanAdsUI : PopUpBase
+{
+    [Header("Before group")]
+    public GameObject m_beforeAdGroup;
+    public ButtonBase m_okBtn;
+    public ButtonBase m_watchAdBtn;
+
+    [Header("After group")]
+    public GameObject m_afterAdGroup;
+    public ButtonBase m_okAfterAdBtn;
+
+    [Header("General")]
+    public tk2dTextMesh m_receiveTxt;
+
+    private EvtRamadanCollectStars m_eventMission;
+
+    private bool m_watchAds;
+    private bool m_isAnimPlaying;
+
+    public override void Init()
+    {
+        if (!MonoSingleton<GameEventManager>.Instance.CheckEventIsActive("RAMADAN_2019"))
+        {
+            GameObject.Destroy(this.gameObject);
+            return;
+        }
+
+        this.gameObject.SetActive(false);
+
+        EventMission eventMission = null;
+        if (ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtRamadanCollectStars, out eventMission))
+        {
+            m_eventMission = eventMission as EvtRamadanCollectStars;
+        }
+
+        m_okBtn.Init();
+        m_watchAdBtn.Init();
+        m_okAfterAdBtn.Init();
+    }
+
+    public override void Open()
+    {
+        this.gameObject.SetActive(true);
+
+        m_isAnimPlaying = false;
+        m_watchAds = false;
+        m_receiveTxt.text = string.Format(Language.Get("event_ramadanad_receive", "Events"), 1);
+
+        m_receiveTxt.transform.SetLocalPositionY(0.7f);
+
+        m_beforeAdGroup.gameObject.SetActive(true);
+        m_afterAdGroup.gameObject.SetActive(false);
+    }
+
+    public override void Focus()
+    {
+    }
+
+    public override bool Close()
+    {
+        if (m_isAnimPlaying)
+            return false;
+
+        this.gameObject.SetActive(false);
+        return true;
+    }
+
+    public void OnClickOk()
+    {
+        if (m_isAnimPlaying)
+            return;
+
+        m_eventMission.RewardAdsWatched(m_watchAds);
+        ManagerBase<StageManagerUI>.Instance.ClosePopUp();
+    }
+
+    public void OnClickWatchAds()
+    {
+        ManagerBase<AdManager>.Instance.ShowVideoAds(VideoAdsLocation.RAMADAN_STAR_BOOST, SuccessfulAdView);
+    }
+
+    private void SuccessfulAdView(bool success)
+    {
+        if (success)
+        {
+            m_watchAds = true;
+            StartCoroutine(PlayWatchedAdRoutine());
+        }
+    }
+
+    private IEnumerator PlayWatchedAdRoutine()
+    {
+        m_isAnimPlaying = true;
+
+        // toggle group
+        m_beforeAdGroup.gameObject.SetActive(false);
+        m_afterAdGroup.gameObject.SetActive(true);
+
+        float animTime = 1.0f;
+
+        // +10 animation
+        m_receiveTxt.transform.SetLocalPositionY(0.49f);
+        m_receiveTxt.transform.DOPunchPosition(new Vector3(0, 0.3f, 0), animTime, 1, 1.0f, false);
+        yield return StartCoroutine(AnimReceiveCountRoutine());
+
+        m_isAnimPlaying = false;
+    }
+
+    private IEnumerator AnimReceiveCountRoutine()
+    {
+        int amount = 1;
+        int amountAfterAd = 10;
+        float animTime = 1.0f;
+
+        DOTween.To(() => amount, x => amount = x, amountAfterAd, animTime).SetEase(Ease.OutSine).OnUpdate(() =>
+        {
+            m_receiveTxt.text = string.Format(Language.Get("event_ramadanad_receive", "Events"), amount);
+        });
+
+        yield return new WaitForSeconds(animTime);
+    }
+}

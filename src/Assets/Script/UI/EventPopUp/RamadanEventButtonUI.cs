@@ -1,0 +1,115 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+using DG.Tweening;
+
+public class RamadanEventButtonUI : ButtonBase
+{
+    public tk2dBaseSprite m_buttonSprite;
+    public tk2dBaseSprite m_glowSprite;
+    public ParticleSystem m_glowParticle;
+
+    private bool m_showWithGlow;
+
+    Tween m_punchShakeTween;
+
+    public override void Init()
+    {
+        base.Init();
+        this.gameObject.SetActive(false);
+    }
+
+    public void ShowWithGlow(bool flag)
+    {
+        m_showWithGlow = flag;
+    }
+
+    public void SetActive(bool flag)
+    {
+        this.gameObject.SetActive(flag);
+
+        if (flag)
+        {
+            if (m_showWithGlow)
+            {
+                m_buttonSprite.gameObject.SetActive(false);
+                StartCoroutine(PlayGlowParticle());
+            }
+            else
+            {
+                m_buttonSprite.gameObject.SetActive(true);
+            }
+
+            StartCoroutine(PlayGlowingAnimation());
+        }
+    }
+
+    public void OnReceiveEgg()
+    {
+        if (m_punchShakeTween == null)
+        {
+            Vector3 strength = new Vector3(1.05f, 1.05f, 1.0f);
+            m_punchShakeTween = transform.DOPunchScale(strength, 0.3f, 3, 1).OnComplete(() => 
+                {
+                    m_punchShakeTween = null;
+                });
+        }
+    }
+
+    public void OnClick()
+    {
+        ManagerBase<StageManagerUI>.Instance.DisplayRamadanMainPopUp(StageManagerUI.POP_STYLE.Stack);
+    }
+
+    private IEnumerator PlayGlowParticle()
+    {
+        m_glowParticle.Play();
+        while(true)
+        {
+            if (m_glowParticle.isEmitting == false)
+                break;
+
+            yield return null;
+        }
+
+        m_buttonSprite.gameObject.SetActive(true);
+    }
+
+    private IEnumerator PlayGlowingAnimation()
+    {
+        m_glowSprite.SetAlpha(1.0f);
+
+        float currAlpha = 1.0f;
+        bool fadeOut = true;
+
+        while (true)
+        {
+            float value = (Time.deltaTime * 0.5f) / 1.0f;
+
+            if (fadeOut)
+            {
+                currAlpha -= value;
+                if (currAlpha < 0.5f)
+                {
+                    currAlpha = 0.5f;
+                    fadeOut = false;
+                }
+            }
+            else
+            {
+                currAlpha += value;
+                if (currAlpha > 1.0f)
+                {
+                    currAlpha = 1.0f;
+                    fadeOut = true;
+                }
+            }
+
+            m_glowSprite.SetAlpha(currAlpha);
+
+            yield return null;
+        }
+
+    }
+}

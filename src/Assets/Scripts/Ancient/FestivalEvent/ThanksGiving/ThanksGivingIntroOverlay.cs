@@ -1,0 +1,120 @@
+using UnityEngine;
+using System.Collections;
+using DG.Tweening;
+
+public class ThanksGivingIntroOverlay : OverlayBase
+{
+    public enum STATE
+    {
+        Intro = 0,
+        Click,
+        End
+    };
+
+    public ParticleSystem m_particle;
+    public ParticleSystem m_iconParticle;
+
+    public tk2dBaseSprite m_overlaySprite;
+    public tk2dBaseSprite m_iconSprite;
+
+    public tk2dTextMesh m_eventTxt;
+
+    private STATE m_currState;
+
+    // Use this for initialization
+    public override void Init()
+    {
+        if (MonoSingleton<GameEventManager>.Instance.CheckEventIsActive("THANKS_GIVING_2019") == false)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        gameObject.SetActive(false);
+    }
+
+    public override void Open()
+    {
+        m_currState = STATE.Intro;
+        gameObject.SetActive(true);
+        StartCoroutine(OpenAnimation());
+    }
+
+    public override void Close()
+    {
+        gameObject.SetActive(false);
+    }
+
+    public void OnClickPanel()
+    {
+        if (m_currState == STATE.Click)
+            m_currState = STATE.End;
+    }
+
+    private IEnumerator OpenAnimation()
+    {
+        bool complete = false;
+
+        m_particle.Play(true);
+
+        m_eventTxt.SetAlpha(0.0f);
+        DOTween.ToAlpha(() => m_eventTxt.color, x => m_eventTxt.color = x, 1.0f, 1.0f);
+
+        m_iconSprite.transform.SetLocalScale(0f, 0f);
+        m_iconSprite.transform.DOScale(Vector3.one, 1f).SetEase(Ease.OutBack).OnComplete(() => complete = true);
+        while (!complete)
+            yield return null;
+
+        yield return new WaitForSeconds(1.0f);
+
+        m_currState = STATE.Click;
+        while (m_currState != STATE.End)
+            yield return null;
+
+        DOTween.ToAlpha(() => m_overlaySprite.color, x => m_overlaySprite.color = x, 0.0f, 1.0f);
+        DOTween.ToAlpha(() => m_eventTxt.color, x => m_eventTxt.color = x, 0.0f, 1.0f);
+        m_particle.Stop();
+
+        complete = false;
+        Vector3 newScale = new Vector3(0.3f, 0.3f, 1f);
+        m_iconParticle.Play();
+        m_iconSprite.transform.DOScale(newScale, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
+        {
+            complete = true;
+        });
+
+        while (complete == false)
+            yield return null;
+
+        Vector3[] travelPath = new Vector3[3];
+        Vector3 startPoint = m_iconSprite.transform.position;
+        startPoint.z = m_iconSprite.transform.position.z;
+        Vector3 midPoint = startPoint;
+        midPoint.x -= 2f;
+        midPoint.y -= 1f;
+
+        GameObject button = ManagerBase<StageManagerUI>.Instance.m_thanksGivingButtonUI.gameObject;
+
+        Vector3 endPoint = ManagerBase<StageManagerUI>.Instance.m_leftPanel.GetNextEmergePosition(button);
+        endPoint.z = m_iconSprite.transform.position.z;
+
+        travelPath[0] = startPoint;
+        travelPath[1] = midPoint;
+        travelPath[2] = endPoint;
+
+        m_iconSprite.transform.DOPath(travelPath, 1.5f, PathType.CatmullRom, PathMode.Full3D, 10, null)
+             .SetEase(Ease.InSine)
+             .OnComplete(() =>
+             {
+                //Earn reward
+                ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.FAIRY_PICKUP);
+                m_iconSprite.gameObject.SetActive(false);
+                ManagerBase<StageManagerUI>.Instance.DisplayThanksGivingButtonUI(true, true);
+                ManagerBase<StageManagerUI>.Instance.DisplayThanksGivingIAPButtonUI(true, true);
+                ManagerBase<StageManagerUI>.Instance.m_thanksGivingButtonUI.OnReceivePoint();
+
+                 //Close
+                 ManagerBase<StageManagerUI>.Instance.CloseOverlay(this);
+             });
+    }
+}

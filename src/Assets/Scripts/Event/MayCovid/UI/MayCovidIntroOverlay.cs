@@ -1,0 +1,135 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DG.Tweening;
+
+public class MayCovidIntroOverlay : OverlayBase 
+{
+	public ParticleSystem		m_particle;
+	public ParticleSystem		m_iconParticle;
+	public tk2dBaseSprite		m_overlaySprite;
+	public tk2dBaseSprite 		m_iconSprite;
+	public tk2dTextMesh 		m_eventTxt;
+
+	STATE 						m_currState;
+	
+	public enum STATE
+	{
+		Intro,
+		Click,
+		End,
+	}
+
+	#region Implementation
+    public override void Init()
+	{
+		if (!MonoSingleton<GameEventManager>.Instance.CheckEventIsActive("MAY_COVID_19"))
+		{
+			Destroy(this.gameObject);
+			return;
+		}
+		
+		this.gameObject.SetActive(false);
+	}
+
+	public override void Open()
+	{
+		m_currState = STATE.Intro;
+
+		this.gameObject.SetActive(true);
+		StartCoroutine(OpenAnimation());
+	}
+
+	public override void Close()
+	{
+		this.gameObject.SetActive(false);
+	}
+
+	public void OnClickPanel()
+	{
+		if (m_currState == STATE.Click)
+		{
+			m_currState = STATE.End;
+		}
+	}
+
+	IEnumerator OpenAnimation()
+	{
+		bool complete = false;
+
+		m_particle.Play(true);
+		m_eventTxt.SetAlpha(0f);
+		DOTween.ToAlpha(() => m_eventTxt.color, x => m_eventTxt.color = x, 1f, 1f);
+		m_iconSprite.transform.SetLocalScale(0f, 0f);
+
+		m_iconSprite.transform.DOScale(Vector3.one, 1f)
+			.SetEase(Ease.OutBack)
+			.OnComplete(() => 
+			{
+				complete = true;
+			});
+
+		while (!complete)
+		{
+			yield return null;
+		}
+		
+		yield return new WaitForSeconds(1f);
+
+		//CLICK
+		m_currState = STATE.Click;
+		while (true)
+		{
+			if (m_currState == STATE.End)
+				break;
+
+			yield return null;
+		}
+
+		DOTween.ToAlpha(() => m_overlaySprite.color, x => m_overlaySprite.color = x, 0f, 1f);
+		DOTween.ToAlpha(() => m_eventTxt.color, x => m_eventTxt.color = x, 0f, 1f);
+		m_particle.Stop();
+
+		complete = false;
+		Vector3 newScale = new Vector3(0.3f, 0.3f, 1f);
+		m_iconParticle.Play();
+		m_iconSprite.transform.DOScale(newScale, 0.5f)
+			.SetEase(Ease.OutBack)
+			.OnComplete(() => 
+			{
+				complete = true;
+			});
+
+		while (!complete)
+		{
+			yield return null;
+		}
+
+		Vector3[] travelPath = new Vector3[3];
+		var startPoint = m_iconSprite.transform.position;
+		startPoint.z = m_iconSprite.transform.position.z;
+
+		var midPoint = startPoint;
+		midPoint.x -= 2f;
+		midPoint.y -= 1f;
+
+		var button = ManagerBase<StageManagerUI>.Instance.m_mayCovidButtonUI.gameObject;
+		var endPoint = ManagerBase<StageManagerUI>.Instance.m_leftPanel.GetNextEmergePosition(button);
+		endPoint.z = m_iconSprite.transform.position.z;
+
+		travelPath[0] = startPoint;
+		travelPath[1] = midPoint;
+		travelPath[2] = endPoint;
+
+		m_iconSprite.transform.DOPath(travelPath, 1.5f, PathType.CatmullRom, PathMode.Full3D)
+			.SetEase(Ease.InSine)
+			.OnComplete(() => 
+			{
+				ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.FAIRY_PICKUP);
+				m_iconSprite.gameObject.SetActive(false);
+				ManagerBase<StageManagerUI>.Instance.DisplayMayCovidButtonUI(true);
+				ManagerBase<StageManagerUI>.Instance.CloseOverlay(this);
+			});
+	}
+	#endregion
+}

@@ -1,0 +1,101 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DG.Tweening;
+
+public class MidAutumnIAPButtonUI : ButtonBase
+{
+    public tk2dBaseSprite m_buttonSprite;
+    public tk2dBaseSprite m_glowSprite;
+    public ParticleSystem m_glowParticle;
+    public bool m_isShowing = false;
+
+    private bool m_showWithGlow;
+
+    public override void Init()
+    {
+        base.Init();
+        gameObject.SetActive(false);
+    }
+
+    public void ShowWithGlow(bool flag)
+    {
+        m_showWithGlow = flag;
+    }
+    
+    public void SetActive(bool flag)
+    {
+        gameObject.SetActive(flag);
+        m_isShowing = flag;
+
+        if (flag)
+        {
+            if (m_showWithGlow)
+            {
+                m_buttonSprite.gameObject.SetActive(false);
+                StartCoroutine(PlayGlowParticle());
+            }
+            else
+            {
+                m_buttonSprite.gameObject.SetActive(true);
+            }
+            
+            StartCoroutine(PlayGlowingAnimation());
+        }
+    }
+    
+    public void OnClick()
+    {
+        ManagerBase<StageManagerUI>.Instance.DisplayMidAutumnIAPPopUp(StageManagerUI.POP_STYLE.Stack);
+    }
+
+    private IEnumerator PlayGlowParticle()
+    {
+        m_glowParticle.Play();
+        while (true)
+        {
+            if (m_glowParticle.isEmitting == false)
+            {
+                break;
+            }
+            
+            yield return null;
+        }
+        
+        m_buttonSprite.gameObject.SetActive(true);
+    }
+
+    private IEnumerator PlayGlowingAnimation()
+    {
+        m_glowSprite.SetAlpha(1f);
+        var currAlpha = 1f;
+        var fadeOut = true;
+
+        while (true)
+        {
+            float value = Time.deltaTime * 0.5f / 1f;
+
+            if (fadeOut)
+            {
+                currAlpha -= value;
+                if (currAlpha < 0.5f)
+                {
+                    currAlpha = 0.5f;
+                    fadeOut = false;
+                }
+            }
+            else
+            {
+                currAlpha += value;
+                if (currAlpha > 1f)
+                {
+                    currAlpha = 1f;
+                    fadeOut = true;
+                }
+            }
+            
+            m_glowSprite.SetAlpha(currAlpha);
+            yield return null;
+        }
+    }
+}

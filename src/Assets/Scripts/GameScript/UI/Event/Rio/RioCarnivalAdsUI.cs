@@ -1,0 +1,122 @@
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+
+public class RioCarnivalAdsUI : PopUpBase
+{
+    [Header("Before group")]
+    public GameObject m_beforeAdGroup;
+    public ButtonBase m_okBtn;
+    public ButtonBase m_watchAdBtn;
+    [Header("After group")]
+    public GameObject m_afterAdGroup;
+    public ButtonBase m_okAfterAdBtn;
+    [Header("General")]
+    public tk2dTextMesh m_receiveTxt;
+
+    EvtRioCarnival m_eventMission;
+    bool m_watchAds = false;
+    bool m_isAnimPlaying = false;
+
+    public override void Init()
+    {
+        if (!MonoSingleton<GameEventManager>.Instance.CheckEventIsActive("RIO_CARNIVAL_2019"))
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        gameObject.SetActive(false);
+        EventMission eventMission = null;
+        if (ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtRioCarnivalCollectFeathers, out eventMission))
+        {
+            m_eventMission = eventMission as EvtRioCarnival;
+        }
+        m_okBtn.Init();
+        m_watchAdBtn.Init();
+        m_okAfterAdBtn.Init();
+    }
+
+    public override void Open()
+    {
+        gameObject.SetActive(true);
+        
+        m_isAnimPlaying = false;
+        m_watchAds = false;
+
+        m_receiveTxt.text =string.Format(Language.Get("event_carnival_textformat_feathers", "Events"),
+                m_eventMission.GetFeatherAmount((int)m_eventMission.m_rioBirdLvl));
+        m_receiveTxt.transform.SetLocalPositionY(0.7f);
+        
+        m_beforeAdGroup.gameObject.SetActive(true);
+        m_afterAdGroup.gameObject.SetActive(false);
+    }
+
+    public override void Focus()
+    {
+        
+    }
+    public override bool Close()
+    {
+        if (m_isAnimPlaying) return false;
+
+        gameObject.SetActive(false);
+        return true;
+    }
+
+    public void OnClickOk()
+    {
+        if (m_isAnimPlaying) return;
+
+        m_eventMission.RewardAdsWatched(m_watchAds);
+        ManagerBase<StageManagerUI>.Instance.ClosePopUp();
+    }
+
+    public void OnClickWatchAds()
+    {
+        ManagerBase<AdManager>.Instance.ShowVideoAds(VideoAdsLocation.RIO_BIRD_BOOST, SuccessfulAdView);
+    }
+
+    void SuccessfulAdView( bool success )
+    {
+        if( success )
+        {
+            m_watchAds = true;
+            StartCoroutine(PlayWatchedAdRoutine());
+        }
+    }
+
+    IEnumerator PlayWatchedAdRoutine()
+    {
+        m_isAnimPlaying = true;
+
+        m_beforeAdGroup.gameObject.SetActive(false);
+        m_afterAdGroup.gameObject.SetActive(true);
+
+        float animTime = 1f;
+        m_receiveTxt.transform.SetLocalPositionY(0.49f);
+        m_receiveTxt.transform.DOPunchPosition(new Vector3(0, 0.3f, 0), animTime, 1, 1f);
+
+        yield return StartCoroutine(AnimReceiveCountRoutine());
+
+        m_isAnimPlaying = false;
+    }
+
+    IEnumerator AnimReceiveCountRoutine()
+    {
+        int amount = m_eventMission.GetFeatherAmount((int)m_eventMission.m_rioBirdLvl);
+        int amountAfterAd = m_eventMission.GetFeatherAmount((int)m_eventMission.m_rioBirdLvl, true);
+        float animTime = 1f;
+        DOTween.To(() => amount,
+            x => amount = x,
+            amountAfterAd, animTime)
+            .SetEase(Ease.OutQuad)
+            .OnUpdate(() =>
+            {
+                m_receiveTxt.text = string.Format(Language.Get("event_carnival_textformat_feathers", "Events"), amount);
+            });
+
+        yield return new WaitForSeconds(animTime);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class DailyMonsterReward
+{
+	public int rewardAmount;
+
+	public DailyMonsterRewardType rewardType;
+
+	public AnalyticsAdsLocation analyticsAdsType;
+}

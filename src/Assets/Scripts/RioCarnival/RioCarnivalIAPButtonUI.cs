@@ -1,0 +1,108 @@
+using UnityEngine;
+using System.Collections;
+
+public class RioCarnivalIAPButtonUI : ButtonBase 
+{
+	#region Properties
+	public tk2dBaseSprite	m_buttonSprite;
+	public tk2dBaseSprite	m_glowSprite;
+	
+	public ParticleSystem	m_glowParticle;
+	#endregion
+
+	#region Internal Variables
+	private bool			m_showWithGlow			= false;
+	public bool				m_isShowing				= false;
+	#endregion
+	//--------------------- Required Implementation ---------------------//
+	#region Required Implementation
+	public override void Init()
+	{
+		base.Init();
+
+		gameObject.SetActive(false);
+	}
+	#endregion
+
+	public void ShowWithGlow(bool flag)
+	{
+		m_showWithGlow = flag;
+	}
+
+	public void SetActive(bool flag)
+	{
+		gameObject.SetActive(flag);
+		m_isShowing = flag;
+		if (flag)
+		{
+			// Show Button
+			if (m_showWithGlow)
+			{
+				m_buttonSprite.gameObject.SetActive(false);
+				StartCoroutine(PlayGlowParticle());
+			}
+			else
+			{
+				m_buttonSprite.gameObject.SetActive(true);
+			}
+
+			StartCoroutine(PlayGlowingAnimation());
+		}
+	}
+
+	public void OnClick()
+	{
+		ManagerBase<StageManagerUI>.Instance.DisplayRioCarnivalIAPPopUp(StageManagerUI.POP_STYLE.Stack);
+	}
+
+	IEnumerator PlayGlowParticle()
+	{
+		m_glowParticle.Play();
+		
+		while (true)
+		{
+			if (m_glowParticle.isEmitting == false)
+				break;
+
+			yield return null;
+		}
+
+		m_buttonSprite.gameObject.SetActive(true);
+	}
+
+	IEnumerator PlayGlowingAnimation()
+	{
+		m_glowSprite.SetAlpha(1);
+
+		float currAlpha = 1;
+		bool fadeOut = true;
+
+		while (true)
+		{
+			float targetAlpha = 0.5f;
+			float alphaChange = Time.deltaTime*0.5f/1f;
+			if (fadeOut)
+			{
+				currAlpha -= alphaChange;
+				if (currAlpha < targetAlpha)
+				{
+					currAlpha = targetAlpha;
+					fadeOut = false;
+				}
+			}
+			else
+			{
+				currAlpha += alphaChange;
+				if (currAlpha > 1)
+				{
+					currAlpha = 1;
+					fadeOut = true;
+				}
+			}
+
+			m_glowSprite.SetAlpha(currAlpha);
+
+			yield return null;
+		}
+	}
+}

@@ -1,0 +1,4 @@
+public class QuestManagerSave
+{
+    public int m_currQuestId;
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class SpinAndFallObj : MonoBehaviour
+{
+	public tk2dBaseSprite m_sprite;
+
+	public float m_gravity = 9.8f;
+
+	public float m_upwardForce = 100f;
+
+	private Vector3 m_velocity;
+
+	private float m_camMinY;
+
+	public void Init(Vector3 startPos, float randX)
+	{
+		base.gameObject.SetActive(true);
+		base.transform.position = startPos;
+		m_camMinY = MainCameraSystem.MainCamMinPoint.y;
+		m_velocity = new Vector3(randX, m_upwardForce, 0f);
+	}
+
+	public void Update()
+	{
+		m_velocity.y -= m_gravity * Time.deltaTime;
+		base.transform.position += m_velocity * Time.deltaTime;
+		base.transform.Rotate(Vector3.forward * (500f * Time.deltaTime));
+		bool flag = base.transform.position.y < m_camMinY;
+		if (flag)
+		{
+			base.gameObject.SetActive(false);
+		}
+	}
+}

@@ -1,0 +1,132 @@
+using System.Collections;
+using DG.Tweening;
+using UnityEngine;
+
+public class SummerDayButtonUI : ButtonBase
+{
+    public tk2dBaseSprite m_buttonSprite;
+    public tk2dBaseSprite m_glowSprite;
+
+    public ParticleSystem m_glowParticle;
+
+    public ReminderUIScript m_reminder;
+
+    Tween m_punchShakeTween;
+
+    bool m_showWithGlow;
+
+    EvtSummerCollectFruit m_evtMission;
+
+    public override void Init()
+    {
+        base.Init();
+
+        gameObject.SetActive(false);
+
+        m_reminder.gameObject.SetActive(false);
+    }
+
+    public void ShowWithGlow(bool flag)
+    {
+        m_showWithGlow = flag;
+    }
+
+    public void SetActive(bool flag)
+    {
+        gameObject.SetActive(flag);
+
+        if (flag)
+        {
+            if (m_showWithGlow)
+            {
+                m_buttonSprite.gameObject.SetActive(false);
+                StartCoroutine(PlayGlowParticle());
+            }
+            else
+            {
+                m_buttonSprite.gameObject.SetActive(true);
+            }
+
+            StartCoroutine(PlayGlowingAnimation());
+        }
+    }
+
+    public void OnClick()
+    {
+        ManagerBase<StageManagerUI>.Instance.DisplaySummerDayMainPopUp(StageManagerUI.POP_STYLE.Stack);
+    }
+
+    public void ActivateReminder(bool activate)
+    {
+        if (activate)
+        {
+            m_reminder.ActivateReminder();
+        }
+        else
+        {
+            m_reminder.DeactivateReminder();
+        }
+    }
+
+    public void OnReceivePoint()
+    {
+        if (m_punchShakeTween == null)
+        {
+            var defualtScale = new Vector3(1.05f, 1.05f, 1.0f);
+
+            m_punchShakeTween = transform.DOPunchScale(defualtScale, 0.3f, 3, 1.0f).OnComplete(() =>
+            {
+                m_punchShakeTween = null;
+            });
+        }
+    }
+
+    IEnumerator PlayGlowParticle()
+    {
+        m_glowParticle.Play();
+        while (true)
+        {
+            if (!m_glowParticle.isEmitting)
+                break;
+
+            yield return null;
+        }
+
+        m_buttonSprite.gameObject.SetActive(true);
+    }
+
+    IEnumerator PlayGlowingAnimation()
+    {
+        m_glowSprite.SetAlpha(1);
+
+        float currAlpha = 1.0f;
+
+        bool fadeOut = true;
+        while (true)
+        {
+            float decayVal = Time.deltaTime * 0.5f / 1.0f;
+            if (fadeOut)
+            {
+                currAlpha -= decayVal;
+                if (currAlpha < 0.5f)
+                {
+                    currAlpha = 0.5f;
+                    fadeOut = false;
+                }
+            }
+            else
+            {
+                currAlpha += decayVal;
+                if (currAlpha > 1.0f)
+                {
+                    currAlpha = 1.0f;
+                    fadeOut = true;
+                }
+            }
+
+            m_glowSprite.SetAlpha(currAlpha);
+
+            yield return null;
+        }
+    }
+}

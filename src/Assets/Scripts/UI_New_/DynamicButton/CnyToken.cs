@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using DG.Tweening;
+
+public class CnyToken : MonoBehaviour
+{
+	public ExplosionParticle m_explosion;
+
+	public void Play()
+	{
+		gameObject.SetActive(true);
+
+		m_explosion.SetCallbackOnParticleReached(TargetReached);
+		m_explosion.SetTarget(ManagerBase<StageManagerUI>.Instance.m_cnyButtonUI.transform);
+		m_explosion.SetExplosion();
+	}
+
+	void TargetReached(ExplosionParticle particle)
+	{
+		ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.EASTER_EGG_OBTAIN);
+		ManagerBase<StageManagerUI>.Instance.m_cnyButtonUI.OnReceivePoint();
+		gameObject.SetActive(false);
+	}
+}

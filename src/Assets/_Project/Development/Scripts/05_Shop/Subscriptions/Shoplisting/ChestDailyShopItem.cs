@@ -1,0 +1,7 @@
+using UnityEngine;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+public class ChestDailyShopItem : ChestShopItem
+{
+    public ObscuredFloat m_timeCooldown;
+}

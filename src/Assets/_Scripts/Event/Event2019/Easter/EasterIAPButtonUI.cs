@@ -1,0 +1,102 @@
+using System.Collections;
+using UnityEngine;
+
+public class EasterIAPButtonUI : ButtonBase
+{
+    public tk2dBaseSprite m_buttonSprite;
+    public tk2dBaseSprite m_glowSprite;
+    public ParticleSystem m_glowParticle;
+
+    public bool m_isShowing;
+
+    private bool m_showWithGlow;
+
+    public override void Init()
+    {
+        base.Init();
+
+        gameObject.SetActive(false);
+    }
+
+    public void ShowWithGlow(bool flag)
+    {
+        m_showWithGlow = flag;
+    }
+
+    public void SetActive(bool flag)
+    {
+        gameObject.SetActive(flag);
+        m_isShowing = flag;
+
+        if (flag)
+        {
+            if (m_showWithGlow)
+            {
+                m_buttonSprite.gameObject.SetActive(false);
+                StartCoroutine(PlayGlowParticle());
+            }
+            else
+            {
+                m_buttonSprite.gameObject.SetActive(true);
+            }
+
+            StartCoroutine(PlayGlowingAnimation());
+        }
+        
+    }
+
+    public void OnClick()
+    {
+        ManagerBase<StageManagerUI>.Instance.DisplayEasterIAPPopUp(StageManagerUI.POP_STYLE.Stack);
+    }
+
+    private IEnumerator PlayGlowParticle()
+    {
+        m_glowParticle.Play();
+
+        while (m_glowParticle.isEmitting)
+        {
+            yield return null;
+        }
+
+        m_buttonSprite.gameObject.SetActive(true);
+    }
+
+    private IEnumerator PlayGlowingAnimation()
+    {
+        m_glowSprite.SetAlpha(1.0f);
+
+        float currAlpha = 1.0f;
+        bool fadeOut = true;
+
+        while (true)
+        {
+            float timeAddition = (Time.deltaTime * 0.5f) / 1.0f;
+
+            if (fadeOut)
+            {
+                currAlpha -= timeAddition;
+
+                if (currAlpha < 0.5f)
+                {
+                    currAlpha = 0.5f;
+                    fadeOut = false;
+                }
+            }
+            else
+            {
+                currAlpha += timeAddition;
+
+                if (currAlpha > 1.0f)
+                {
+                    currAlpha = 1.0f;
+                    fadeOut = true;
+                }
+            }
+
+            m_glowSprite.SetAlpha(currAlpha);
+
+            yield return null;
+        }
+    }
+}

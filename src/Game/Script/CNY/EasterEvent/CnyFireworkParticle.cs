@@ -1,0 +1,36 @@
+using UnityEngine;
+using System.Collections;
+using Parse;
+
+public class CnyFireworkParticle : MonoBehaviour
+{
+    public ParticleSystem m_fireworkParticle;
+
+    private bool m_isPlaying;
+
+    public bool Pool
+    {
+        get { return !gameObject.activeSelf; }
+        set { gameObject.SetActive(!value); }
+    }
+
+    public void Play()
+    {
+        if(!m_isPlaying)
+        {
+            m_fireworkParticle.Play();
+            m_isPlaying = true;
+            ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.CNY_ROCKET_BURST);
+            StartCoroutine(CheckParticleAlive());
+        }
+    }
+
+    IEnumerator CheckParticleAlive()
+    {
+        while(m_fireworkParticle.IsAlive())
+            yield return null;
+
+        Pool = true;
+        m_isPlaying = false;
+    }
+}

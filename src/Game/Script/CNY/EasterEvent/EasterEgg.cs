@@ -1,0 +1,22 @@
+using UnityEngine;
+using Parse;
+
+public class EasterEgg : MonoBehaviour
+{
+    public ExplosionParticle m_explosion;
+
+    public void Play()
+    {
+        gameObject.SetActive(true);
+        m_explosion.SetCallbackOnParticleReached(TargetReached);
+        m_explosion.SetTarget(ManagerBase<StageManagerUI>.Instance.m_easterCollectEggButtonUI.transform);
+        m_explosion.SetExplosion();
+    }
+
+    void TargetReached(ExplosionParticle particle)
+    {
+        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.EASTER_EGG_OBTAIN);
+        ManagerBase<StageManagerUI>.Instance.m_easterCollectEggButtonUI.OnReceiveEgg();
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SpecialCreatureSlotBaseSetting : CreatureSlotBaseSetting
+{
+    public float m_baseSpawnInterval;
+}

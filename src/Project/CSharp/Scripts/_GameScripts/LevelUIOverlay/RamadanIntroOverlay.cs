@@ -1,0 +1,160 @@
+using System.Collections;
+using DG.Tweening;
+using UnityEngine;
+
+public class RamadanIntroOverlay : OverlayBase
+{
+    public enum STATE
+    {
+        Intro,
+        Click,
+        End
+    }
+
+    public ParticleSystem m_particle;
+    public ParticleSystem m_iconParticle;
+
+    public tk2dBaseSprite m_overlaySprite;
+
+    public tk2dBaseSprite m_iconSprite;
+
+    public tk2dTextMesh m_eventTxt;
+
+    private STATE m_currState;
+
+    public override void Init()
+    {
+        if (!MonoSingleton<GameEventManager>.Instance.CheckEventIsActive("RAMADAN_2019"))
+        {
+            Destroy(gameObject);
+        }
+        else
+        {
+            gameObject.SetActive(false);
+        }
+    }
+
+    public override void Open()
+    {
+        m_currState = STATE.Intro;
+        gameObject.SetActive(true);
+        StartCoroutine(OpenAnimation());
+    }
+
+    public override void Close()
+    {
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// Callback function of Panel button
+    /// </summary>
+    public void OnClickPanel()
+    {
+        if (m_currState == STATE.Click)
+        {
+            m_currState = STATE.End;
+        }
+    }
+
+    IEnumerator OpenAnimation()
+    {
+        bool complete = false;
+        m_particle.Play();
+
+        // Game event text
+        m_eventTxt.SetAlpha(0);
+        DOTween.ToAlpha(
+            () => m_eventTxt.color,
+            x => m_eventTxt.color = x,
+            1,
+            1);
+
+        // Icon scale
+        m_iconSprite.transform.SetLocalScale(0, 0);
+
+        m_iconSprite.transform.DOScale(Vector3.one, 1)
+            .SetEase(Ease.OutBack)
+            .OnComplete(() =>
+            {
+                complete = true;
+            });
+
+        while (!complete)
+        {
+            yield return null;
+        }
+
+        yield return new WaitForSeconds(1);
+
+        m_currState = STATE.Click;
+
+        while (true)
+        {
+            if (m_currState == STATE.End)
+                break;
+
+            yield return null;
+        }
+
+        DOTween.ToAlpha(
+            () => m_overlaySprite.color,
+            x => m_overlaySprite.color = x,
+            0,
+            1);
+
+        DOTween.ToAlpha(
+            () => m_eventTxt.color,
+            x => m_eventTxt.color = x,
+            0,
+            1);
+
+        m_particle.Stop();
+
+        //icon
+        complete = false;
+        Vector3 newScale = new Vector3(0.3f, 0.3f, 1f);
+        m_iconParticle.Play();
+        m_iconSprite.transform.DOScale(newScale, 0.5f)
+            .SetEase(Ease.OutBack)
+            .OnComplete(() =>
+            {
+                complete = true;
+            });
+
+        while (!complete)
+        {
+            yield return null;
+        }
+
+        Vector3[] travelPath = new Vector3[3];
+        Vector3 startPoint = m_iconSprite.transform.position;
+        startPoint.z = m_iconSprite.transform.position.z;
+
+        Vector3 midPoint = startPoint;
+        midPoint.x -= 2f;
+        midPoint.y -= 1f;
+
+        GameObject button = ManagerBase<StageManagerUI>.Instance.m_ramadanEventButtonUI.gameObject;
+        Vector3 endPoint = ManagerBase<StageManagerUI>.Instance.m_leftPanel.GetNextEmergePosition(button);
+        endPoint.z = m_iconSprite.transform.position.z;
+
+        travelPath[0] = startPoint;
+        travelPath[1] = midPoint;
+        travelPath[2] = endPoint;
+
+        m_iconSprite.transform.DOPath(travelPath, 1.5f, PathType.CatmullRom)
+            .OnComplete(() =>
+            {
+                ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.FAIRY_PICKUP);
+                m_iconSprite.gameObject.SetActive(false);
+                ManagerBase<StageManagerUI>.Instance.DisplayRamadanEventButtonUI(true, true);
+                ManagerBase<StageManagerUI>.Instance.DisplayRamadanIAPButtonUI(true, true);
+
+                ManagerBase<StageManagerUI>.Instance.m_ramadanEventButtonUI.OnReceiveEgg();
+                ManagerBase<StageManagerUI>.Instance.CloseOverlay(this);
+            })
+            .SetEase(Ease.InSine);
+
+    }
+}

@@ -1,0 +1,7 @@
+public class SearchGuild : Guild {
+
+	public bool m_searched;
+	
+	public SearchGuild() {
+	}
+}
