@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 using DateTime = System.DateTime;
 
 public class GameEventManager : MonoSingleton<GameEventManager> 

@@ -1,4 +1,3 @@
-using MoreMountains.NiceVibrations;
 
 using UnityEngine;
 using DG.Tweening;

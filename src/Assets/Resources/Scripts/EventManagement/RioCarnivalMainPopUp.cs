@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Facebook.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using NinjutsuGames;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class AvatarMissionManager : ManagerBase<AvatarMissionManager>, ISaveGameDataHandler

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TOCPRM;
 
 public class ChestDailyShopItemUI : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
-using TOCPRM;
 using UnityEngine;
 
 public class ChestDiscoverUI : PopUpBase

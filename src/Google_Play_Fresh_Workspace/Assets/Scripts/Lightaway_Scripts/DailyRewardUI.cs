@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using OneSky;
 using UnityEngine;
 using DG.Tweening;
 public class DailyRewardUI : OverlayBase

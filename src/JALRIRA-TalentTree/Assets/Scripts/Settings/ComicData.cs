@@ -1,5 +1,4 @@
 using UnityEngine;
-using KC.UI;
 using System;
 
 

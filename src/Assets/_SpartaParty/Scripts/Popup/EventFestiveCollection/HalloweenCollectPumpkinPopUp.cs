@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using DG.Tweening;
 using Spine.Unity;
-using SpartaUtility;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using com.valnovik.SDK;
 using UnityEngine;
 
 public class EvmevanDayMaterialDetailPopUp : PopUpBase

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using SWS;
 
 public class LootableFishCoins : LootableBase {
 	[HideInInspector]

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using Facebook.Unity;
 
 public class ChristmasCookieUpgradePopUp : PopUpBase 
 {

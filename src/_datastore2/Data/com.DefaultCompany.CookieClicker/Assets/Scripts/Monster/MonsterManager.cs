@@ -1,10 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Com.LuisPedroFonseca.ProCamera2D;
 using System.Collections.Generic;
 using DG.Tweening;
-using MonsterLove.StateMachine;
 
 /// This is the MonsterManager class
 ///

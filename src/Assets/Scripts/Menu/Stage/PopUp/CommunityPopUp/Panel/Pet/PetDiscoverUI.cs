@@ -1,4 +1,3 @@
-using BaseCore;
 using System;
 using System.Collections;
 using System.Collections.Generic;
