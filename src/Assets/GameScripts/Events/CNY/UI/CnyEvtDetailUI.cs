@@ -72,7 +72,7 @@ public class CnyEvtDetailUI : PopUpBase
 
     public override void Open()
     {
-        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_OPEN, AudioManager.TYPE.SFX_AUDIO);
+        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_OPEN);
 
         gameObject.SetActive(true);
         UpdateMainContent();
@@ -84,7 +84,7 @@ public class CnyEvtDetailUI : PopUpBase
 
     public override bool Close()
     {
-        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_CLOSE, AudioManager.TYPE.SFX_AUDIO);
+        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_CLOSE);
         gameObject.SetActive(false);
         return true;
     }

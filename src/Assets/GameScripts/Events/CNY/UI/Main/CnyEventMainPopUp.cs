@@ -112,7 +112,7 @@ public class CnyEventMainPopUp : PopUpBase
 
     public override void Open()
     {
-        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_OPEN, AudioManager.TYPE.SFX_AUDIO);
+        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_OPEN);
 
         gameObject.SetActive(true);
         UpdateMainContent();
@@ -156,7 +156,7 @@ public class CnyEventMainPopUp : PopUpBase
             return false;
         }
 
-        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_CLOSE, AudioManager.TYPE.SFX_AUDIO);
+        ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_CLOSE);
 
         gameObject.SetActive(false);
         return true;

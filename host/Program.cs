@@ -1,0 +1,88 @@
+// The start: does the Unity player's part and no more. It sets the save folder, loads scene 0 and runs frames,
+// and reads touches from standard input, one command a line: click <path> [method], tap <x> <y>, wait <seconds>, screen, quit.
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        Engine.DataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
+        Directory.CreateDirectory(Engine.DataPath);
+        SceneManager.LoadScene(0);
+        Engine.Step();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                continue;
+            }
+            Console.WriteLine("> " + line.Trim());
+            switch (words[0])
+            {
+                case "click":
+                    Click(words);
+                    break;
+                case "tap":
+                    Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(Number(words, 1), Number(words, 2), 0f));
+                    Input.SimulatePress(screen);
+                    Engine.Step();
+                    Input.SimulateRelease();
+                    break;
+                case "wait":
+                    Engine.Run(Number(words, 1));
+                    break;
+                case "screen":
+                    foreach (GameObject root in Engine.Roots)
+                    {
+                        foreach (tk2dTextMesh text in root.GetComponentsInChildren<tk2dTextMesh>())
+                        {
+                            Console.WriteLine(Engine.PathOf(text.gameObject) + ": " + text.text);
+                        }
+                    }
+                    break;
+                case "quit":
+                    Engine.Quit();
+                    break;
+                default:
+                    Console.WriteLine("commands: click <path> [method] | tap <x> <y> | wait <seconds> | screen | quit");
+                    break;
+            }
+            Engine.Step();
+        }
+        return 0;
+    }
+
+    static void Click(string[] words)
+    {
+        GameObject target = words.Length > 1 ? Engine.Find(words[1]) : null;
+        if (target == null)
+        {
+            Console.WriteLine("no object at " + (words.Length > 1 ? words[1] : "(no path)"));
+            return;
+        }
+        tk2dUIItem item = target.GetComponent<tk2dUIItem>();
+        if (words.Length > 2)
+        {
+            target.SendMessage(words[2]);
+        }
+        else if (item != null)
+        {
+            item.SimulateClick();
+        }
+        else
+        {
+            target.SendMessage("OnClick");
+        }
+    }
+
+    static float Number(string[] words, int index)
+    {
+        return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : 0f;
+    }
+}

@@ -1,0 +1,5 @@
+public enum SCENE
+{
+    None = -1,
+    Stage = 0
+}

@@ -1,0 +1,5 @@
+public enum SFX_PRIORITY
+{
+    LOW,
+    MEDIUM
+}

@@ -1,0 +1,6 @@
+public interface ISaveGameDataHandler
+{
+    void LoadDefaultData();
+    string GetSaveGameData();
+    void LoadSaveGameData(int versionNumber, string dataString);
+}

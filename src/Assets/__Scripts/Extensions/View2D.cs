@@ -1,0 +1,6 @@
+public enum View2D
+{
+    XY,
+    XZ,
+    YZ
+}

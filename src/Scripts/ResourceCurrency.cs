@@ -1,0 +1,5 @@
+public enum ResourceCurrency
+{
+    Diamond,
+    LightSeed
+}

@@ -1,0 +1,5 @@
+public enum ResourceFlowType
+{
+    Sink,
+    Source
+}
