@@ -62,7 +62,7 @@ public class TutorialPointer : MonoBehaviour
 		m_pointingTween = transform.DOMove(m_target, m_bounceTime).SetLoops(-1,LoopType.Yoyo).SetEase(Ease.InSine);
 	}
 	
-	public void Point(Vector3 target, bool pointFromAbove, bool setBubble = true)
+	public void Point(Vector3 target, bool pointFromAbove = true, bool setBubble = true)
 	{
 		gameObject.SetActive(true);
 		

@@ -4,6 +4,20 @@ using UnityEngine;
 
 public class AnalyticsManager : ManagerBase <AnalyticsManager>
 {
+    // Item types and ids of resource events
+    public static class Parameter
+    {
+        public enum Sink
+        {
+            Phoenix
+        }
+    }
+
+    public enum ChapterId
+    {
+        PhoenixDiamondReward
+    }
+
     protected override void InitManager()
     {
 

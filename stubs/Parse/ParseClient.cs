@@ -51,7 +51,8 @@ namespace Parse
         {
             OtherCause = -1,
             ObjectNotFound = 101,
-            ScriptFailed = 141
+            ScriptFailed = 141,
+            AccountAlreadyLinked = 208
         }
 
         public ParseException(ErrorCode code, string message, Exception cause = null) : base(message, cause)

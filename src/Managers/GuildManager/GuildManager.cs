@@ -1216,7 +1216,7 @@ public class GuildManager : ManagerBase<GuildManager>, ISaveGameDataHandler
 		GetGuildBossData(null);
 	}
 
-	public void GetGuildBossData(Callback completeCallback)
+	public void GetGuildBossData(Callback completeCallback = null)
 	{
 		if(IsGuildFeatureEnable == false){ return; }
 		StartCoroutine(GetGuildBossDataInternal(m_playerGuild.m_guildId, CloudSaveManager.Instance.UserId, completeCallback));

@@ -15,6 +15,7 @@ public class TokenHuntDataSettings : ScriptableObject {
 		{
 			TokenGained,
 			TokenChallenge,
+			TokenParticipation,
 		}
 
 		public int m_rankId;

@@ -48,7 +48,7 @@ public class CommonButton : ButtonBase
         }
     }
 
-    public void SetText(string text, int index)
+    public void SetText(string text, int index = 0)
     {
         if (index < m_texts.Length)
         {

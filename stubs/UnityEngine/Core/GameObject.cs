@@ -48,6 +48,16 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return this.tag == tag; }
 
+        // Unity's GameObject.Find: the first active object of that name (or root path with '/')
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/")) { var go = Engine.Find(name); return go != null && go.activeInHierarchy ? go : null; }
+            GameObject found = null;
+            foreach (var root in Engine.s_roots.ToArray())
+                Walk(root, g => { if (found == null && g.name == name) found = g; }, true, false);
+            return found;
+        }
+
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type componentType)
         {

@@ -189,7 +189,7 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
         }
     }
 
-    public void CreateGoldTalent2CoinParticles(BigNumber totalAmount, int numberOfCoins, Vector3 spawnPosition, Transform targetTransform, System.Action<ExplosionParticle> callback)
+    public void CreateGoldTalent2CoinParticles(BigNumber totalAmount, int numberOfCoins, Vector3 spawnPosition, Transform targetTransform, System.Action<ExplosionParticle> callback = null)
     {
         if (PrestigeManager.Instance.isPrestiging) return;
         if (totalAmount <= BigNumber.ZERO)
@@ -214,7 +214,7 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
         }
     }
 
-    public void CreateStardustRainGoldParticles(BigNumber totalAmount, int numberOfCoins, Vector3 spawnPosition, Transform targetTransform, System.Action<ExplosionParticle> callback)
+    public void CreateStardustRainGoldParticles(BigNumber totalAmount, int numberOfCoins, Vector3 spawnPosition, Transform targetTransform, System.Action<ExplosionParticle> callback = null)
     {
         if (PrestigeManager.Instance.isPrestiging) return;
         if (totalAmount <= BigNumber.ZERO)
@@ -264,7 +264,7 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
         }
     }
 
-    public void CreateStarLanternCoinParticles(BigNumber totalAmount, int numberOfCoins, Vector3 spawnPosition, Transform targetTransform, System.Action<ExplosionParticle> callback)
+    public void CreateStarLanternCoinParticles(BigNumber totalAmount, int numberOfCoins, Vector3 spawnPosition, Transform targetTransform, System.Action<ExplosionParticle> callback = null)
     {
         if (PrestigeManager.Instance.isPrestiging) return;
         if (totalAmount <= BigNumber.ZERO)

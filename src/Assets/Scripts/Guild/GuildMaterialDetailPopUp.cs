@@ -58,7 +58,7 @@ public class GuildMaterialDetailPopUp : PopUpBase
     public override void Open()
     {
         ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_OPEN);
-        if(m_matData.m_rarity != GuildMaterial.RARITY.GREY)
+        if(m_matData.m_rarity != MaterialData.RARITY.Normal)
         {
             ManagerBase<GuildManager>.Instance.m_onUpdateLightSeedUI += UpdateLightSeed;
         }
@@ -75,7 +75,7 @@ public class GuildMaterialDetailPopUp : PopUpBase
     public override bool Close()
     {
         ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.ICON_CLOSE);
-        if (m_matData.m_rarity != GuildMaterial.RARITY.GREY)
+        if (m_matData.m_rarity != MaterialData.RARITY.Normal)
         {
             ManagerBase<GuildManager>.Instance.m_onUpdateLightSeedUI -= UpdateLightSeed;
         }
@@ -109,7 +109,7 @@ public class GuildMaterialDetailPopUp : PopUpBase
 
     private void PopulateInfo()
     {
-        if (m_matData.m_rarity != GuildMaterial.RARITY.GREY)
+        if (m_matData.m_rarity != MaterialData.RARITY.Normal)
         {
             m_normalMaterialPanel.SetActive(false);
             m_upgradePanel.SetActive(true);
@@ -157,7 +157,7 @@ public class GuildMaterialDetailPopUp : PopUpBase
     /// </summary>
     private void UpdateOwnedTxt()
     {
-        if (m_matData.m_rarity != GuildMaterial.RARITY.GREY)
+        if (m_matData.m_rarity != MaterialData.RARITY.Normal)
         {
             GuildMaterial material = ManagerBase<GuildManager>.Instance.GetMaterial(m_matData.m_id);
             GuildMaterial upgradeMaterial = ManagerBase<GuildManager>.Instance.GetMaterial(m_matData.m_upgradeCost.m_data.m_id);

@@ -597,7 +597,7 @@ public class BirdManager : ManagerBase<BirdManager>, ISaveGameDataHandler
         if(hasIconSprite)
         {
             PowerUp powerUp = ManagerBase<AbilityManager>.Instance.GetMainPowerUp(abilityType);
-            if (powerUp.GetTalentId() == TALENT_TREE_TYPE.None)
+            if (powerUp.GetTalentId() == PowerUp.TALENT_TYPE.None)
             {
                 iconSprite = powerUp.m_powerUpSettings.m_iconSprite;
             }

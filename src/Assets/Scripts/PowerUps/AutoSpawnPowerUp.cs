@@ -36,7 +36,7 @@ public class AutoSpawnPowerUp: PowerUp
 	public override void Init()
 	{
 		particles = new ParticleSystem.Particle[partSys.maxParticles];
-		m_creatureTypes = (CREATURE_TYPE[])System.Enum.GetValues(typeof(CREATURE_TYPE));
+		m_creatureTypes = new CREATURE_TYPE[] { CREATURE_TYPE.None, CREATURE_TYPE.TypeA, CREATURE_TYPE.TypeB, CREATURE_TYPE.TypeC };
 		m_powerUpSettings = AbilitySettings.Instance.GetAbilitySettings(ABILITY_TYPE.AutoSpawnPowerUp);
 		m_autoSpawnPowerUpSettings = (AutoSpawnPowerUpSettings)m_powerUpSettings;
 		m_activationTime.SetUpdateCompleteCallback(Deactivate);

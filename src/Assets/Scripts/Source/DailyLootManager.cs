@@ -197,7 +197,7 @@ public class DailyLootManager : ManagerBase<DailyLootManager>, ISaveGameDataHand
 
     public void ClaimChest()
     {
-        Chest m_chest = ManagerBase<ChestManager>.Instance.PurchaseChest(ManagerBase<ShopManager>.Instance.m_chestItems[0]);
+        ChestPurchaseResult m_chest = ManagerBase<ChestManager>.Instance.PurchaseChest(ManagerBase<ShopManager>.Instance.m_chestItems[0]);
         ManagerBase<StageManagerUI>.Instance.DisplayDiscoverChestPopUp(m_chest, ChestDiscoverUI.CHEST_TYPE.Daily, StageManagerUI.POP_STYLE.Stack, null);
         StartCoroutine(ResetLoots());
     }

@@ -98,11 +98,11 @@ public class SeasonDressItemUI : ShopDressItemUI
 
 				if( m_saleId == 1 )
 				{
-					ManagerBase<GuildManager>.Instance.CraftDress( m_dress.m_dressData, GuildManager.MATERIAL_CONSUME_TYPE.Craft, AvatarFilterUI.FILTER_PAGE.New );
+					ManagerBase<GuildManager>.Instance.CraftDress( m_dress.m_dressData, GuildManager.MATERIAL_CONSUME_TYPE.Craft, (int)AvatarFilterUI.FILTER_PAGE.New );
 				}
 				else
 				{
-					ManagerBase<GuildManager>.Instance.CraftDress( m_dress.m_dressData, GuildManager.MATERIAL_CONSUME_TYPE.Craft, AvatarFilterUI.FILTER_PAGE.Default );
+					ManagerBase<GuildManager>.Instance.CraftDress( m_dress.m_dressData, GuildManager.MATERIAL_CONSUME_TYPE.Craft, (int)AvatarFilterUI.FILTER_PAGE.Default );
 				}
 
 				ManagerBase<StageManagerUI>.Instance.DisplayAvatarRewardUI( m_dress.m_dressData.m_id, m_dress.m_dressData.m_dressType, AvatarRewardUI.DISPLAY_TYPE.Upgrade, null, StageManagerUI.POP_STYLE.Stack );

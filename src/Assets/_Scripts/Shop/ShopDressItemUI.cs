@@ -28,11 +28,11 @@ public class ShopDressItemUI : MonoBehaviour
 
 			if( m_waitingForConfirmation == true )
 			{
-				m_craftButton.SetText( Language.Get( "ui_buttontext_confirm" ), ReminderUIScript.REMINDER_TYPE.None );
+				m_craftButton.SetText( Language.Get( "ui_buttontext_confirm" ), 0 );
 			}
 			else
 			{
-				m_craftButton.SetText( Language.Get( "ui_text_craft" ), ReminderUIScript.REMINDER_TYPE.None );
+				m_craftButton.SetText( Language.Get( "ui_text_craft" ), 0 );
 			}
 		}
 	}

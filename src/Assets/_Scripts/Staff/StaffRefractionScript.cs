@@ -42,7 +42,7 @@ public class StaffRefraction : StaffAbility
         {
             if (m_totalKilled >= m_totalKillNeeded)
             {
-                if (ManagerBase<StageManager>.Instance.m_currState == StageManager.State.Battle)
+                if (ManagerBase<StageManager>.Instance.m_currState == StageManager.STATE.Battle)
                 {
                     var currMonster = ManagerBase<MonsterManager>.Instance.CurrentMonster;
 

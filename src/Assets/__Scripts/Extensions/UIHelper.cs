@@ -3,7 +3,7 @@ using UnityEngine;
 public static class UIHelper
 {
 
-	public static void AlignSpritesHorizontally(Transform[] transforms, int visibleCount, float xGap)
+	public static void AlignSpritesHorizontally(Transform[] transforms, int visibleCount, float xGap = 1f)
 	{
 		float xOffset = visibleCount/2 * -xGap;
 		Vector3 newPosition = Vector3.zero;

@@ -9,6 +9,7 @@ public class GuildMember {
 
 		Leader,
 		NormalMember,
+		GuildLeader = Leader,
 	}
 
 	public const int MAX_AFFECTION_POINTS = 5;

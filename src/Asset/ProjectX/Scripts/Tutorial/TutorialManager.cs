@@ -755,7 +755,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
 
         if (!m_learnAboutPhoenix)
         {
-            if (birdScript.m_type == BirdScript.TYPE.Normal)
+            if (birdScript.m_type == BirdManager.BIRD_TYPE.Golden)
             {
                 CheckLearnAboutPhoenix();
             }
@@ -2467,7 +2467,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         //fey flies to the shop
         yield return StartCoroutine(ManagerBase<MonsterManager>.Instance.m_merchantFey.FlyToShop());
 
-        ManagerBase<StageManagerUI>.Instance.DisplayShopButtonUI(spin: true);  
+        ManagerBase<StageManagerUI>.Instance.DisplayShopButtonUI(true, true);  
         ManagerBase<StageManager>.Instance.ShopUnlocked();   
 
         yield return StartCoroutine(ManagerBase<StageManagerUI>.Instance.ClickShopButton());
@@ -2596,7 +2596,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         {
             if (ManagerBase<StageManagerUI>.Instance.IsAllPopUpClear())
             {
-                ManagerBase<StageManagerUI>.Instance.DisplayDiamondAngelOfferButton(spin: true, autoRevert: true);
+                ManagerBase<StageManagerUI>.Instance.DisplayDiamondAngelOfferButton(true, true);
                 break;
             }
 
@@ -3307,7 +3307,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         {
             ManagerBase<StageManagerUI>.Instance.m_menuUI.OnClickArrow();
         }
-        ManagerBase<StageManagerUI>.Instance.m_tapperFairyTabUI.Hide(isInstant: false, isToggle: false);
+        ManagerBase<StageManagerUI>.Instance.m_tapperFairyTabUI.Hide(true);
 
         yield return new WaitForSeconds(1f);
 
@@ -3336,7 +3336,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         ManagerBase<PetManager>.Instance.m_introToGetTapperFairy = true;
         CompleteQuest();
 
-        ManagerBase<StageManagerUI>.Instance.DisplayDailyMonsterButton(spin: true);
+        ManagerBase<StageManagerUI>.Instance.DisplayDailyMonsterButton(true);
 
         SaveSystem.IsSaveEnabled = true;
         m_tutorialIsRunning = false;
@@ -3412,7 +3412,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         DisplayTutorialPopUp(TutorialUIPopUp.TEXT_TYPE.Fey, prompt, GetTutorialDialogPos(DIALOG_BOX_POS.Lower));
         yield return new WaitForClick(m_tutorialPopUp.m_uiItem);
 
-        ManagerBase<StageManagerUI>.Instance.DisplayLiveOpsButtonUI(spin: true);
+        ManagerBase<StageManagerUI>.Instance.DisplayLiveOpsButtonUI(true, true);
         yield return new WaitForSeconds(3f);
 
         if(ManagerBase<LiveOpsTokenHunt>.Instance.NeedsLogin) {
@@ -3872,7 +3872,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         m_tutorialPopUp.Close();
 
         ManagerBase<TutorialManager>.Instance.m_prefixTutBlocker.SetActive(true);
-        ManagerBase<StageManagerUI>.Instance.m_tapperFairyTabUI.Hide(isInstant: false, isToggle: false);
+        ManagerBase<StageManagerUI>.Instance.m_tapperFairyTabUI.Hide(true);
 
         yield return new WaitForSeconds(1f);
 

@@ -11,7 +11,7 @@ public class CustomStatisticsDictionaryResolver : DefaultContractResolver
         Type keyType = contract.DictionaryKeyType;
         if (keyType.BaseType == typeof(Enum))
         {
-            contract.PropertyNameResolver = delegate (string propName) {
+            contract.DictionaryKeyResolver = delegate (string propName) {
                 return ((int)Enum.Parse(keyType, propName)).ToString();
             };
         }

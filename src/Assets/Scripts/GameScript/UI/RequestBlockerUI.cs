@@ -16,7 +16,7 @@ public class RequestBlockerUI : MonoBehaviour
     {
         gameObject.SetActive(true);
 
-        if (MainCameraSystem.CurrCamType == MainCameraSystem.CamType.Standard)
+        if (MainCameraSystem.CurrCamType == MainCameraSystem.CAMERA_TYPE.Main)
         {
             transform.SetPositionX(MainCameraSystem.MainCamera.transform.position.x);
         }
@@ -37,7 +37,7 @@ public class RequestBlockerUI : MonoBehaviour
 
     public void Deactivate()
     {
-        if (MainCameraSystem.CurrCamType == MainCameraSystem.CamType.Standard)
+        if (MainCameraSystem.CurrCamType == MainCameraSystem.CAMERA_TYPE.Main)
         {
             transform.SetPositionX(MainCameraSystem.MainCamera.transform.position.x);
         }

@@ -812,7 +812,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         }
     }
 
-    public void DisplayEventConvertTokenPopup(int tokenPoint, int lightSeed, tk2dSpriteData spriteData, string currencyName, Action closeCallback, POP_STYLE style)
+    public void DisplayEventConvertTokenPopup(int tokenPoint, int lightSeed, tk2dSpriteData spriteData, string currencyName, Action closeCallback, POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_eventConvertTokenPopup != null)
         {
@@ -1151,7 +1151,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         }
     }
 
-    public void DisplayChristmasMainPopUp(POP_STYLE style)
+    public void DisplayChristmasMainPopUp(POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_christmasMainPopUp != null)
         {
@@ -1386,7 +1386,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_fairyDayMaterialShopDetailPopUp, POP_STYLE.Stack);
     }
 
-    public void DisplayFairyDayWandUpgradePopUp(POP_STYLE style)
+    public void DisplayFairyDayWandUpgradePopUp(POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_fairyDayWandUpgradePopUp != null)
         {
@@ -1567,7 +1567,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         }
     }
 
-    public void DisplaySummerDayTokenUpgradePopUp(POP_STYLE style)
+    public void DisplaySummerDayTokenUpgradePopUp(POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_summerTokenUpgradePopUp != null)
         {
@@ -1584,7 +1584,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         }
     }
 
-    public void DisplaySummerDayMaterialDetailPopUp(MaterialData data, POP_STYLE style)
+    public void DisplaySummerDayMaterialDetailPopUp(MaterialData data, POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_summerDayMaterialDetailPopUp != null)
         {
@@ -1893,7 +1893,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         UpdateHUDLeftPanel();
     }
 
-    public void DisplayInstaDressUI(POP_STYLE style)
+    public void DisplayInstaDressUI(POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_instaDressUI != null)
         {
@@ -1918,7 +1918,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         }
     }
 
-    public void DisplayInstaDressCamUpgradePopUp(POP_STYLE style)
+    public void DisplayInstaDressCamUpgradePopUp(POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_instaDressCamUpgradePopUp != null)
         {
@@ -1942,7 +1942,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         }
     }
 
-    public void DisplayInstaDressMaterialDetailPopUp(MaterialData data, POP_STYLE style)
+    public void DisplayInstaDressMaterialDetailPopUp(MaterialData data, POP_STYLE style = POP_STYLE.Stack)
     {
         if (m_instaMaterialDetailPopUp != null)
         {
@@ -2270,7 +2270,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_guildMaterialDetailPopUp, style);
     }
 
-    public void DisplayGuildMaterialDiscoverPopUp(GuildPurchasedMaterial[] datas, POP_STYLE style)
+    public void DisplayGuildMaterialDiscoverPopUp(GuildPurchasedMaterial[] datas, POP_STYLE style = POP_STYLE.Stack)
     {
         m_guildMaterialDiscoverPopUp.SetVariables(datas);
         OpenPopUp(m_guildMaterialDiscoverPopUp, style);
@@ -2494,12 +2494,12 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_dailyMonsterUI, style);
     }
 
-    public void DisplayShopUI(POP_STYLE style)
+    public void DisplayShopUI(POP_STYLE style = POP_STYLE.Stack)
     {
         OpenPopUp(m_shopUI, style);
     }
 
-    public void DisplayNotEnoughGemPopUp(int gemNeeded, POP_STYLE style)
+    public void DisplayNotEnoughGemPopUp(int gemNeeded, POP_STYLE style = POP_STYLE.Stack)
     {
         m_notEnoughGemPopUp.SetData(gemNeeded);
         OpenPopUp(m_notEnoughGemPopUp, style);
@@ -2541,7 +2541,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         UpdateHUDRightPanel();
     }
 
-    public void DisplayChestPopUp(ChestShopItem item, POP_STYLE style)
+    public void DisplayChestPopUp(ChestShopItem item, POP_STYLE style = POP_STYLE.Stack)
     {
         m_chestPopUp.SetData(item);
         OpenPopUp(m_chestPopUp, style);
@@ -2593,13 +2593,13 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_discoverArtifactUI, style);
     }
 
-    public void DisplayOrbDiscoverUI(Orb orb, POP_STYLE style, Action callback)
+    public void DisplayOrbDiscoverUI(Orb orb, POP_STYLE style, Action callback = null)
     {
         m_discoverOrbUI.SetUpArtifactDiscoverUI(orb, callback);
         OpenPopUp(m_discoverOrbUI, style);
     }
 
-    public void DisplayShopItemPurchaseDiscoverUI(ShopItem item, POP_STYLE style, Action callback)
+    public void DisplayShopItemPurchaseDiscoverUI(ShopItem item, POP_STYLE style, Action callback = null)
     {
         m_premiumRewardUI.SetUpShopItem(item, callback);
         OpenPopUp(m_premiumRewardUI, style);
@@ -2610,7 +2610,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_refreshPromptPopUp, style);
     }
 
-    public void DisplayStaffRewardUI(Staff staff, POP_STYLE style, Action callback)
+    public void DisplayStaffRewardUI(Staff staff, POP_STYLE style, Action callback = null)
     {
         m_staffRewardUI.SetUpStaffRewardUI(staff, callback);
         OpenPopUp(m_staffRewardUI, style);
@@ -2621,7 +2621,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_achievementUI, style);
     }
 
-    public void DisplayPauseMenuPopUp(POP_STYLE style)
+    public void DisplayPauseMenuPopUp(POP_STYLE style = POP_STYLE.Stack)
     {
         OpenPopUp(m_pauseMenuUIPopUp, style);
     }
@@ -2637,14 +2637,14 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         m_prestigeOverlay.DisplayStorePopUp(gemNeeded);
     }
 
-    public void DisplayGemPurchasePopUp(bool withOverlay, POP_STYLE style, Action callback)
+    public void DisplayGemPurchasePopUp(bool withOverlay, POP_STYLE style, Action callback = null)
     {
         m_gemPurchasePopUp.SetOverlay(withOverlay);
         m_gemPurchasePopUp.SetOnEndAnimationCallback(callback);
         OpenPopUp(m_gemPurchasePopUp, style);
     }
 
-    public void DisplayLightSeedPurchasePopUp(bool withOverlay, POP_STYLE style, Action callback)
+    public void DisplayLightSeedPurchasePopUp(bool withOverlay, POP_STYLE style, Action callback = null)
     {
         m_lightSeedPurchasePopUp.SetOverlay(withOverlay);
         m_lightSeedPurchasePopUp.SetOnEndAnimationCallback(callback);
@@ -2661,7 +2661,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_spiritOfStaffUIPopup, style);
     }
 
-    public void DisplayKeeperOfLightUIPopUp(POP_STYLE style)
+    public void DisplayKeeperOfLightUIPopUp(POP_STYLE style = POP_STYLE.Stack)
     {
         OpenPopUp(m_keeperOfLightUIPopup, style);
     }
@@ -2707,10 +2707,10 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_petDetailUI, style);
     }
 
-    public void DisplayAvatarRewardUI(int id, DressData.DRESS_TYPE type, AvatarRewardUI.DISPLAY_TYPE displayType, Action callback, POP_STYLE style)
+    public void DisplayAvatarRewardUI(int id, DressData.DRESS_TYPE type, AvatarRewardUI.DISPLAY_TYPE displayType, Action onOpenComplete = null, POP_STYLE popStyle = POP_STYLE.Stack)
     {
-        m_avatarRewardUI.SetSkin(id, type, displayType, callback);
-        OpenPopUp(m_avatarRewardUI, style);
+        m_avatarRewardUI.SetSkin(id, type, displayType, onOpenComplete);
+        OpenPopUp(m_avatarRewardUI, popStyle);
     }
 
     public void DisplayDailyLootRewardUI(POP_STYLE style)
@@ -2748,7 +2748,7 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_tapperFairyIntroPopUp, style);
     }
 
-    public void DisplayQuestMapUI(POP_STYLE style, QuestMapUI.DISPLAY_STATE displayState)
+    public void DisplayQuestMapUI(POP_STYLE style = POP_STYLE.Stack, QuestMapUI.DISPLAY_STATE displayState = QuestMapUI.DISPLAY_STATE.Normal)
     {
         m_questMapUI.SetDisplayState(displayState);
         OpenPopUp(m_questMapUI, style);
@@ -2772,13 +2772,13 @@ public class StageManagerUI : ManagerBase<StageManagerUI>
         OpenPopUp(m_storySummonPopUp, style);
     }
 
-    public void DisplayEventLastChancePopUp(EventMission mission, POP_STYLE style)
+    public void DisplayEventLastChancePopUp(EventMission mission, POP_STYLE style = POP_STYLE.Stack)
     {
         m_eventLastChancePopUp.SetEvent(mission);
         OpenPopUp(m_eventLastChancePopUp, style);
     }
 
-    public void DisplayEventLastChancePopUp(EventMission mission, Action yesButtonCallback, POP_STYLE style)
+    public void DisplayEventLastChancePopUp(EventMission mission, Action yesButtonCallback, POP_STYLE style = POP_STYLE.Stack)
     {
         m_eventLastChancePopUp.SetEvent(mission);
         m_eventLastChancePopUp.SetYesButtonCallback(yesButtonCallback);

@@ -23,7 +23,7 @@ public class GoldenMonsterBoostPowerUp : PowerUp
 
         if (ManagerBase<StageManager>.Instance.m_currState == StageManager.STATE.Battle)
         {
-            if (ManagerBase<MonsterManager>.Instance.CurrentMonster.m_monsterType == MonsterManager.MONSTER_TYPE.Monster)
+            if (ManagerBase<MonsterManager>.Instance.CurrentMonster.m_monsterType == MONSTER_TYPE.Normal)
             {
                 ManagerBase<MonsterManager>.Instance.SwitchToGoldenMonster();
             }

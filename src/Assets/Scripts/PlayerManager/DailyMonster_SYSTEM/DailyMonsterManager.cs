@@ -214,7 +214,7 @@ public class DailyMonsterManager : ManagerBase<DailyMonsterManager>, ISaveGameDa
 		DailyMonsterReward dailyReward = dailyMonsterSettings.rewardList[_rewardProgress];
 		if (dailyReward.rewardType == DailyMonsterRewardType.CHEST)
 		{
-			ItemData item = ManagerBase<ChestManager>.Instance.PurchaseChest(ManagerBase<ShopManager>.Instance.m_chestItems[0]);
+			ChestPurchaseResult item = ManagerBase<ChestManager>.Instance.PurchaseChest(ManagerBase<ShopManager>.Instance.m_chestItems[0]);
 			ManagerBase<StageManagerUI>.Instance.DisplayDiscoverChestPopUp(item, ChestDiscoverUI.CHEST_TYPE.Gold, StageManagerUI.POP_STYLE.Stack, null);
 			ManagerBase<StageManagerUI>.Instance.m_dailyRewardUI.ClosePanel();
 		}
@@ -235,7 +235,7 @@ public class DailyMonsterManager : ManagerBase<DailyMonsterManager>, ISaveGameDa
 			{
 				num *= 2;
 			}
-			ManagerBase<PlayerManager>.Instance.AddGems(num, saveOnComplete: false);
+			ManagerBase<PlayerManager>.Instance.AddGems(num);
 			ManagerBase<AnalyticsManager>.Instance.SendResourceAnalytic(ResourceFlowType.Source, ResourceCurrency.Diamond, num, "DailyMonster", "DailyMonsterReward");
 			ManagerBase<StageManagerUI>.Instance.m_dailyRewardUI.SetUpRewardFrame(num);
 		}

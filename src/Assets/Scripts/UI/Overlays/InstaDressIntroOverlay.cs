@@ -108,7 +108,7 @@ public class InstaDressIntroOverlay : OverlayBase
             
             ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.FAIRY_PICKUP);
             m_camSprite.gameObject.SetActive(false);
-            ManagerBase<StageManagerUI>.Instance.DisplayInstaDressButtonUI(show: true, emergeFairyFromButton: true);
+            ManagerBase<StageManagerUI>.Instance.DisplayInstaDressButtonUI(true, true);
             ManagerBase<StageManagerUI>.Instance.CloseOverlay(this);
         });
     }

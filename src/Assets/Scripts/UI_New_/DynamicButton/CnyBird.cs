@@ -76,7 +76,7 @@ public class CnyBird : MonoBehaviour, IFlyingBonusHandler
 		m_clicked = true;
 		m_spriteObjGO.SetActive(false);
 
-		m_eventMission.OnClickBird(m_spriteObjGO.transform.position);
+		m_eventMission.OnClickFireRocket(m_spriteObjGO.transform.position);
 
 		Despawn();
 		yield return null;

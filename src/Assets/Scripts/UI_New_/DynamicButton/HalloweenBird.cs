@@ -129,7 +129,7 @@ public class HalloweenBird : MonoBehaviour, IFlyingBonusHandler
 		m_spriteGO.SetActive(false);
 		ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.FAIRY_PICKUP);
 
-		m_eventMission.OnClickBird(m_spriteGO.transform.position);
+		m_eventMission.OnClickBat(m_spriteGO.transform.position);
 
 		while (m_clickedParticle.IsAlive())
 			yield return null;

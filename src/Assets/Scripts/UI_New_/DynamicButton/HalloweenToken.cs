@@ -22,7 +22,7 @@ public class HalloweenToken : MonoBehaviour
 	void TargetReached(ExplosionParticle particle)
 	{
 		ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.EASTER_EGG_OBTAIN);
-		ManagerBase<StageManagerUI>.Instance.m_halloweenButtonUI.OnReceivePoint();
+		ManagerBase<StageManagerUI>.Instance.m_halloweenButtonUI.OnReceivePumpkin();
 		gameObject.SetActive(false);
 	}
 

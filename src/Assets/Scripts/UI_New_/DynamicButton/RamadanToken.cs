@@ -12,14 +12,14 @@ public class RamadanToken : MonoBehaviour
 		gameObject.SetActive(true);
 
 		m_explosion.SetCallbackOnParticleReached(TargetReached);
-		m_explosion.SetTarget(ManagerBase<StageManagerUI>.Instance.m_ramadanButtonUI.transform);
+		m_explosion.SetTarget(ManagerBase<StageManagerUI>.Instance.m_ramadanEventButtonUI.transform);
 		m_explosion.SetExplosion();
 	}
 
 	void TargetReached(ExplosionParticle particle)
 	{
 		ManagerBase<AudioManager>.Instance.PlaySFX(AudioDefination.EASTER_EGG_OBTAIN);
-		ManagerBase<StageManagerUI>.Instance.m_ramadanButtonUI.OnReceivePoint();
+		ManagerBase<StageManagerUI>.Instance.m_ramadanEventButtonUI.OnReceiveEgg();
 		gameObject.SetActive(false);
 	}
 }

@@ -273,7 +273,7 @@ public class LiveOpsMiniGame : MonoBehaviour
         {
             if (!ManagerBase<LiveOpsTokenHunt>.Instance.IsRewardAvailable)
             {
-                ManagerBase<StageManagerUI>.Instance.DisplayLiveOpsButtonUI(display: false, forceDisable: false);
+                ManagerBase<StageManagerUI>.Instance.DisplayLiveOpsButtonUI(false, false);
             }
 
             EndGame();
@@ -808,7 +808,7 @@ public class LiveOpsMiniGame : MonoBehaviour
     {
     }
 
-    public void ForceChargeFill(float fillPercent)
+    public void ForceChargeFill(float fillPercent = 1f)
     {
         AddChargeProgress(m_gameSetting.m_gameTotalCharge * fillPercent);
         UpdateChargeProgressUI();

@@ -123,10 +123,10 @@ public class EvtRamadanCollectStars : EventMission
             Debug.Log("[EVT_RAMADAN] STARTED EVENT");
             if (MonoSingleton<GameEventManager>.Instance.CheckEventIsActiveBeforeGracePeriod("RAMADAN_2019"))
             {
-                ManagerBase<StageManagerUI>.Instance.DisplayRamadanEventButtonUI(displayFirstTimePrompt: true,displayNotif:false);
+                ManagerBase<StageManagerUI>.Instance.DisplayRamadanEventButtonUI(true, false);
                 if (!AllIAPPurchased)
                 {
-                    ManagerBase<StageManagerUI>.Instance.DisplayRamadanIAPButtonUI(displayFirstTimePrompt: true,displayNotif: false);
+                    ManagerBase<StageManagerUI>.Instance.DisplayRamadanIAPButtonUI(true, false);
                 }
 
                 if (MonoSingleton<TimeManager>.Instance.ServerUtcTime.CompareTo(m_birdOutTime) >= 0)
@@ -329,7 +329,7 @@ public class EvtRamadanCollectStars : EventMission
         
         SaveSystem.SaveGame();
         
-        ManagerBase<StageManagerUI>.Instance.DisplayDiscoverChestPopUp(result, ChestDiscoverUI.CHEST_TYPE.Ramadan2019Chest, StageManagerUI.POP_STYLE.Stack, onFinish: completeAnim);
+        ManagerBase<StageManagerUI>.Instance.DisplayDiscoverChestPopUp(result, ChestDiscoverUI.CHEST_TYPE.Ramadan2019Chest, StageManagerUI.POP_STYLE.Stack, completeAnim);
     }
 
     public ChestShopItem GetMiniChestData()
@@ -503,7 +503,7 @@ public class EvtRamadanCollectStars : EventMission
 
         if (star == null)
         {
-            var starObj = Instantiate(m_ramadanStarPrefab, m_ramadanStarContainer.transform);
+            var starObj = GameObject.Instantiate(m_ramadanStarPrefab, m_ramadanStarContainer.transform);
             var starComp = starObj.GetComponent<RamadanStar>();
             star = starComp;
             m_ramadanStarObjList.Add(star);
@@ -530,7 +530,7 @@ public class EvtRamadanCollectStars : EventMission
 
         if (ramadanBird == null)
         {
-            var starObj = Instantiate(m_ramadanBirdPrefab, m_ramadanBirdContainer.transform);
+            var starObj = GameObject.Instantiate(m_ramadanBirdPrefab, m_ramadanBirdContainer.transform);
             starObj.transform.localPosition = Vector3.zero;
             var starComp = starObj.GetComponent<RamadanBird>();
             ramadanBird = starComp;

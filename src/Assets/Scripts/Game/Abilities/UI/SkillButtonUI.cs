@@ -63,7 +63,7 @@ public class SkillButtonUI : ButtonBase
 		}
 		else
 		{
-			m_mainSprite.SetSprite(m_powerUp.m_powerUpSettings.GetTalentData(m_powerUp.GetTalentId()).m_iconSprite.SpriteName);
+			m_mainSprite.SetSprite(m_powerUp.m_powerUpSettings.GetTalentData((int)m_powerUp.GetTalentId()).m_iconSprite.SpriteName);
 		}
 		bool flag2 = m_powerUp.IsUnlocked();
 		if (flag2)
@@ -108,7 +108,7 @@ public class SkillButtonUI : ButtonBase
 		}
 		else
 		{
-			m_mainSprite.SetSprite(m_powerUp.m_powerUpSettings.GetTalentData(m_powerUp.GetTalentId()).m_iconSprite.SpriteName);
+			m_mainSprite.SetSprite(m_powerUp.m_powerUpSettings.GetTalentData((int)m_powerUp.GetTalentId()).m_iconSprite.SpriteName);
 		}
 	}
 
@@ -154,7 +154,7 @@ public class SkillButtonUI : ButtonBase
 			bool flag2 = m_powerUp == powerUp;
 			if (flag2)
 			{
-				PowerUpSettings.TalentData talentData = m_powerUp.m_powerUpSettings.GetTalentData(m_powerUp.GetTalentId());
+				PowerUpSettings.TalentData talentData = m_powerUp.m_powerUpSettings.GetTalentData((int)m_powerUp.GetTalentId());
 				m_mainSprite.SetSprite(talentData.m_iconSprite);
 			}
 		}

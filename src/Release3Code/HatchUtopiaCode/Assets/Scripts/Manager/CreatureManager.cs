@@ -1177,7 +1177,7 @@ public class CreatureManager : ManagerBase<CreatureManager>, ISaveGameDataHandle
         UpdateAutoCreatureSpawn();
     }
 
-    public void ActivateChargeBar(bool flag)
+    public void ActivateChargeBar(bool flag = true)
     {
         m_chargeAttackUnlock = flag;
         ManagerBase<StageManagerUI>.Instance.UpdateChargeBarLockState(flag);

@@ -138,10 +138,10 @@ public class StaffPopUp : PopUpBase {
 
     private void UpdateButtonPurchasable() {
         if (ManagerBase<PlayerManager>.Instance.m_displayGem < m_vendorItem.m_price) {
-            m_purchaseButton.EnableButton(enable: false);
+            m_purchaseButton.EnableButton(false);
         } else {
             //==can buy==
-            m_purchaseButton.EnableButton();
+            m_purchaseButton.EnableButton(true);
         }
     }
     #endregion

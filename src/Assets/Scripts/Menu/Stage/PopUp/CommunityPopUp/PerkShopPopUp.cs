@@ -116,7 +116,7 @@ public class PerkShopPopUp : PopUpBase
         Vector3 _oldPos = m_buyButton.transform.position;
         m_buyButton.transform.position = ManagerBase<TutorialManager>.Instance.GetPosForHighlight(_oldPos);
 
-        _pointer.Point(m_buyButton.transform.position, isShowBackdrop: true, isBackdropActionable: true);
+        _pointer.Point(m_buyButton.transform.position);
 
         yield return new WaitForClick(m_buyButton.m_tk2dUIItem);
 

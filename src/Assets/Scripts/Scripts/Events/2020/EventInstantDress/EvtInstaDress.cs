@@ -961,7 +961,7 @@ public class EvtInstaDress : EventMission
 
     #region FavDress Count
 
-    public FavDressCount GetFavDressCount(int dressId, int dressType)
+    public FavDressCount GetFavDressCount(int dressId, int dressType = 0)
     {
         FavDressCount favCount = null;
         for (int i = 0; i < m_favDressOwnedCountList.Count; i++)
@@ -1024,7 +1024,7 @@ public class EvtInstaDress : EventMission
         }
     }
 
-    public void AddFavOwnedCountDress(int dressId, int dressType, Callback completeCallback = null)
+    public void AddFavOwnedCountDress(int dressId, int dressType = 0, Callback completeCallback = null)
     {
         GameSystem.RunStaticClassCoroutine(AddFavOwnedCountDressRoutine(completeCallback, dressId, dressType));
     }

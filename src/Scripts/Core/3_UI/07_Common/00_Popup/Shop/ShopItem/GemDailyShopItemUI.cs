@@ -78,7 +78,7 @@ public class GemDailyShopItemUI : MonoBehaviour
 
         if (m_gemDailyItem.shortKey == shopItem.shortKey) {
             UpdateButtonContent();
-            StageManagerUI.Instance.DisplayDiamondAngelOfferButton();
+            StageManagerUI.Instance.DisplayDiamondAngelOfferButton(false);
             StageManagerUI.Instance.DisplayDailyGemPopUp(StageManagerUI.POP_STYLE.Stack);
 
             StageManagerUI.Instance.DisplayShopItemPurchaseDiscoverUI(shopItem, StageManagerUI.POP_STYLE.SwitchKeep);

@@ -1,0 +1,5 @@
+public enum AchievementProgressType
+{
+    Greater,
+    Lower
+}

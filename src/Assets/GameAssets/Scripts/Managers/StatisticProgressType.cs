@@ -1,0 +1,7 @@
+public enum StatisticProgressType
+{
+    Cumulative,
+    Highest,
+    Lowest,
+    Record
+}

@@ -1,0 +1,13 @@
+public enum PausePanelType
+{
+    SETTINGS,
+    ACHIEVEMENTS,
+    MAIL,
+    STATISTICS,
+    TALES,
+    QUEST,
+    HELP,
+    CREDITS,
+    FOLLOW_US,
+    LANGUAGES
+}

@@ -1,0 +1,4 @@
+public interface IFlyingBonusHandler
+{
+    void OnClick();
+}

@@ -1,0 +1,41 @@
+using Spine.Unity;
+using UnityEngine;
+
+public class GuildLittleGirlPoolable : MonoBehaviour
+{
+    public SkeletonAnimation m_skeleton;
+    public bool m_isPool;
+
+    private Transform m_poolContainer;
+
+    public void InitPool(Transform poolContainer)
+    {
+        m_poolContainer = poolContainer;
+        ReturnObj();
+    }
+
+    public void GetObj()
+    {
+        m_isPool = false;
+        gameObject.SetActive(true);
+    }
+
+    public void ReturnObj()
+    {
+        m_isPool = true;
+        transform.parent = m_poolContainer;
+        gameObject.SetActive(false);
+    }
+
+    public void SetSkin(int headSkinId, int bodySkinId)
+    {
+        DressData head = AvatarSettings.Instance.GetDressById(headSkinId, DressData.DRESS_TYPE.Head);
+        DressData body = AvatarSettings.Instance.GetDressById(bodySkinId, DressData.DRESS_TYPE.Body);
+        ManagerBase<AvatarManager>.Instance.UpdateCustomSkin(m_skeleton, head, body);
+    }
+
+    public void PlayAnimation(string animationName, bool loop)
+    {
+        m_skeleton.AnimationState.SetAnimation(0, animationName, loop);
+    }
+}

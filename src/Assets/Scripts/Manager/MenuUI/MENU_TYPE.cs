@@ -1,0 +1,8 @@
+public enum MENU_TYPE
+{
+    Creature,
+    AutoCreature,
+    Ability,
+    Mutation,
+    Staff
+}

@@ -1,0 +1,5 @@
+public enum PANEL_TYPE
+{
+    Gem,
+    Relic
+}

@@ -1,0 +1,5 @@
+// Where an interstitial ad is shown
+public enum AdsLocation
+{
+    PAUSE_MENU
+}

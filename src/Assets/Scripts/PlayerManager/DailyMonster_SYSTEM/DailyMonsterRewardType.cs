@@ -1,0 +1,7 @@
+public enum DailyMonsterRewardType
+{
+    DIAMONDS,
+    ENERGY,
+    CHEST,
+    ORB,
+}

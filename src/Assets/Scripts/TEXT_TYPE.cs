@@ -1,0 +1,7 @@
+public enum TEXT_TYPE
+{
+    Normal,
+    Critical,
+    Dodge,
+    Charge
+}

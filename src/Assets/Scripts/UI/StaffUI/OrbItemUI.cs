@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class OrbItemUI : MonoBehaviour
+{
+    public ButtonBase m_equipButton;
+}

@@ -1,0 +1,4 @@
+public interface IGuildShop
+{
+    void Close();
+}

@@ -1,0 +1,5 @@
+public interface IGuildUI
+{
+    void Open();
+    void Close();
+}

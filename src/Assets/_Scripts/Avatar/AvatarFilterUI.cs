@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AvatarFilterUI : MonoBehaviour
+{
+    public enum FILTER_PAGE
+    {
+        Default,
+        New,
+    }
+}

@@ -1,0 +1,7 @@
+public enum ATTACH_EFFECT
+{
+    FirstTalentBuff,
+    SecondTalentBuff,
+    ThirdTalentBuff,
+    BasicAutoCreatureBuff
+}

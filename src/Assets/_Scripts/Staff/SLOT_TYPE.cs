@@ -1,0 +1,6 @@
+public enum SLOT_TYPE
+{
+    White,
+    Green,
+    Blue
+}

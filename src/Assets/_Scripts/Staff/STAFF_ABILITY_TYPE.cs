@@ -1,0 +1,3 @@
+public enum STAFF_ABILITY_TYPE
+{
+}

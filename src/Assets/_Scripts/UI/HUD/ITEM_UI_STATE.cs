@@ -1,0 +1,5 @@
+public enum ITEM_UI_STATE
+{
+    LOCKED,
+    UNLOCKED
+}

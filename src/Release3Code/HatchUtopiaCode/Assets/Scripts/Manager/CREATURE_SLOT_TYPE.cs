@@ -1,0 +1,5 @@
+public enum CREATURE_SLOT_TYPE
+{
+    PlayerCreature,
+    AutoCreature
+}

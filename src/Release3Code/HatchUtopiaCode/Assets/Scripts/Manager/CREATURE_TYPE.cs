@@ -1,0 +1,9 @@
+public enum CREATURE_TYPE
+{
+    None,
+    TypeA,
+    TypeB,
+    TypeC,
+    Global,
+    INVALID_TYPE
+}

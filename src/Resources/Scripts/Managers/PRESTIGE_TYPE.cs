@@ -1,0 +1,7 @@
+public enum PRESTIGE_TYPE
+{
+    NormalPrestige,
+    SuperPrestige,
+    Player,
+    Soft
+}

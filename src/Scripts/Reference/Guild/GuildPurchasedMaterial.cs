@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class GuildPurchasedMaterial
+{
+    public MaterialData m_data;
+    public int m_amount;
+}
