@@ -18,6 +18,15 @@ namespace Parse
         private static readonly Dictionary<string, List<Dictionary<string, object>>> s_classes = new Dictionary<string, List<Dictionary<string, object>>>();
         private static long s_lastId;
 
+        // The server's clock; a test moves it on to stand for time away.
+        public static TimeSpan ClockOffset;
+        public static DateTime Now { get { return DateTime.UtcNow + ClockOffset; } }
+
+        static ParseServer()
+        {
+            CloudCode.Register();
+        }
+
         // A handler gets the call's parameters (never null) and returns the result, or throws to fail the call
         // (the message reaches the game as the ParseException's Message, as a cloud code error would).
         public static void RegisterFunction(string name, Func<IDictionary<string, object>, object> handler)
@@ -40,7 +49,7 @@ namespace Parse
         // Stores a new object of the class and returns its row.
         public static Dictionary<string, object> Add(string className, IDictionary<string, object> fields)
         {
-            DateTime now = DateTime.UtcNow;
+            DateTime now = Now;
             var row = new Dictionary<string, object>();
             foreach (var pair in fields)
             {
@@ -57,6 +66,8 @@ namespace Parse
         {
             s_functions.Clear();
             s_classes.Clear();
+            ClockOffset = TimeSpan.Zero;
+            CloudCode.Register();
         }
 
         internal static object Call(string name, IDictionary<string, object> parameters)
@@ -95,7 +106,7 @@ namespace Parse
             {
                 row[pair.Key] = Encode(pair.Value);
             }
-            row["updatedAt"] = DateTime.UtcNow;
+            row["updatedAt"] = Now;
             return row;
         }
 

@@ -95,7 +95,7 @@ namespace Parse
             }
             Dictionary<string, object> row = ServerRow();
             ((Dictionary<string, object>)row["authData"])[authType] = ParseServer.Encode(data);
-            row["updatedAt"] = DateTime.UtcNow;
+            row["updatedAt"] = ParseServer.Now;
             Load(row);
             Store();
             return Task.CompletedTask;
@@ -128,7 +128,7 @@ namespace Parse
                 row["objectId"] = ObjectId;
                 row["username"] = Username;
                 row["authData"] = ParseServer.Encode(this["authData"]);
-                row["createdAt"] = DateTime.UtcNow;
+                row["createdAt"] = ParseServer.Now;
                 row["updatedAt"] = row["createdAt"];
                 ParseServer.Objects(CLASS_NAME).Add(row);
             }

@@ -1,3 +1,4 @@
+using System.Collections;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -79,6 +80,47 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
     protected override void InitManager()
     {
         SaveSystem.RegisterSaveKey("STAGE_KEY", this);
+    }
+
+    protected override void StartManager()
+    {
+        StartCoroutine(StartGame());
+    }
+
+    // the game's start, a frame after every manager has started: the time away first, then the world, then what opens on start
+    private IEnumerator StartGame()
+    {
+        yield return null;
+
+        PlayerManager player = ManagerBase<PlayerManager>.Instance;
+        if (player.CheckOfflineGold() || player.CheckOfflineProgression())
+        {
+            ManagerBase<StageManagerUI>.Instance.DisplayReturnGoldButton(true);
+        }
+        ManagerBase<PetManager>.Instance.InitPet();
+
+        ManagerBase<TutorialManager>.Instance.LoadTutorial();
+        ManagerBase<MonsterManager>.Instance.LoadAreaMonsters(m_currArea);
+        ManagerBase<CreatureManager>.Instance.InitChargeBarUnlockState();
+        m_gameStarted = true;
+        InitSpawnMonster();
+
+        if (ManagerBase<PrestigeManager>.Instance.isPrestiging)
+        {
+            ManagerBase<PrestigeManager>.Instance.DisplayLoadedPrestigeScene();
+        }
+        ManagerBase<TutorialManager>.Instance.StartTutorial();
+        ManagerBase<EventMissionManager>.Instance.StartEvent();
+        ManagerBase<LiveOpsTokenHunt>.Instance.OnStartGame();
+        ManagerBase<ChestManager>.Instance.OnGameStart();
+        ManagerBase<DailyMonsterManager>.Instance.ActivateDailyMonster(false);
+        ManagerBase<AvatarMissionManager>.Instance.StartAvatarMission();
+        ManagerBase<BirdManager>.Instance.BeginBirdRoutine();
+        ManagerBase<ShopManager>.Instance.PrepareToCheckForIAPUnfulfilledGifts();
+        ManagerBase<PlayerEventManager>.Instance.RetrieveEvents();
+        ManagerBase<DailyGemManager>.Instance.PopUpOnGameStart();
+        ManagerBase<DailyLootManager>.Instance.PopUpOnGameStart();
+        ManagerBase<AvatarMissionManager>.Instance.PopUpOnGameStart();
     }
 
     void Update()
