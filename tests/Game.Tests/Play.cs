@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using Parse;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game the way host/ does (a save folder, scene 0, frames) and plays it through the same touches.
+public static class Play
+{
+    public static StringWriter Log;
+
+    public static string NewSave()
+    {
+        return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+    }
+
+    public static void Start(string save, bool resetServer = true)
+    {
+        Engine.Reset();
+        if (resetServer)
+        {
+            ParseServer.Reset();
+        }
+        Engine.DataPath = save;
+        Directory.CreateDirectory(save);
+        Log = new StringWriter();
+        Console.SetOut(Log);
+        SceneManager.LoadScene(0);
+        Engine.Run(3f);
+    }
+
+    public static void Quit()
+    {
+        Engine.Quit();
+        Engine.Step();
+    }
+
+    public static void Click(string path)
+    {
+        GameObject target = Engine.Find(path);
+        Assert.True(target != null && target.activeInHierarchy, "nothing to press at " + path);
+        target.GetComponent<tk2dUIItem>().SimulateClick();
+        Engine.Step();
+    }
+
+    public static void Tap(float x, float y)
+    {
+        Input.SimulatePress(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f)));
+        Engine.Step();
+        Input.SimulateRelease();
+        Engine.Step();
+    }
+
+    public static bool Shows(string path)
+    {
+        GameObject target = Engine.Find(path);
+        return target != null && target.activeInHierarchy;
+    }
+
+    public static void NoErrors()
+    {
+        Assert.DoesNotContain("Error: System.", Log.ToString());
+    }
+
+    // the new player's first steps: the red fairy's introduction, then the walk to the first umbra
+    public static void FirstFairyIntroduction()
+    {
+        while (!ManagerBase<TutorialManager>.Instance.m_prefixRedFairyIntro)
+        {
+            Engine.Run(1.2f);
+            Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+            Click("StageManager/TapCollider");
+        }
+    }
+}
