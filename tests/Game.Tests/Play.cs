@@ -65,6 +65,19 @@ public static class Play
         Assert.DoesNotContain("Error: System.", Log.ToString());
     }
 
+    // a player who has finished the new player's tutorial, as the game saves one
+    public static void StartPastTheTutorial(string save)
+    {
+        Start(save);
+        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
+        tutorial.m_prefixRedFairyIntro = tutorial.m_prefixFirstUmbraIntro = tutorial.m_prefixFirstFairyUpgrade = tutorial.m_prefixFirstBossIntro = true;
+        tutorial.m_prefixAwakenFairy = tutorial.m_prefixLumiCatch = tutorial.m_prefixLumiEnd = true;
+        tutorial.m_currStep = TutorialManager.TUTORIAL_PREFIX_STEP.EndOfPrefixTutorial;
+        tutorial.ClearAllTutorial();
+        SaveSystem.SaveGame(false);
+        Start(save, false);
+    }
+
     // the new player's first steps: the red fairy's introduction, then the walk to the first umbra
     public static void FirstFairyIntroduction()
     {
