@@ -29,8 +29,12 @@ public static class Program
                     Click(words);
                     break;
                 case "tap":
-                    Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(Number(words, 1), Number(words, 2), 0f));
-                    Input.SimulatePress(screen);
+                    if (Camera.main == null)
+                    {
+                        Console.WriteLine("no camera is on: the touch reaches nothing");
+                        break;
+                    }
+                    Input.SimulatePress(Camera.main.WorldToScreenPoint(new Vector3(Number(words, 1), Number(words, 2), 0f)));
                     Engine.Step();
                     Input.SimulateRelease();
                     break;

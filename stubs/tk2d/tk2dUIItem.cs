@@ -9,8 +9,8 @@ public struct tk2dUITouch
 
 public class tk2dUIItem : MonoBehaviour
 {
-    // Not serialized, so that the scene stand-in does not make a child target for every item; the scene data or the host sets it.
-    [NonSerialized] public GameObject sendMessageTarget;
+    // The scene data names it where the scene sent a press to another object (the scene stand-in fills no stand-in's fields).
+    public GameObject sendMessageTarget;
     public string SendMessageOnDownMethodName = "";
     public string SendMessageOnUpMethodName = "";
     public string SendMessageOnClickMethodName = "";

@@ -25,6 +25,9 @@ public static class Play
             ParseServer.Reset();
         }
         Engine.DataPath = save;
+        // a new process: the save's statics as the game starts them
+        SaveSystem.m_lastSaveTime = 0f;
+        SaveSystem.IsSaveEnabled = true;
         Directory.CreateDirectory(save);
         Log = new StringWriter();
         Console.SetOut(Log);
@@ -43,6 +46,15 @@ public static class Play
         GameObject target = Engine.Find(path);
         Assert.True(target != null && target.activeInHierarchy, "nothing to press at " + path);
         target.GetComponent<tk2dUIItem>().SimulateClick();
+        Engine.Step();
+    }
+
+    // what the scene's tk2dUIItem sent to the object at that path (the host's "click <path> <method>")
+    public static void Click(string path, string method)
+    {
+        GameObject target = Engine.Find(path);
+        Assert.True(target != null && target.activeInHierarchy, "nothing to press at " + path);
+        target.SendMessage(method);
         Engine.Step();
     }
 

@@ -100,6 +100,7 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
         ManagerBase<PetManager>.Instance.InitPet();
 
         ManagerBase<TutorialManager>.Instance.LoadTutorial();
+        ManagerBase<StageManagerUI>.Instance.DisplayMonsterGoldBoostButton(ManagerBase<TutorialManager>.Instance.m_currStep == TutorialManager.TUTORIAL_PREFIX_STEP.EndOfPrefixTutorial);
         ManagerBase<MonsterManager>.Instance.LoadAreaMonsters(m_currArea);
         ManagerBase<CreatureManager>.Instance.InitChargeBarUnlockState();
         m_gameStarted = true;
@@ -523,6 +524,7 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
     public void EndOfPrefixTutorial()
     {
         ManagerBase<StageManagerUI>.Instance.DisplayAchievementButton(true);
+        ManagerBase<StageManagerUI>.Instance.DisplayMonsterGoldBoostButton(true);
     }
     #endregion
 

@@ -95,7 +95,7 @@ public class AbilityManager : ManagerBase<AbilityManager>, ISaveGameDataHandler
     // a perk costs the gems its settings name as unlock cost
     private PerkItem CreatePerk(PowerUp powerUp, Func<bool> enableDelegate)
     {
-        PerkItem perkItem = new PerkItem();
+        PerkItem perkItem = new PerkItemDynamicDescription();
         perkItem.m_powerUp = powerUp;
         perkItem.m_price = (int)powerUp.m_powerUpSettings.m_unlockCost;
         perkItem.m_enableDelegate = enableDelegate;

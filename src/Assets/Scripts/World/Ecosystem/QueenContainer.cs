@@ -9,7 +9,7 @@ public class QueenContainer : MonoBehaviour
     public QueenHive m_lanternQueenHive;
     public float m_fadeDuration = 1f;
 
-    [HideInInspector]
+    [System.NonSerialized]
     public QueenHive currentQueenHive;
 
     public void Init()

@@ -236,7 +236,7 @@ public class SkillButtonUI : ButtonBase
 	{
 		bool flag = m_currentState != STATE.Activating;
 		bool flag2 = !flag;
-		if (!flag2)
+		if (flag2)
 		{
 			bool flag3 = m_powerUp.IsUnlocked();
 			if (flag3)
@@ -262,7 +262,7 @@ public class SkillButtonUI : ButtonBase
 	{
 		bool flag = m_currentState != STATE.Cooldown;
 		bool flag2 = !flag;
-		if (!flag2)
+		if (flag2)
 		{
 			SetState(STATE.Normal);
 		}
