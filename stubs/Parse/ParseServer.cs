@@ -3,6 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace Parse
 {
@@ -34,7 +36,8 @@ namespace Parse
             s_functions[name] = handler;
         }
 
-        // The live rows of a class: fields plus "objectId", "createdAt" and "updatedAt".
+        // The live rows of a class: fields plus "objectId", "createdAt" and "updatedAt". A class starts with the rows that
+        // the server's data file, server.json in the save folder ({ "<class>": [ { fields }, ... ] }), holds for it, if any.
         public static List<Dictionary<string, object>> Objects(string className)
         {
             List<Dictionary<string, object>> rows;
@@ -42,6 +45,12 @@ namespace Parse
             {
                 rows = new List<Dictionary<string, object>>();
                 s_classes.Add(className, rows);
+                string file = Path.Combine(UnityEngine.Application.persistentDataPath, "server.json");
+                JToken seed = File.Exists(file) ? JObject.Parse(File.ReadAllText(file))[className] : null;
+                foreach (JToken fields in seed ?? new JArray())
+                {
+                    Add(className, fields.ToObject<Dictionary<string, object>>());
+                }
             }
             return rows;
         }

@@ -1,7 +1,9 @@
 // Stand-in for the studio's native in-app billing bridge (IAPAgent and its result types): the store lists no products and
 // every purchase answers unpaid. Only a test's own call, SetPaidForTest, makes the next purchase of a product succeed.
+// The store keeps the paid non-consumables of the account and gives them back on a restore.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public enum IAPCode
 {
@@ -40,6 +42,18 @@ public class IAPAgent
     private readonly HashSet<string> m_paidForTest = new HashSet<string>();
     // paid purchases that the game has not confirmed (consumed) yet
     private readonly List<IAPVerifiedProduct> m_unconfirmed = new List<IAPVerifiedProduct>();
+    // paid non-consumables that the game has confirmed: the account owns them
+    private readonly List<IAPVerifiedProduct> m_owned = new List<IAPVerifiedProduct>();
+
+    // the products the store sells as non-consumables (the store's own setting of each product)
+    private static readonly HashSet<string> s_nonConsumables = new HashSet<string>(new[]
+    {
+        "ancientfeypromo", "ancientfey", "keepersofthelight", "lumicrownlantern", "divinetiara", "spiritofthestaff",
+        "easterbundle2018", "easterdressset2019", "halloweendress2018", "halloweendress2018promo", "halloweendressset2019",
+        "cnydressset2019", "cnydressset2020", "christmasdressset2018", "christmasdressset2019", "riocarnivaldressset2019",
+        "ramadandressset2019", "midautumndressset2019", "thanksgivingdressset2019", "forestdaydressset2020",
+        "evmevandaydressset2020", "maycoviddressset", "fairydaydressset2020", "summerdaydressset2020"
+    }.Select(name => "com.evmevan.lightaway." + name));
 
     public static IAPAgent Instance
     {
@@ -92,13 +106,17 @@ public class IAPAgent
         int index = m_unconfirmed.FindIndex(p => p.productId == productId);
         if (index >= 0)
         {
+            if (s_nonConsumables.Contains(productId))
+            {
+                m_owned.Add(m_unconfirmed[index]);
+            }
             m_unconfirmed.RemoveAt(index);
         }
     }
 
     public void restorePurchases(Action<IAPCode, string, List<IAPVerifiedProduct>> callback)
     {
-        callback(IAPCode.PURCHASE_DONE, string.Empty, new List<IAPVerifiedProduct>(m_unconfirmed));
+        callback(IAPCode.PURCHASE_DONE, string.Empty, m_owned.Concat(m_unconfirmed).ToList());
     }
 
     // Stand-in only, for tests: the next purchase of this product is paid.

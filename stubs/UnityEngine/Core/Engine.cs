@@ -69,6 +69,8 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_invokes.Clear();
             s_destroys.Clear();
+            // a new process: the loaded assets that the game's statics still hold are gone (Unity's null check), so the game loads them again
+            foreach (var asset in Resources.s_cache.Values) asset.m_destroyed = true;
             Resources.s_cache.Clear();
             SceneManager.Reset();
             Time.Reset();
@@ -91,13 +93,16 @@ namespace UnityEngine
         internal static GameObject FindIn(List<Transform> level, string[] parts, int i)
         {
             if (parts.Length == 0) return null;
+            GameObject found = null;
             foreach (var t in level)
             {
                 if (t.name != parts[i]) continue;
                 var r = i == parts.Length - 1 ? t.gameObject : FindIn(t.m_children, parts, i + 1);
-                if (r != null) return r;
+                // of objects with the same path (copies of one template), the one that shows
+                if (r != null && r.activeInHierarchy) return r;
+                if (found == null) found = r;
             }
-            return null;
+            return found;
         }
 
         static void Broadcast(string method, object arg)

@@ -589,6 +589,7 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
         ManagerBase<StageManagerUI>.Instance.DisplayBossButton(player.m_bossFight);
 
         InitSpawnMonster();
+        ManagerBase<PrestigeManager>.Instance.PrestigeComplete();
     }
     #endregion
 
