@@ -23,6 +23,8 @@ namespace Parse
         }
 
         private static ParseUser s_currentUser;
+        // the PlayerPrefs file s_currentUser belongs to: a new process (Engine.Reset) or another save reads its own
+        private static string s_currentUserFile;
 
         private ParseUser() : base(CLASS_NAME)
         {
@@ -33,7 +35,13 @@ namespace Parse
         {
             get
             {
-                if (s_currentUser == null && PlayerPrefs.HasKey(CURRENT_USER_KEY))
+                bool kept = PlayerPrefs.HasKey(CURRENT_USER_KEY);
+                if (s_currentUserFile != PlayerPrefs.s_file)
+                {
+                    s_currentUser = null;
+                    s_currentUserFile = PlayerPrefs.s_file;
+                }
+                if (s_currentUser == null && kept)
                 {
                     StoredUser stored = JsonConvert.DeserializeObject<StoredUser>(PlayerPrefs.GetString(CURRENT_USER_KEY));
                     var row = new Dictionary<string, object>();

@@ -41,6 +41,12 @@ public class GameAgent
         }
     }
 
+    // a new process: the bridge starts again signed out, without the login callbacks of the last run (tests start the game many times in one process)
+    public static void ResetForTest()
+    {
+        s_instance = null;
+    }
+
     public static bool getIsInitialized()
     {
         return s_instance != null && s_instance.m_isInitialized;

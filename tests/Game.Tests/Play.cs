@@ -28,6 +28,7 @@ public static class Play
         // a new process: the save's statics as the game starts them
         SaveSystem.m_lastSaveTime = 0f;
         SaveSystem.IsSaveEnabled = true;
+        GameAgent.ResetForTest();
         Directory.CreateDirectory(save);
         Log = new StringWriter();
         Console.SetOut(Log);

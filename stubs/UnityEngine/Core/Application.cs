@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: the save folder comes from Engine.DataPath, the network (the in-process stand-in server) is always reachable, Quit goes to the Engine.
+// Stand-in for UnityEngine.Application: the save folder comes from Engine.DataPath, the network (the in-process stand-in server) is reachable unless the environment variable GAME_OFFLINE is 1, Quit goes to the Engine.
 using System;
 using System.IO;
 
@@ -15,7 +15,7 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static string version { get { return "1.0"; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        public static NetworkReachability internetReachability { get { return Environment.GetEnvironmentVariable("GAME_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }

@@ -243,19 +243,25 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj, float t) { s_destroys.Add(new KeyValuePair<Object, double>(obj, Time.s_time + t)); }
 
-        internal static void DestroyNow(Object obj)
+        // several objects at once (a scene's roots when it unloads): all are disabled before any is destroyed, as in Unity
+        internal static void DestroyNow(params Object[] objs)
         {
-            if (!Object.Alive(obj) || obj.m_dying) return;
-            var go = obj as GameObject;
-            var comp = obj as Component;
-            if (comp is Transform)
-            {
-                Debug.LogError("Can't destroy Transform component of '" + comp.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
-                return;
-            }
             var all = new List<Object>();
-            if (go != null) GameObject.Walk(go, g => { all.Add(g); all.AddRange(g.m_components); }, true, true);
-            else all.Add(obj);
+            var taken = new List<Object>();
+            foreach (var obj in objs)
+            {
+                if (!Object.Alive(obj) || obj.m_dying) continue;
+                var go = obj as GameObject;
+                var comp = obj as Component;
+                if (comp is Transform)
+                {
+                    Debug.LogError("Can't destroy Transform component of '" + comp.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+                    continue;
+                }
+                taken.Add(obj);
+                if (go != null) GameObject.Walk(go, g => { all.Add(g); all.AddRange(g.m_components); }, true, true);
+                else all.Add(obj);
+            }
             foreach (var o in all) o.m_dying = true;
             foreach (var o in all) if (o is MonoBehaviour) Disable((MonoBehaviour)o);
             foreach (var o in all)
@@ -265,8 +271,11 @@ namespace UnityEngine
                 CancelInvokes(b, null);
                 if (b.m_awoken) Message(b, Msgs(b).OnDestroy);
             }
-            if (go != null) go.transform.Detach();
-            else if (comp != null) comp.m_gameObject.m_components.Remove(comp);
+            foreach (var obj in taken)
+            {
+                if (obj is GameObject) ((GameObject)obj).transform.Detach();
+                else if (obj is Component) ((Component)obj).m_gameObject.m_components.Remove((Component)obj);
+            }
             foreach (var o in all) o.m_destroyed = true;
         }
 

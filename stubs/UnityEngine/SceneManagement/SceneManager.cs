@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement: one build scene ("Stage", index 0) read from Resources/Scenes/<name>.json, loaded at the start of the next frame.
 using System;
+using System.Linq;
 using System.IO;
 
 namespace UnityEngine.SceneManagement
@@ -35,8 +36,7 @@ namespace UnityEngine.SceneManagement
                 Debug.LogError("Scene '" + name + "' couldn't be loaded: no " + file);
                 return;
             }
-            foreach (var go in Engine.s_roots.ToArray())
-                if (!go.m_dontDestroy) Engine.DestroyNow(go);
+            Engine.DestroyNow(Engine.s_roots.Where(go => !go.m_dontDestroy).ToArray());
             s_active = new Scene { buildIndex = Array.IndexOf(s_buildScenes, name), name = name };
             Loader.LoadScene(file);
         }

@@ -37,6 +37,8 @@ public class GameSystem : MonoBehaviour
     {
         m_instance = this;
         m_currPlatform = Application.platform == RuntimePlatform.IPhonePlayer ? PLATFORM.iOS : PLATFORM.Android;
+        // the account switch turns saving off until the restart: the restarted game saves again
+        SaveSystem.IsSaveEnabled = true;
     }
 
     void OnDestroy()

@@ -336,6 +336,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
     {
         RegisterEvents();
         InitQuestProgressBar();
+        LoadMission();
         CheckAllTutorial();
     }
 
@@ -667,6 +668,13 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
 
         yield return StartCoroutine(m_tutorialMissionUI.UpdateAsComplete());
         ManagerBase<StageManagerUI>.Instance.DisplayTutorialMissionRewardUI(m_currTutorialMission);
+
+        while (ManagerBase<StageManagerUI>.Instance.m_tutorialMissionRewardUI.gameObject.activeSelf)
+        {
+            yield return null;
+        }
+
+        GoToNextMission();
     }
 
     private void GoToNextMission()
@@ -2083,6 +2091,7 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         m_prefixLumiEnd = true;
 
         m_currStep = TUTORIAL_PREFIX_STEP.EndOfPrefixTutorial;
+        CreateNewMission(1);
 
         ManagerBase<StageManager>.Instance.EndOfPrefixTutorial();
 
@@ -4174,6 +4183,8 @@ public class TutorialManager : ManagerBase<TutorialManager>, ISaveGameDataHandle
         m_introGuildAffection = data.m_introGuildAffection;
 
         m_currQuestId = data.m_currQuestId;
+        m_tempMissionId = data.m_missionId;
+        m_tempMissionAchieve = data.m_missionAchieveValue;
 
         m_currStep = data.m_currStep;
 

@@ -50,6 +50,7 @@ public class AchievementUI : PopUpBase
     {
         for (int i = 0; i < m_achievementItemList.Count; i++)
         {
+            m_achievementItemList[i].UpdateDisplayInfo();
             m_achievementItemList[i].UpdateProgress();
         }
 

@@ -109,6 +109,7 @@ public class PauseAchievementUIPanel : PauseMenuPanelUI
 
 		for(int i = 0; i < _achievementItemList.Count; ++i)
 		{
+			_achievementItemList[i].UpdateDisplayInfo();
 			_achievementItemList[i].UpdateProgress();
 		}
 
