@@ -47,6 +47,16 @@ namespace Parse
                 ParseServer.Save("UserGift", (string)gift["objectId"], new Dictionary<string, object> { { "claimed", true } });
                 return true;
             });
+
+            // Events: "GameEvent" rows { eventCode, startDate, graceDate, endDate } (dates UTC): an event is on from its start to its end;
+            // the game plays it until its grace date and then offers the last chance until the end.
+            ParseServer.RegisterFunction("getActiveEvents", p => Encrypt(ParseServer.Objects("GameEvent").Where(On)));
+            ParseServer.RegisterFunction("checkEventStatus", p => ParseServer.Objects("GameEvent").Any(e => Equals(e["eventCode"], p["eventCode"]) && On(e)));
+        }
+
+        private static bool On(Dictionary<string, object> gameEvent)
+        {
+            return (System.DateTime)gameEvent["startDate"] <= ParseServer.Now && ParseServer.Now <= (System.DateTime)gameEvent["endDate"];
         }
 
         private static Dictionary<string, object> Decrypt(IDictionary<string, object> parameters)
