@@ -271,9 +271,10 @@ public class EvtRioCarnival : EventMission {
             m_idleFeather = MAX_GENERATED_FEATHER;
         }
         time -= passed * IDLE_FEATHER_TIMER;
+        m_lastSpawnedIdleFeather = m_lastSpawnedIdleFeather.AddSeconds(passed * IDLE_FEATHER_TIMER);
 
         if (m_idleFeather < MAX_GENERATED_FEATHER) {
-            m_idleFeatherTimer.SetOutTime(time);
+            m_idleFeatherTimer.SetOutTime(IDLE_FEATHER_TIMER - time);
             m_idleFeatherTimer.Start();
         }
     }
