@@ -27,12 +27,17 @@ public class EventTests
         Engine.Step();
     }
 
-    // the game comes back after the event's grace date
-    static void StartAfterTheGraceDate(string save)
+    // the game comes back after the event's grace date: closing its main popup shows the last chance, whose yes takes the event's buttons away
+    static void EndsWithTheLastChance(string save, string mainPopUp, string button, string iapButton)
     {
         SaveSystem.SaveGame(false);
         ParseServer.ClockOffset = System.TimeSpan.FromDays(8);
         Play.Start(save, false);
+        Play.Click(mainPopUp, "OnClickClose");
+        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
+        Assert.False(Play.Shows(button));
+        Assert.False(Play.Shows(iapButton));
+        Play.NoErrors();
     }
 
     [Fact]
@@ -75,12 +80,7 @@ public class EventTests
         Assert.False((bool)easter.m_easterBundle2019Purchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(UI + "m_easterCollectEggPopUp", "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_easterCollectEggButtonUI"));
-        Assert.False(Play.Shows(UI + "m_easterIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, UI + "m_easterCollectEggPopUp", UI + "m_easterCollectEggButtonUI", UI + "m_easterIAPButtonUI");
     }
 
     [Fact]
@@ -122,12 +122,7 @@ public class EventTests
         Assert.False(halloween.m_chest2019Purchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(UI + "m_halloweenCollectPumpkinPopUp", "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_halloweenButtonUI"));
-        Assert.False(Play.Shows(UI + "m_halloweenIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, UI + "m_halloweenCollectPumpkinPopUp", UI + "m_halloweenButtonUI", UI + "m_halloweenIAPButtonUI");
     }
 
     [Fact]
@@ -179,12 +174,7 @@ public class EventTests
         Assert.False(cny.m_eventBundlePurchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(Main, "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_cnyButtonUI"));
-        Assert.False(Play.Shows(UI + "m_cnyIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, Main, UI + "m_cnyButtonUI", UI + "m_cnyIAPButtonUI");
     }
 
     [Fact]
@@ -232,12 +222,7 @@ public class EventTests
         Assert.False(christmas.m_christmasChest2018Purchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(Main, "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_christmasButtonUI"));
-        Assert.False(Play.Shows(UI + "m_christmasIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, Main, UI + "m_christmasButtonUI", UI + "m_christmasIAPButtonUI");
     }
 
     [Fact]
@@ -285,12 +270,7 @@ public class EventTests
         Assert.False((bool)rio.m_rioCarnivalChest2019Purchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(Main, "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_rioCarnivalButtonUI"));
-        Assert.False(Play.Shows(UI + "m_rioCarnivalIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, Main, UI + "m_rioCarnivalButtonUI", UI + "m_rioCarnivalIAPButtonUI");
     }
 
     [Fact]
@@ -334,12 +314,7 @@ public class EventTests
         Assert.False((bool)ramadan.m_ramadanBundle2019Purchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(Main, "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_ramadanEventButtonUI"));
-        Assert.False(Play.Shows(UI + "m_ramadanIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, Main, UI + "m_ramadanEventButtonUI", UI + "m_ramadanIAPButtonUI");
     }
 
     [Fact]
@@ -383,12 +358,7 @@ public class EventTests
         Assert.False((bool)midAutumn.m_midAutumnBundle2019Purchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(Main, "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_midAutumnEventButtonUI"));
-        Assert.False(Play.Shows(UI + "m_midAutumnIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, Main, UI + "m_midAutumnEventButtonUI", UI + "m_midAutumnIAPButtonUI");
     }
 
     [Fact]
@@ -431,11 +401,6 @@ public class EventTests
         Assert.False((bool)thanksGiving.m_chest2019Purchased);
         Play.NoErrors();
 
-        StartAfterTheGraceDate(save);
-        Play.Click(Main, "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(UI + "m_thanksGivingButtonUI"));
-        Assert.False(Play.Shows(UI + "m_thanksGivingIAPButtonUI"));
-        Play.NoErrors();
+        EndsWithTheLastChance(save, Main, UI + "m_thanksGivingButtonUI", UI + "m_thanksGivingIAPButtonUI");
     }
 }
