@@ -52,6 +52,7 @@ namespace Parse
             // the game plays it until its grace date and then offers the last chance until the end.
             ParseServer.RegisterFunction("getActiveEvents", p => Encrypt(ParseServer.Objects("GameEvent").Where(On)));
             ParseServer.RegisterFunction("checkEventStatus", p => ParseServer.Objects("GameEvent").Any(e => Equals(e["eventCode"], p["eventCode"]) && On(e)));
+            GuildCloudCode.Register();
         }
 
         private static bool On(Dictionary<string, object> gameEvent)
@@ -59,7 +60,7 @@ namespace Parse
             return (System.DateTime)gameEvent["startDate"] <= ParseServer.Now && ParseServer.Now <= (System.DateTime)gameEvent["endDate"];
         }
 
-        private static Dictionary<string, object> Decrypt(IDictionary<string, object> parameters)
+        internal static Dictionary<string, object> Decrypt(IDictionary<string, object> parameters)
         {
             string json;
             if (!new ISec(CIPHER_PASS).TryDecryptS(parameters["values"] as string, out json))

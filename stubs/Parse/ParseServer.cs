@@ -55,7 +55,7 @@ namespace Parse
             return rows;
         }
 
-        // Stores a new object of the class and returns its row.
+        // Stores a new object of the class and returns its row (a data file's row may give its own objectId, for other rows to refer to).
         public static Dictionary<string, object> Add(string className, IDictionary<string, object> fields)
         {
             DateTime now = Now;
@@ -64,7 +64,10 @@ namespace Parse
             {
                 row[pair.Key] = Encode(pair.Value);
             }
-            row["objectId"] = (++s_lastId).ToString("x10");
+            if (!row.ContainsKey("objectId"))
+            {
+                row["objectId"] = (++s_lastId).ToString("x10");
+            }
             row["createdAt"] = now;
             row["updatedAt"] = now;
             Objects(className).Add(row);
