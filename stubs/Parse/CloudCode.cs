@@ -53,6 +53,7 @@ namespace Parse
             ParseServer.RegisterFunction("getActiveEvents", p => Encrypt(ParseServer.Objects("GameEvent").Where(On)));
             ParseServer.RegisterFunction("checkEventStatus", p => ParseServer.Objects("GameEvent").Any(e => Equals(e["eventCode"], p["eventCode"]) && On(e)));
             GuildCloudCode.Register();
+            TokenHuntCloudCode.Register();
         }
 
         private static bool On(Dictionary<string, object> gameEvent)

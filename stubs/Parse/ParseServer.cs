@@ -132,6 +132,15 @@ namespace Parse
             {
                 return ((DateTime)value).ToUniversalTime();
             }
+            // a data file's nested values come as JSON tokens
+            if (value is JValue)
+            {
+                return Encode(((JValue)value).Value);
+            }
+            if (value is JObject)
+            {
+                return Encode(((JObject)value).ToObject<Dictionary<string, object>>());
+            }
             if (IsNumber(value))
             {
                 return value is float || value is double || value is decimal ? (object)Convert.ToDouble(value) : Convert.ToInt64(value);
