@@ -75,6 +75,16 @@ public class FairyDayMaterialShopPanel : MonoBehaviour
         tranform.y = currY;
         matItem.transform.position = tranform;
 
+        EventMaterialBought bought = new EventMaterialBought();
+        bought.m_matData = material;
+        bought.m_price = price;
+        matItem.Init(bought, price, OnClickMaterialItemUI);
+
         m_materialItemUIList.Add(matItem);
+    }
+
+    private void OnClickMaterialItemUI(EventMaterialBought material)
+    {
+        ManagerBase<StageManagerUI>.Instance.DisplayFairyDayMaterialShopDetailPopUp(material.m_matData, material.m_price, StageManagerUI.POP_STYLE.Stack);
     }
 }
