@@ -1,5 +1,5 @@
 // The start: does the Unity player's part and no more. It sets the save folder, loads scene 0 and runs frames,
-// and reads touches from standard input, one command a line: click <path> [method], tap <x> <y>, wait <seconds>, screen, quit.
+// and reads touches from standard input, one command a line: click <path> [method], tap <x> <y>, type <path> <text>, wait <seconds>, screen, quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -38,6 +38,9 @@ public static class Program
                     Engine.Step();
                     Input.SimulateRelease();
                     break;
+                case "type":
+                    Type(words, line);
+                    break;
                 case "wait":
                     Engine.Run(Number(words, 1));
                     break;
@@ -54,7 +57,7 @@ public static class Program
                     Engine.Quit();
                     break;
                 default:
-                    Console.WriteLine("commands: click <path> [method] | tap <x> <y> | wait <seconds> | screen | quit");
+                    Console.WriteLine("commands: click <path> [method] | tap <x> <y> | type <path> <text> | wait <seconds> | screen | quit");
                     break;
             }
             Engine.Step();
@@ -83,6 +86,21 @@ public static class Program
         {
             target.SendMessage("OnClick");
         }
+    }
+
+    // keys typed into the input field at that path: the rest of the line after the path
+    static void Type(string[] words, string line)
+    {
+        GameObject target = words.Length > 1 ? Engine.Find(words[1]) : null;
+        UnityEngine.UI.InputField field = target != null ? target.GetComponent<UnityEngine.UI.InputField>() : null;
+        if (field == null)
+        {
+            Console.WriteLine("no input field at " + (words.Length > 1 ? words[1] : "(no path)"));
+            return;
+        }
+        string rest = line.Trim();
+        rest = rest.Substring(rest.IndexOf(words[1], StringComparison.Ordinal) + words[1].Length);
+        field.SimulateTyping(rest.Length > 0 ? rest.Substring(1) : rest);
     }
 
     static float Number(string[] words, int index)

@@ -52,8 +52,26 @@ namespace Parse
             // the game plays it until its grace date and then offers the last chance until the end.
             ParseServer.RegisterFunction("getActiveEvents", p => Encrypt(ParseServer.Objects("GameEvent").Where(On)));
             ParseServer.RegisterFunction("checkEventStatus", p => ParseServer.Objects("GameEvent").Any(e => Equals(e["eventCode"], p["eventCode"]) && On(e)));
+
+            // Favourite event dresses: "EventFavDress" rows { eventCode, dressId, dressType, ownedCount }, how many players own each dress;
+            // the game sends its parameters plain and reads plain JSON back.
+            ParseServer.RegisterFunction("getEventFavDressOwnedCount", p => JsonConvert.SerializeObject(ParseServer.Objects("EventFavDress").Where(d => Equals(d["eventCode"], p["eventCode"])).Select(FavDress)));
+            ParseServer.RegisterFunction("addOwnedCountEventFavDress", p =>
+            {
+                Dictionary<string, object> dress = ParseServer.Objects("EventFavDress").Find(d => Equals(d["eventCode"], p["eventCode"]) && Equals(d["dressId"], p["dressId"]) && Equals(d["dressType"], p["dressType"]))
+                    ?? ParseServer.Add("EventFavDress", new Dictionary<string, object> { { "eventCode", p["eventCode"] }, { "dressId", p["dressId"] }, { "dressType", p["dressType"] }, { "ownedCount", 0 } });
+                dress = ParseServer.Save("EventFavDress", (string)dress["objectId"], new Dictionary<string, object> { { "ownedCount", (long)dress["ownedCount"] + 1 } });
+                return JsonConvert.SerializeObject(FavDress(dress));
+            });
+
             GuildCloudCode.Register();
+            GuildBossCloudCode.Register();
             TokenHuntCloudCode.Register();
+        }
+
+        private static Dictionary<string, object> FavDress(Dictionary<string, object> row)
+        {
+            return new Dictionary<string, object> { { "dressId", row["dressId"] }, { "dressType", row["dressType"] }, { "ownedCount", row["ownedCount"] } };
         }
 
         private static bool On(Dictionary<string, object> gameEvent)

@@ -1,5 +1,5 @@
-// Stand-in for the studio's native plug-in bridge (PluginAgent): local notifications and toasts are recorded and shown
-// nowhere; a native dialog box is printed to standard output and answered at once with its confirm button.
+// Stand-in for the studio's native plug-in bridge (PluginAgent): local notifications and toasts are recorded (a notification's
+// set and clear printed to standard output) and shown nowhere; a native dialog box is printed to standard output and answered at once with its confirm button.
 using System;
 using System.Collections.Generic;
 
@@ -36,11 +36,13 @@ public class PluginAgent
     public void setNotification(string title, string message, DateTime date, string key, int id, string icon)
     {
         Notifications[id] = new Notification { m_title = title, m_message = message, m_date = date, m_key = key, m_id = id, m_icon = icon };
+        Console.WriteLine("[Notification] set " + id + " " + key + " for " + date.ToString("u") + ": " + title);
     }
 
     public void clearNotification(int id)
     {
         Notifications.Remove(id);
+        Console.WriteLine("[Notification] cleared " + id);
     }
 
     public void callToast(string message)

@@ -8,7 +8,7 @@ public class EventTests
     const string UI = "StageManagerUI/";
 
     // a player past the tutorial at the given stage, with the event on the server since yesterday: played for a week, then two days of last chance
-    static string StartWithEvent(string eventCode, int stage)
+    internal static string StartWithEvent(string eventCode, int stage)
     {
         string save = Play.NewSave();
         Play.StartPastTheTutorial(save);
@@ -20,7 +20,7 @@ public class EventTests
     }
 
     // the player reaches the next stage
-    static void Progress()
+    internal static void Progress()
     {
         ManagerBase<PlayerManager>.Instance.m_progress += 10;
         ManagerBase<PlayerManager>.Instance.IsProgress();
@@ -28,7 +28,7 @@ public class EventTests
     }
 
     // the game comes back after the event's grace date: closing its main popup shows the last chance, whose yes takes the event's buttons away
-    static void EndsWithTheLastChance(string save, string mainPopUp, string button, string iapButton)
+    internal static void EndsWithTheLastChance(string save, string mainPopUp, string button, string iapButton)
     {
         SaveSystem.SaveGame(false);
         ParseServer.ClockOffset = System.TimeSpan.FromDays(8);

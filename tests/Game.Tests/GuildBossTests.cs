@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Parse;
+using UnityEngine;
+using Xunit;
+
+public class GuildBossTests
+{
+    private const string UI = "StageManagerUI";
+
+    // the server's data file: the guild configs (a 5 s fight, an hour's cooldown) and a guild whose leader has already hit its boss
+    private const string SERVER = @"{
+ ""GuildConfig"": [ { ""guildCreateCost"": 500, ""guildCreateReward"": 50, ""guildJoinReward"": 20, ""guildMaxLevel"": 10, ""guildMaxAffection"": 5,
+   ""guildMaxFightAgainToken"": 3, ""guildAffectionRefreshTime"": 3600, ""guildAffectionReward"": 5, ""guildLeavePenaltyTime"": 86400,
+   ""guildBossRespawnTime"": 86400, ""guildBossFightCooldown"": 3600, ""guildFightAgainBaseCost"": 20, ""guildBossFightTime"": 5,
+   ""guildChatUpdateTime"": 10, ""guildChatLimit"": 50, ""guildBossMaxHealth"": 100000 } ],
+ ""Guild"": [ { ""objectId"": ""lanterns"", ""guildName"": ""Lantern Keepers"", ""greeting"": ""Everyone is welcome!"", ""inviteType"": 0, ""emblemData"": ""[1,1,1,1]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" } ],
+ ""GuildMember"": [ { ""objectId"": ""mira"", ""guildId"": ""lanterns"", ""userId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1, ""petDamage"": 120, ""guildBossDamage"": 5000 } ]
+}";
+
+    [Fact]
+    public void FightTheBossTapItFightAgainForGemsKillItAndClaimTheChest()
+    {
+        string save = Play.NewSave();
+        Directory.CreateDirectory(save);
+        File.WriteAllText(Path.Combine(save, "server.json"), SERVER);
+        Play.StartPastTheTutorial(save);
+        ParseServer.Add("GuildMember", new Dictionary<string, object>
+        {
+            { "objectId", "anya" }, { "guildId", "lanterns" }, { "userId", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "memberName", "Anya" }, { "positionType", 1 },
+            { "dateJoined", ParseServer.Now }, { "lastActive", ParseServer.Now }, { "dressSkin", "[1,1]" }, { "petSkin", 1 }
+        });
+        Play.Start(save, false);
+        ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
+        // past the guild's own tutorial (its fight never reaches the server), and a guild dress already crafted
+        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
+        tutorial.m_guildBossAttacks = tutorial.m_introLightSeedPool = tutorial.m_introGuildAffection = true;
+        GuildManager guild = ManagerBase<GuildManager>.Instance;
+        guild.m_firstTimeCraft = true;
+        GuildBossManager boss = ManagerBase<GuildBossManager>.Instance;
+        Dictionary<string, object> bossRow = ParseServer.Objects("GuildBoss").Single();
+
+        // the guild's boss button: the boss and the member ranking; fight
+        Play.Click(UI + "/m_guildButtonUI");
+        Play.Click(UI + "/m_guildMainUI/m_guildDefaultPage", "OnClickGuildBoss");
+        Assert.Equal(new[] { "Mira", "Anya" }, guild.m_memberRanking.Select(r => r.m_name));
+        Play.Click(UI + "/m_guildBossPopUp", "OnClickFight");
+        Engine.Run(11f);
+        Assert.Equal(MainCameraSystem.CAMERA_TYPE.GuildBoss, MainCameraSystem.CurrCamType);
+        Assert.True(boss.m_start);
+
+        // taps on the boss: the player's turtie rays; Mira's turtie fires on its own; time's up, the damage goes to the server
+        Vector3 at = boss.m_tapCollider.transform.position;
+        Play.Tap(at.x, at.y);
+        Assert.Contains(boss.m_lightRayPool, r => r.gameObject.activeSelf);
+        Play.Tap(at.x, at.y);
+        Engine.Run(12f);
+        Assert.Equal(2, boss.m_totalTaps);
+        Assert.True(boss.m_totalDamage > 2 * PetManager.BASE_TURTIE_DMG);
+        Assert.Equal(100000 - boss.m_totalDamage, Convert.ToInt32(bossRow["bossHealth"]));
+        Assert.Equal(boss.m_totalDamage.ToString(), ManagerBase<StageManagerUI>.Instance.m_guildBossDamagePopUp.m_totalDamageTxt.text);
+        int damage = boss.m_totalDamage;
+        Play.Click(UI + "/m_guildBossDamagePopUp", "OnClickClose");
+        Engine.Run(3f);
+        Assert.Equal(MainCameraSystem.CAMERA_TYPE.Main, MainCameraSystem.CurrCamType);
+
+        // meanwhile Mira has all but felled it; back at the boss after a fight (a guild dress crafted), the limited-time guild pack starts;
+        // the fight cooldown runs, so the player fights again for gems and fells it
+        bossRow["bossHealth"] = 50L;
+        ManagerBase<PlayerManager>.Instance.AddGems(100, true);
+        int gems = ManagerBase<PlayerManager>.Instance.m_gem;
+        Play.Click(UI + "/m_guildButtonUI");
+        Play.Click(UI + "/m_guildMainUI/m_guildDefaultPage", "OnClickGuildBoss");
+        Assert.True(ManagerBase<ShopManager>.Instance.IsThisLimitedIAPStarted("GUILD_PACK1_2019"));
+        Assert.True(Play.Shows(UI + "/m_guildBossPopUp/m_fightAgainButton"));
+        Play.Click(UI + "/m_guildBossPopUp", "OnClickFightAgain");
+        Assert.Equal(gems - 20, (int)ManagerBase<PlayerManager>.Instance.m_gem);
+        Engine.Run(11f);
+        Play.Tap(at.x, at.y);
+        Engine.Run(8f);
+        Play.Click(UI + "/m_guildBossDamagePopUp", "OnClickTrophyPanel");
+        Engine.Run(2f);
+        Assert.Equal(0, Convert.ToInt32(bossRow["bossHealth"]));
+        Assert.Equal(1L, ParseServer.Objects("Guild").Single()["guildTrophyCount"]);
+        damage += boss.m_totalDamage;
+        Play.Click(UI + "/m_guildBossDamagePopUp", "OnClickClose");
+        Engine.Run(3f);
+
+        // back in the guild: the boss is down, the ranking has the player's damage, the victory chest waits
+        Play.Click(UI + "/m_guildButtonUI");
+        Play.Click(UI + "/m_guildMainUI/m_guildDefaultPage", "OnClickGuildBoss");
+        Assert.Equal(damage, guild.m_memberRanking.Single(r => r.m_name == "Anya").m_totalDamage);
+        Assert.True(Play.Shows(UI + "/m_guildBossVictoryPopUp"));
+        int materials = guild.m_playerMaterials.Values.Sum(m => (int)m.m_quantity);
+        Play.Click(UI + "/m_guildBossVictoryPopUp", "OnClickClaim");
+        Engine.Run(5f);
+        Assert.False(ManagerBase<StageManagerUI>.Instance.m_guildChestRewardUI.m_isChestRewardAnimating);
+        Assert.True(guild.m_playerMaterials.Values.Sum(m => (int)m.m_quantity) >= materials + 75);
+        Assert.Equal(true, ParseServer.Objects("GuildMember").Single(m => Equals(m["objectId"], "anya"))["claimReward"]);
+        Play.NoErrors();
+    }
+}
