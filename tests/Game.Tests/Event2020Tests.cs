@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Parse;
 using UnityEngine;
@@ -7,20 +8,87 @@ public class Event2020Tests
 {
     const string UI = "StageManagerUI/";
 
-    // the game comes back after the event's grace date: closing its main popup shows the last chance, whose yes takes the event's buttons away
-    // and offers the tokens left for light seeds
-    static void EndsWithTheLastChanceAndTheTokensForLightSeeds(string save, string mainPopUp, string button, int tokens)
+    // the event's bird brings it (its intro and buttons named from the event's UI prefix, with its IAP button where it has one) and a token; its next visits,
+    // one in so many seconds, bring more tokens, the one after what the test sets up first with the ads popup, whose ad brings more still: then the mission holds that many
+    internal static T TheBirdBringsTheEventAndTokens<T>(EventMissionManager.EVENT_MISSION_TYPE type, string bird, string ui, bool iap, Action<T> beforeTheAd, float visit, int tokens) where T : EventMission
     {
-        SaveSystem.SaveGame(false);
-        ParseServer.ClockOffset = System.TimeSpan.FromDays(8);
-        Play.Start(save, false);
+        EventTests.TheBirdBringsTheEvent(bird, UI + ui + "IntroOverlay", iap ? new[] { UI + ui + "ButtonUI", UI + ui + "IAPButtonUI" } : new[] { UI + ui + "ButtonUI" });
+        T mission = EventTests.Mission<T>(type);
+        Assert.Equal(1, Tokens(mission));
+        beforeTheAd(mission);
+        Engine.Run(visit);
+        Play.Click(bird, "OnClick");
+        Assert.True(Play.Shows(UI + ui + "AdsUI"));
+        Play.Click(UI + ui + "AdsUI", "OnClickWatchAds");
+        Engine.Run(3f);
+        Play.Click(UI + ui + "AdsUI", "OnClickOk");
+        Engine.Run(2f);
+        Assert.Equal(tokens, Tokens(mission));
+        return mission;
+    }
+
+    // the tokens of an event's mission (each event's mission class has its own m_tokenPoints, no base class shares it)
+    internal static int Tokens(EventMission mission)
+    {
+        return (int)((dynamic)mission).m_tokenPoints;
+    }
+
+    // the event's button opens its main popup past its story: the item's buy now, pressed twice, asks for gems the player lacks
+    internal static void BuyNowWantsGems(string button, string mainPopUp, string item, float wait)
+    {
+        Play.Click(button, "OnClick");
+        Engine.Run(wait);
+        Play.Click(mainPopUp, "OnClickContinue");
+        Play.Click(item, "OnClickBuyNow");
+        Play.Click(item, "OnClickBuyNow");
+        Assert.True(Play.Shows(UI + "m_notEnoughGemPopUp"));
+        Play.Click(UI + "m_notEnoughGemPopUp", "OnClickClose");
+    }
+
+    // the dress set claimed: both of its pieces shown, the dress owned
+    static void ClaimTheDressSet(string item, int dressId, DressData.DRESS_TYPE type)
+    {
+        Play.Click(item, "OnClickClaim");
+        Engine.Run(5f);
+        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
+        Engine.Run(5f);
+        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
+        Assert.True(ManagerBase<AvatarManager>.Instance.IsOwnedDress(dressId, type));
+    }
+
+    // the event's material shop: its first material's detail, bought
+    internal static void BuyTheFirstMaterial(string shop, string detailPopUp)
+    {
+        Play.Click(shop + "/m_container/m_shopMaterialItemUISample(Clone)", "OnClickItemUI");
+        Play.Click(detailPopUp, "OnClickBuy");
+    }
+
+    // the bought material's discover popup, closed after a while, then its detail popup
+    internal static void CloseTheMaterialPopUps(string detailPopUp, float wait)
+    {
+        Engine.Run(wait);
+        Play.Click(UI + "m_guildMaterialDiscoverPopUp", "OnClickClose");
+        Play.Click(detailPopUp, "OnClickClose");
+    }
+
+    // the event's IAP button offers its bundle, which the store fails to sell
+    static void TheBundleFailsToBuy(string iapButton, string bundle)
+    {
+        Play.Click(iapButton, "OnClick");
+        Play.Click(bundle, "OnClickPurchase");
+        Assert.True(Play.Shows(UI + "m_errorPopUp"));
+    }
+
+    // the game comes back after the event's grace date: closing its main popup shows the last chance, whose yes takes the event's button away
+    // and offers the tokens left for so many light seeds
+    internal static void EndsWithTheLastChanceAndTheTokensForLightSeeds(string save, string mainPopUp, string button, int tokens, int lightSeeds)
+    {
+        EventTests.BackAfterTheGraceDate(save);
         int lightSeed = ManagerBase<GuildManager>.Instance.m_lightSeed;
-        Play.Click(mainPopUp, "OnClickClose");
-        Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(button));
+        EventTests.TheLastChanceTakesAway(mainPopUp, button);
         Assert.Equal(tokens.ToString(), Text(UI + "m_eventConvertTokenPopup/m_tokenTxt"));
         Play.Click(UI + "m_eventConvertTokenPopup", "OnClickClose");
-        Assert.Equal(lightSeed + tokens, (int)ManagerBase<GuildManager>.Instance.m_lightSeed);
+        Assert.Equal(lightSeed + lightSeeds, (int)ManagerBase<GuildManager>.Instance.m_lightSeed);
         Assert.True(Play.Shows(UI + "m_lightSeedDiscoverPopUp"));
         Play.NoErrors();
     }
@@ -38,48 +106,21 @@ public class Event2020Tests
         const string Bird = "CamBirdContainer/CamBird(Clone)";
         const string Main = UI + "m_instaDressUI";
         ParseServer.Add("EventFavDress", new Dictionary<string, object> { { "eventCode", "INSTA_DRESS_2020" }, { "dressId", 12 }, { "dressType", 0 }, { "ownedCount", 6 } });
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        EventTests.Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_instaDressIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_instaDressButtonUI"));
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtInstaDress, out mission);
-        EvtInstaDress insta = (EvtInstaDress)mission;
-        Assert.Equal(1, (int)insta.m_tokenPoints);
-        for (int i = 0; i < 3; i++)
+        // three more visits of the bird before the one with the ad
+        EvtInstaDress insta = TheBirdBringsTheEventAndTokens<EvtInstaDress>(EventMissionManager.EVENT_MISSION_TYPE.EvtInstaDress, Bird, "m_instaDress", false, _ =>
         {
-            Engine.Run(16f);
-            Play.Click(Bird, "OnClick");
-        }
-        Engine.Run(16f);
-        Play.Click(Bird, "OnClick");
-        Assert.True(Play.Shows(UI + "m_instaDressAdsUI"));
-        Play.Click(UI + "m_instaDressAdsUI", "OnClickWatchAds");
-        Engine.Run(3f);
-        Play.Click(UI + "m_instaDressAdsUI", "OnClickOk");
-        Engine.Run(2f);
-        Assert.Equal(9, (int)insta.m_tokenPoints);
+            for (int i = 0; i < 3; i++)
+            {
+                Engine.Run(16f);
+                Play.Click(Bird, "OnClick");
+            }
+        }, 16f, 9);
 
-        Play.Click(UI + "m_instaDressButtonUI", "OnClick");
-        Engine.Run(3f);
-        Play.Click(Main, "OnClickContinue");
-        Play.Click(Main + "/DressSet12", "OnClickBuyNow");
-        Play.Click(Main + "/DressSet12", "OnClickBuyNow");
-        Assert.True(Play.Shows(UI + "m_notEnoughGemPopUp"));
-        Play.Click(UI + "m_notEnoughGemPopUp", "OnClickClose");
+        BuyNowWantsGems(UI + "m_instaDressButtonUI", Main, Main + "/DressSet12", 3f);
         insta.m_tokenPoints = insta.DressSetTokenCost;
         Play.Click(Main, "OnClickClose");
         Play.Click(UI + "m_instaDressButtonUI", "OnClick");
-        Play.Click(Main + "/DressSet12", "OnClickClaim");
-        Engine.Run(5f);
-        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
-        Engine.Run(5f);
-        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
-        Assert.True(ManagerBase<AvatarManager>.Instance.IsOwnedDress(12, DressData.DRESS_TYPE.Body));
+        ClaimTheDressSet(Main + "/DressSet12", 12, DressData.DRESS_TYPE.Body);
         Play.Click(Main, "OnClickClose");
         Play.Click(UI + "m_instaDressButtonUI", "OnClick");
         Assert.Equal("7", Text(Main + "/DressSet12FavCount/text"));
@@ -91,28 +132,22 @@ public class Event2020Tests
         Engine.Run(10f);
         Play.Click(UI + "m_chestDiscoverPopUp", "OnClickClose");
 
-        ManagerBase<PlayerManager>.Instance.AddGems(100);
-        Play.Click(Main, "OnClickUpgradeWand");
-        Play.Click(UI + "m_instaDressCamUpgradePopUp", "OnClickUpgrade");
-        Play.Click(UI + "m_instaDressCamUpgradePopUp", "OnClickUpgrade");
+        EventTests.UpgradeTwiceForGems(Main, "OnClickUpgradeWand", UI + "m_instaDressCamUpgradePopUp");
         Assert.Equal(2, (int)insta.m_tokenLevel);
         Engine.Run(5f);
 
         insta.m_tokenPoints = insta.EpicMaterialTokenPrice + 10;
-        Play.Click(Main + "/m_evtMaterialShopPanel/m_container/m_shopMaterialItemUISample(Clone)", "OnClickItemUI");
-        Play.Click(UI + "m_instaMaterialDetailPopUp", "OnClickBuy");
+        BuyTheFirstMaterial(Main + "/m_evtMaterialShopPanel", UI + "m_instaMaterialDetailPopUp");
         Assert.Equal(10, (int)insta.m_tokenPoints);
         Assert.Equal(1, (int)ManagerBase<GuildManager>.Instance.GetMaterial(insta.GetEventMaterialBoughtList()[0].m_matData.m_id).m_quantity);
-        Engine.Run(3f);
-        Play.Click(UI + "m_guildMaterialDiscoverPopUp", "OnClickClose");
-        Play.Click(UI + "m_instaMaterialDetailPopUp", "OnClickClose");
+        CloseTheMaterialPopUps(UI + "m_instaMaterialDetailPopUp", 3f);
 
         Play.Click(Main + "/m_eventBundleItemUI", "OnClickPurchase");
         Assert.True(Play.Shows(UI + "m_errorPopUp"));
         Assert.False((bool)insta.m_eventBundlePurchased);
         Play.NoErrors();
 
-        EndsWithTheLastChanceAndTheTokensForLightSeeds(save, Main, UI + "m_instaDressButtonUI", 10);
+        EndsWithTheLastChanceAndTheTokensForLightSeeds(save, Main, UI + "m_instaDressButtonUI", 10, 10);
     }
 
     [Fact]
@@ -121,43 +156,12 @@ public class Event2020Tests
         string save = EventTests.StartWithEvent("FOREST_DAY_2020", 10);
         const string Bird = "ForestDayBirdContainer/ForestDayBird(Clone)";
         const string Main = UI + "m_forestDayMainPopUp";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        EventTests.Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_forestDayIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_forestDayButtonUI"));
-        Assert.True(Play.Shows(UI + "m_forestDayIAPButtonUI"));
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtForestDayCollectAcorn, out mission);
-        EvtForestDayCollectAcorn forest = (EvtForestDayCollectAcorn)mission;
-        Assert.Equal(1, (int)forest.m_tokenPoints);
-        forest.m_spawnTokenTimes = forest.SpawnAdEveryTokenClaim - 1;
-        Engine.Run(16f);
-        Play.Click(Bird, "OnClick");
-        Assert.True(Play.Shows(UI + "m_forestDayAdsUI"));
-        Play.Click(UI + "m_forestDayAdsUI", "OnClickWatchAds");
-        Engine.Run(3f);
-        Play.Click(UI + "m_forestDayAdsUI", "OnClickOk");
-        Engine.Run(2f);
-        Assert.Equal(11, (int)forest.m_tokenPoints);
+        EvtForestDayCollectAcorn forest = TheBirdBringsTheEventAndTokens<EvtForestDayCollectAcorn>(EventMissionManager.EVENT_MISSION_TYPE.EvtForestDayCollectAcorn, Bird, "m_forestDay", true,
+            m => m.m_spawnTokenTimes = m.SpawnAdEveryTokenClaim - 1, 16f, 11);
 
-        Play.Click(UI + "m_forestDayButtonUI", "OnClick");
-        Engine.Run(3f);
-        Play.Click(Main, "OnClickContinue");
-        Play.Click(Main + "/m_dressSetItemUI", "OnClickBuyNow");
-        Play.Click(Main + "/m_dressSetItemUI", "OnClickBuyNow");
-        Assert.True(Play.Shows(UI + "m_notEnoughGemPopUp"));
-        Play.Click(UI + "m_notEnoughGemPopUp", "OnClickClose");
+        BuyNowWantsGems(UI + "m_forestDayButtonUI", Main, Main + "/m_dressSetItemUI", 3f);
         forest.m_tokenPoints = forest.DressSetTokenCost + forest.GetMiniChestPrice();
-        Play.Click(Main + "/m_dressSetItemUI", "OnClickClaim");
-        Engine.Run(5f);
-        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
-        Engine.Run(5f);
-        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
-        Assert.True(ManagerBase<AvatarManager>.Instance.IsOwnedDress(67, DressData.DRESS_TYPE.Head));
+        ClaimTheDressSet(Main + "/m_dressSetItemUI", 67, DressData.DRESS_TYPE.Head);
         Play.Click(Main + "/m_miniChestItemUI", "OnClickClaim");
         Assert.Equal(1, forest.m_miniChestBought);
         Assert.Equal(0, (int)forest.m_tokenPoints);
@@ -165,9 +169,7 @@ public class Event2020Tests
         Play.Click(UI + "m_chestDiscoverPopUp", "OnClickClose");
         Play.Click(Main, "OnClickClose");
 
-        Play.Click(UI + "m_forestDayIAPButtonUI", "OnClick");
-        Play.Click(UI + "m_forestDayIAPPopUp/m_bundle", "OnClickPurchase");
-        Assert.True(Play.Shows(UI + "m_errorPopUp"));
+        TheBundleFailsToBuy(UI + "m_forestDayIAPButtonUI", UI + "m_forestDayIAPPopUp/m_bundle");
         Assert.False((bool)forest.m_eventBundlePurchased);
         Play.NoErrors();
 
@@ -180,62 +182,26 @@ public class Event2020Tests
         string save = EventTests.StartWithEvent("EVMEVAN_DAY_2020", 10);
         const string Bird = "EvmevanDayBirdContainer/EvmevanDayBird(Clone)";
         const string Main = UI + "m_evmevanDayMainPopUp";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        EventTests.Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_evmevanDayIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_evmevanDayButtonUI"));
-        Assert.True(Play.Shows(UI + "m_evmevanDayIAPButtonUI"));
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtEvmevanDayCollectToken, out mission);
-        EvtEvmevanDayCollectToken evmevan = (EvtEvmevanDayCollectToken)mission;
-        Assert.Equal(1, (int)evmevan.m_tokenPoints);
-        evmevan.m_spawnTokenTimes = evmevan.SpawnAdEveryTokenClaim - 1;
-        Engine.Run(16f);
-        Play.Click(Bird, "OnClick");
-        Assert.True(Play.Shows(UI + "m_evmevanDayAdsUI"));
-        Play.Click(UI + "m_evmevanDayAdsUI", "OnClickWatchAds");
-        Engine.Run(3f);
-        Play.Click(UI + "m_evmevanDayAdsUI", "OnClickOk");
-        Engine.Run(2f);
-        Assert.Equal(11, (int)evmevan.m_tokenPoints);
+        EvtEvmevanDayCollectToken evmevan = TheBirdBringsTheEventAndTokens<EvtEvmevanDayCollectToken>(EventMissionManager.EVENT_MISSION_TYPE.EvtEvmevanDayCollectToken, Bird, "m_evmevanDay", true,
+            m => m.m_spawnTokenTimes = m.SpawnAdEveryTokenClaim - 1, 16f, 11);
 
-        Play.Click(UI + "m_evmevanDayButtonUI", "OnClick");
-        Engine.Run(3f);
-        Play.Click(Main, "OnClickContinue");
-        Play.Click(Main + "/m_dressSetItemUI", "OnClickBuyNow");
-        Play.Click(Main + "/m_dressSetItemUI", "OnClickBuyNow");
-        Assert.True(Play.Shows(UI + "m_notEnoughGemPopUp"));
-        Play.Click(UI + "m_notEnoughGemPopUp", "OnClickClose");
+        BuyNowWantsGems(UI + "m_evmevanDayButtonUI", Main, Main + "/m_dressSetItemUI", 3f);
         evmevan.m_tokenPoints = evmevan.DressSetTokenCost + evmevan.GetMiniChestPrice() + evmevan.EpicMaterialTokenPrice;
-        Play.Click(Main + "/m_dressSetItemUI", "OnClickClaim");
-        Engine.Run(5f);
-        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
-        Engine.Run(5f);
-        Play.Click(UI + "m_avatarRewardUI", "OnClickClose");
-        Assert.True(ManagerBase<AvatarManager>.Instance.IsOwnedDress(69, DressData.DRESS_TYPE.Head));
+        ClaimTheDressSet(Main + "/m_dressSetItemUI", 69, DressData.DRESS_TYPE.Head);
         Play.Click(Main + "/m_miniChestItemUI", "OnClickClaim");
         Assert.Equal(1, evmevan.m_miniChestBought);
         Engine.Run(10f);
         Play.Click(UI + "m_chestDiscoverPopUp", "OnClickClose");
 
-        Play.Click(Main + "/m_materialShop/m_container/m_shopMaterialItemUISample(Clone)", "OnClickItemUI");
-        Play.Click(UI + "m_evmevanDayMaterialDetailPopUp", "OnClickBuy");
+        BuyTheFirstMaterial(Main + "/m_materialShop", UI + "m_evmevanDayMaterialDetailPopUp");
         Assert.Equal(0, (int)evmevan.m_tokenPoints);
         int epic = MaterialDataSettings.Instance.GetMaterialByRarity(MaterialData.RARITY.Epic)[0].m_id;
         Assert.Equal(1, (int)ManagerBase<GuildManager>.Instance.GetMaterial(epic).m_quantity);
         Assert.Equal(evmevan.MaxEpicMaterialStockCount - 1, evmevan.GetRemainingMaterialCount(epic));
-        Engine.Run(3f);
-        Play.Click(UI + "m_guildMaterialDiscoverPopUp", "OnClickClose");
-        Play.Click(UI + "m_evmevanDayMaterialDetailPopUp", "OnClickClose");
+        CloseTheMaterialPopUps(UI + "m_evmevanDayMaterialDetailPopUp", 3f);
         Play.Click(Main, "OnClickClose");
 
-        Play.Click(UI + "m_evmevanDayIAPButtonUI", "OnClick");
-        Play.Click(UI + "m_evmevanDayIAPPopUp/m_bundle", "OnClickPurchase");
-        Assert.True(Play.Shows(UI + "m_errorPopUp"));
+        TheBundleFailsToBuy(UI + "m_evmevanDayIAPButtonUI", UI + "m_evmevanDayIAPPopUp/m_bundle");
         Assert.False((bool)evmevan.m_eventBundlePurchased);
         Play.NoErrors();
 
@@ -254,9 +220,7 @@ public class Event2020Tests
         Play.Click(Bird, "OnClick");
         Engine.Run(5f);
         Assert.True(Play.Shows(UI + "m_covidMaskButtonUI"));
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtFightCovid, out mission);
-        EvtFightCovid covid = (EvtFightCovid)mission;
+        EvtFightCovid covid = EventTests.Mission<EvtFightCovid>(EventMissionManager.EVENT_MISSION_TYPE.EvtFightCovid);
 
         WatchVendorRefreshAds(3);
         Play.Click(UI + "m_covidMaskButtonUI", "OnClick");

@@ -7,13 +7,18 @@ public class EventTests
 {
     const string UI = "StageManagerUI/";
 
-    // a player past the tutorial at the given stage, with the event on the server since yesterday: played for a week, then two days of last chance
-    internal static string StartWithEvent(string eventCode, int stage)
+    // a player past the tutorial at the given stage (and past the cottage where the test says so), with the event on the server since yesterday:
+    // played for a week, then two days of last chance
+    internal static string StartWithEvent(string eventCode, int stage, bool cottageFound = false)
     {
         string save = Play.NewSave();
         Play.StartPastTheTutorial(save);
         ParseServer.Add("GameEvent", new Dictionary<string, object> { { "eventCode", eventCode }, { "startDate", ParseServer.Now.AddDays(-1) }, { "graceDate", ParseServer.Now.AddDays(7) }, { "endDate", ParseServer.Now.AddDays(9) } });
         ManagerBase<PlayerManager>.Instance.m_progress = stage * 10;
+        if (cottageFound)
+        {
+            ManagerBase<TutorialManager>.Instance.m_cottageFound = true;
+        }
         SaveSystem.SaveGame(false);
         Play.Start(save, false);
         return save;
@@ -27,16 +32,63 @@ public class EventTests
         Engine.Step();
     }
 
-    // the game comes back after the event's grace date: closing its main popup shows the last chance, whose yes takes the event's buttons away
-    internal static void EndsWithTheLastChance(string save, string mainPopUp, string button, string iapButton)
+    // the event's bird stays away until the player reaches the next stage; then it brings the event: its intro, then its buttons
+    internal static void TheBirdBringsTheEvent(string bird, string intro, params string[] buttons)
+    {
+        Engine.Run(20f);
+        Assert.False(Play.Shows(bird));
+        Progress();
+        Play.Click(bird, "OnClick");
+        Engine.Run(3f);
+        Play.Click(intro, "OnClickPanel");
+        Engine.Run(5f);
+        foreach (string button in buttons)
+        {
+            Assert.True(Play.Shows(button));
+        }
+    }
+
+    // the event's mission
+    internal static T Mission<T>(EventMissionManager.EVENT_MISSION_TYPE type) where T : EventMission
+    {
+        EventMission mission;
+        ManagerBase<EventMissionManager>.Instance.GetEventMission(type, out mission);
+        return (T)mission;
+    }
+
+    // gems enough, the main popup's upgrade pressed, then its popup's upgrade twice
+    internal static void UpgradeTwiceForGems(string mainPopUp, string method, string upgradePopUp)
+    {
+        ManagerBase<PlayerManager>.Instance.AddGems(100);
+        Play.Click(mainPopUp, method);
+        Play.Click(upgradePopUp, "OnClickUpgrade");
+        Play.Click(upgradePopUp, "OnClickUpgrade");
+    }
+
+    // the game comes back after the event's grace date
+    internal static void BackAfterTheGraceDate(string save)
     {
         SaveSystem.SaveGame(false);
         ParseServer.ClockOffset = System.TimeSpan.FromDays(8);
         Play.Start(save, false);
+    }
+
+    // closing the event's main popup shows the last chance, whose yes takes the event's buttons away
+    internal static void TheLastChanceTakesAway(string mainPopUp, params string[] buttons)
+    {
         Play.Click(mainPopUp, "OnClickClose");
         Play.Click(UI + "m_eventLastChancePopUp", "OnClickYes");
-        Assert.False(Play.Shows(button));
-        Assert.False(Play.Shows(iapButton));
+        foreach (string button in buttons)
+        {
+            Assert.False(Play.Shows(button));
+        }
+    }
+
+    // the game comes back after the event's grace date: closing its main popup shows the last chance, whose yes takes the event's buttons away
+    internal static void EndsWithTheLastChance(string save, string mainPopUp, string button, string iapButton)
+    {
+        BackAfterTheGraceDate(save);
+        TheLastChanceTakesAway(mainPopUp, button, iapButton);
         Play.NoErrors();
     }
 
@@ -45,22 +97,12 @@ public class EventTests
     {
         string save = StartWithEvent("EASTER_2019", 10);
         const string Bird = "EasterBirdContainer/EasterBird(Clone)";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_easterIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_easterCollectEggButtonUI"));
-        Assert.True(Play.Shows(UI + "m_easterIAPButtonUI"));
+        TheBirdBringsTheEvent(Bird, UI + "m_easterIntroOverlay", UI + "m_easterCollectEggButtonUI", UI + "m_easterIAPButtonUI");
 
         Engine.Run(20f);
         Play.Click(Bird, "OnClick");
         Engine.Run(2f);
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtEasterCollectEggs, out mission);
-        EvtEasterCollectEgg easter = (EvtEasterCollectEgg)mission;
+        EvtEasterCollectEgg easter = Mission<EvtEasterCollectEgg>(EventMissionManager.EVENT_MISSION_TYPE.EvtEasterCollectEggs);
         Assert.Equal(2, (int)easter.m_collectedEggs);
 
         Play.Click(UI + "m_easterCollectEggButtonUI", "OnClick");
@@ -88,22 +130,12 @@ public class EventTests
     {
         string save = StartWithEvent("HALLOWEEN_2019", 10);
         const string Bat = "PumpkinBatContainer/HalloweenBat(Clone)";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bat));
-        Progress();
-        Play.Click(Bat, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_halloweenIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_halloweenButtonUI"));
-        Assert.True(Play.Shows(UI + "m_halloweenIAPButtonUI"));
+        TheBirdBringsTheEvent(Bat, UI + "m_halloweenIntroOverlay", UI + "m_halloweenButtonUI", UI + "m_halloweenIAPButtonUI");
 
         Engine.Run(20f);
         Play.Click(Bat, "OnClick");
         Engine.Run(2f);
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtHalloweenCollectPumpkin, out mission);
-        EvtHalloweenCollectPumpkin halloween = (EvtHalloweenCollectPumpkin)mission;
+        EvtHalloweenCollectPumpkin halloween = Mission<EvtHalloweenCollectPumpkin>(EventMissionManager.EVENT_MISSION_TYPE.EvtHalloweenCollectPumpkin);
         Assert.Equal(2, (int)halloween.m_collectedPumpkin);
 
         Play.Click(UI + "m_halloweenButtonUI", "OnClick");
@@ -131,22 +163,12 @@ public class EventTests
         string save = StartWithEvent("CNY_2020", 10);
         const string Rocket = "CnyFireRocketContainer/CnyFireRocket(Clone)";
         const string Main = UI + "m_cnyEventMainPopUp";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Rocket));
-        Progress();
-        Play.Click(Rocket, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_cnyIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_cnyButtonUI"));
-        Assert.True(Play.Shows(UI + "m_cnyIAPButtonUI"));
+        TheBirdBringsTheEvent(Rocket, UI + "m_cnyIntroOverlay", UI + "m_cnyButtonUI", UI + "m_cnyIAPButtonUI");
 
         Engine.Run(20f);
         Play.Click(Rocket, "OnClick");
         Engine.Run(2f);
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtCnyCollectPackets, out mission);
-        EvtCnyCollectPackets cny = (EvtCnyCollectPackets)mission;
+        EvtCnyCollectPackets cny = Mission<EvtCnyCollectPackets>(EventMissionManager.EVENT_MISSION_TYPE.EvtCnyCollectPackets);
         Assert.Equal(2, (int)cny.m_packetPoints);
 
         Play.Click(UI + "m_cnyButtonUI", "OnClick");
@@ -161,10 +183,7 @@ public class EventTests
         Assert.Equal(1, (int)cny.m_miniChestBought);
         Engine.Run(10f);
 
-        ManagerBase<PlayerManager>.Instance.AddGems(100);
-        Play.Click(Main, "OnClickUpgradeCookie");
-        Play.Click(UI + "m_cnyRocketUpgradePopUp", "OnClickUpgrade");
-        Play.Click(UI + "m_cnyRocketUpgradePopUp", "OnClickUpgrade");
+        UpgradeTwiceForGems(Main, "OnClickUpgradeCookie", UI + "m_cnyRocketUpgradePopUp");
         Assert.Equal(2, (int)cny.m_fireRocketLvl);
         Engine.Run(5f);
 
@@ -192,9 +211,7 @@ public class EventTests
         Engine.Run(5f);
         Assert.True(Play.Shows(UI + "m_christmasButtonUI"));
         Assert.True(Play.Shows(UI + "m_christmasIAPButtonUI"));
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtChristmasCollectCookie, out mission);
-        EvtChristmasCollectCookie christmas = (EvtChristmasCollectCookie)mission;
+        EvtChristmasCollectCookie christmas = Mission<EvtChristmasCollectCookie>(EventMissionManager.EVENT_MISSION_TYPE.EvtChristmasCollectCookie);
         Assert.Equal(1, (int)christmas.m_cookiePoints);
 
         Play.Click(UI + "m_christmasButtonUI", "OnClick");
@@ -209,10 +226,7 @@ public class EventTests
         Assert.Equal(1, (int)christmas.m_miniChestBought);
         Engine.Run(10f);
 
-        ManagerBase<PlayerManager>.Instance.AddGems(100);
-        Play.Click(Main, "OnClickUpgradeCookie");
-        Play.Click(UI + "m_christmasCookieUpgradePopUp", "OnClickUpgrade");
-        Play.Click(UI + "m_christmasCookieUpgradePopUp", "OnClickUpgrade");
+        UpgradeTwiceForGems(Main, "OnClickUpgradeCookie", UI + "m_christmasCookieUpgradePopUp");
         Assert.Equal(2, (int)christmas.m_cookieLvl);
         Engine.Run(5f);
 
@@ -231,18 +245,8 @@ public class EventTests
         string save = StartWithEvent("RIO_CARNIVAL_2019", 10);
         const string Bird = "RioCarnivalBirdContainer/RioBird(Clone)";
         const string Main = UI + "m_rioCarnivalMainPopUp";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_rioCarnivalIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_rioCarnivalButtonUI"));
-        Assert.True(Play.Shows(UI + "m_rioCarnivalIAPButtonUI"));
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtRioCarnivalCollectFeathers, out mission);
-        EvtRioCarnival rio = (EvtRioCarnival)mission;
+        TheBirdBringsTheEvent(Bird, UI + "m_rioCarnivalIntroOverlay", UI + "m_rioCarnivalButtonUI", UI + "m_rioCarnivalIAPButtonUI");
+        EvtRioCarnival rio = Mission<EvtRioCarnival>(EventMissionManager.EVENT_MISSION_TYPE.EvtRioCarnivalCollectFeathers);
         Assert.Equal(1, (int)rio.m_featherPoints);
 
         Play.Click(UI + "m_rioCarnivalButtonUI", "OnClick");
@@ -257,10 +261,7 @@ public class EventTests
         Assert.Equal(0, (int)rio.m_featherPoints);
         Engine.Run(10f);
 
-        ManagerBase<PlayerManager>.Instance.AddGems(100);
-        Play.Click(Main, "OnClickUpgradeRioBird");
-        Play.Click(UI + "m_rioBirdUpgradePopUp", "OnClickUpgrade");
-        Play.Click(UI + "m_rioBirdUpgradePopUp", "OnClickUpgrade");
+        UpgradeTwiceForGems(Main, "OnClickUpgradeRioBird", UI + "m_rioBirdUpgradePopUp");
         Assert.Equal(2, (int)rio.m_rioBirdLvl);
         Engine.Run(5f);
 
@@ -279,22 +280,12 @@ public class EventTests
         string save = StartWithEvent("RAMADAN_2019", 10);
         const string Bird = "RamadanBirdContainer/RamadanBird(Clone)";
         const string Main = UI + "m_ramadanMainPopUp";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_ramadanIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_ramadanEventButtonUI"));
-        Assert.True(Play.Shows(UI + "m_ramadanIAPButtonUI"));
+        TheBirdBringsTheEvent(Bird, UI + "m_ramadanIntroOverlay", UI + "m_ramadanEventButtonUI", UI + "m_ramadanIAPButtonUI");
 
         Engine.Run(20f);
         Play.Click(Bird, "OnClick");
         Engine.Run(2f);
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtRamadanCollectStars, out mission);
-        EvtRamadanCollectStars ramadan = (EvtRamadanCollectStars)mission;
+        EvtRamadanCollectStars ramadan = Mission<EvtRamadanCollectStars>(EventMissionManager.EVENT_MISSION_TYPE.EvtRamadanCollectStars);
         Assert.Equal(2, (int)ramadan.m_collectedStars);
 
         Play.Click(UI + "m_ramadanEventButtonUI", "OnClick");
@@ -323,22 +314,12 @@ public class EventTests
         string save = StartWithEvent("MID_AUTUMN_2019", 10);
         const string Bird = "MidAutumnBirdContainer/MidAutumnBird(Clone)";
         const string Main = UI + "m_midAutumnMainPopUp";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_midAutumnIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_midAutumnEventButtonUI"));
-        Assert.True(Play.Shows(UI + "m_midAutumnIAPButtonUI"));
+        TheBirdBringsTheEvent(Bird, UI + "m_midAutumnIntroOverlay", UI + "m_midAutumnEventButtonUI", UI + "m_midAutumnIAPButtonUI");
 
         Engine.Run(20f);
         Play.Click(Bird, "OnClick");
         Engine.Run(2f);
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtMidAutumnCollectMooncake, out mission);
-        EvtMidAutumnCollectMooncake midAutumn = (EvtMidAutumnCollectMooncake)mission;
+        EvtMidAutumnCollectMooncake midAutumn = Mission<EvtMidAutumnCollectMooncake>(EventMissionManager.EVENT_MISSION_TYPE.EvtMidAutumnCollectMooncake);
         Assert.Equal(2, (int)midAutumn.m_collectedPoints);
 
         Play.Click(UI + "m_midAutumnEventButtonUI", "OnClick");
@@ -367,22 +348,12 @@ public class EventTests
         string save = StartWithEvent("THANKS_GIVING_2019", 10);
         const string Bird = "ThanksGivingBirdContainer/ThanksGivingBird(Clone)";
         const string Main = UI + "m_thanksGivingMainPopUp";
-        Engine.Run(20f);
-        Assert.False(Play.Shows(Bird));
-        Progress();
-        Play.Click(Bird, "OnClick");
-        Engine.Run(3f);
-        Play.Click(UI + "m_thanksGivingIntroOverlay", "OnClickPanel");
-        Engine.Run(5f);
-        Assert.True(Play.Shows(UI + "m_thanksGivingButtonUI"));
-        Assert.True(Play.Shows(UI + "m_thanksGivingIAPButtonUI"));
+        TheBirdBringsTheEvent(Bird, UI + "m_thanksGivingIntroOverlay", UI + "m_thanksGivingButtonUI", UI + "m_thanksGivingIAPButtonUI");
 
         Engine.Run(20f);
         Play.Click(Bird, "OnClick");
         Engine.Run(2f);
-        EventMission mission;
-        ManagerBase<EventMissionManager>.Instance.GetEventMission(EventMissionManager.EVENT_MISSION_TYPE.EvtThanksGivingCollectStar, out mission);
-        EvtThanksGivingCollectStar thanksGiving = (EvtThanksGivingCollectStar)mission;
+        EvtThanksGivingCollectStar thanksGiving = Mission<EvtThanksGivingCollectStar>(EventMissionManager.EVENT_MISSION_TYPE.EvtThanksGivingCollectStar);
         Assert.Equal(2, (int)thanksGiving.m_collectedPoints);
 
         Play.Click(UI + "m_thanksGivingButtonUI", "OnClick");

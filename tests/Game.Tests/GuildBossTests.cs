@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Parse;
 using UnityEngine;
@@ -10,33 +9,20 @@ public class GuildBossTests
 {
     private const string UI = "StageManagerUI";
 
-    // the server's data file: the guild configs (a 5 s fight, an hour's cooldown) and a guild whose leader has already hit its boss
-    private const string SERVER = @"{
- ""GuildConfig"": [ { ""guildCreateCost"": 500, ""guildCreateReward"": 50, ""guildJoinReward"": 20, ""guildMaxLevel"": 10, ""guildMaxAffection"": 5,
-   ""guildMaxFightAgainToken"": 3, ""guildAffectionRefreshTime"": 3600, ""guildAffectionReward"": 5, ""guildLeavePenaltyTime"": 86400,
-   ""guildBossRespawnTime"": 86400, ""guildBossFightCooldown"": 3600, ""guildFightAgainBaseCost"": 20, ""guildBossFightTime"": 5,
-   ""guildChatUpdateTime"": 10, ""guildChatLimit"": 50, ""guildBossMaxHealth"": 100000 } ],
- ""Guild"": [ { ""objectId"": ""lanterns"", ""guildName"": ""Lantern Keepers"", ""greeting"": ""Everyone is welcome!"", ""inviteType"": 0, ""emblemData"": ""[1,1,1,1]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" } ],
- ""GuildMember"": [ { ""objectId"": ""mira"", ""guildId"": ""lanterns"", ""userId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1, ""petDamage"": 120, ""guildBossDamage"": 5000 } ]
-}";
+    // the server's rows: a guild whose leader has already hit its boss (the guild configs' fight lasting 5 s, its cooldown an hour)
+    private const string SERVER = @"
+ ""Guild"": [ " + GuildTests.LANTERNS + @" ],
+ ""GuildMember"": [ { ""objectId"": ""mira"", ""guildId"": ""lanterns"", ""userId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1, ""petDamage"": 120, ""guildBossDamage"": 5000 } ]";
 
     [Fact]
     public void FightTheBossTapItFightAgainForGemsKillItAndClaimTheChest()
     {
-        string save = Play.NewSave();
-        Directory.CreateDirectory(save);
-        File.WriteAllText(Path.Combine(save, "server.json"), SERVER);
+        string save = GuildTests.SaveWithServer(SERVER, bossFightTime: 5);
         Play.StartPastTheTutorial(save);
-        ParseServer.Add("GuildMember", new Dictionary<string, object>
-        {
-            { "objectId", "anya" }, { "guildId", "lanterns" }, { "userId", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "memberName", "Anya" }, { "positionType", 1 },
-            { "dateJoined", ParseServer.Now }, { "lastActive", ParseServer.Now }, { "dressSkin", "[1,1]" }, { "petSkin", 1 }
-        });
-        Play.Start(save, false);
+        GuildTests.JoinAndRestart(save, "lanterns", 1, new Dictionary<string, object> { { "objectId", "anya" } });
         ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
         // past the guild's own tutorial (its fight never reaches the server), and a guild dress already crafted
-        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
-        tutorial.m_guildBossAttacks = tutorial.m_introLightSeedPool = tutorial.m_introGuildAffection = true;
+        GuildTests.PastTheGuildsTutorial();
         GuildManager guild = ManagerBase<GuildManager>.Instance;
         guild.m_firstTimeCraft = true;
         GuildBossManager boss = ManagerBase<GuildBossManager>.Instance;

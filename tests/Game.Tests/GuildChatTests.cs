@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Parse;
 using UnityEngine;
@@ -14,12 +13,8 @@ public class GuildChatTests
     private const string PAGE = MAIN + "/m_guildDefaultPage";
     private const string CHAT = UI + "/m_guildChatPopUp";
 
-    // the guild configs, three guilds with their trophies, Mira leading the Lantern Keepers, and the guild's first chat line
-    private const string SERVER = @"{
- ""GuildConfig"": [ { ""guildCreateCost"": 500, ""guildCreateReward"": 50, ""guildJoinReward"": 20, ""guildMaxLevel"": 10, ""guildMaxAffection"": 5,
-   ""guildMaxFightAgainToken"": 3, ""guildAffectionRefreshTime"": 3600, ""guildAffectionReward"": 5, ""guildLeavePenaltyTime"": 86400,
-   ""guildBossRespawnTime"": 86400, ""guildBossFightCooldown"": 3600, ""guildFightAgainBaseCost"": 20, ""guildBossFightTime"": 30,
-   ""guildChatUpdateTime"": 10, ""guildChatLimit"": 50, ""guildBossMaxHealth"": 100000 } ],
+    // the server's rows: three guilds with their trophies, Mira leading the Lantern Keepers, and the guild's first chat line
+    private const string SERVER = @"
  ""Guild"": [
    { ""objectId"": ""lanterns"", ""guildName"": ""Lantern Keepers"", ""greeting"": ""Everyone is welcome!"", ""inviteType"": 0, ""emblemData"": ""[1,1,1,1]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"", ""guildTrophyCount"": 4 },
    { ""objectId"": ""moonlit"", ""guildName"": ""Moonlit Grove"", ""greeting"": ""Ask and we will see."", ""inviteType"": 1, ""emblemData"": ""[2,2,2,2]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"", ""guildTrophyCount"": 9 },
@@ -27,36 +22,22 @@ public class GuildChatTests
  ""GuildMember"": [
    { ""objectId"": ""mira"", ""guildId"": ""lanterns"", ""userId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1, ""firstTime"": false } ],
  ""GuildChat"": [
-   { ""guildId"": ""lanterns"", ""memberId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""chatType"": 1, ""text"": ""Welcome, Anya!"" } ]
-}";
+   { ""guildId"": ""lanterns"", ""memberId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""chatType"": 1, ""text"": ""Welcome, Anya!"" } ]";
 
     // a player past the guild's own tutorial, in the Lantern Keepers at that position (0 leader, 1 member), the game restarted
     private static void StartInTheGuild(int positionType, Dictionary<string, object> extra = null)
     {
-        string save = Play.NewSave();
-        Directory.CreateDirectory(save);
-        File.WriteAllText(Path.Combine(save, "server.json"), SERVER);
-        Play.StartPastTheTutorial(save);
-        ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
-        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
-        tutorial.m_guildBossAttacks = tutorial.m_introLightSeedPool = tutorial.m_introGuildAffection = true;
-        SaveSystem.SaveGame(false);
+        string save = GuildTests.SaveWithServer(SERVER);
+        GuildTests.PastTheFirstPrestige(save, pastTheGuildsTutorial: true);
         if (positionType == 0)
         {
             ParseServer.Objects("GuildMember").Single(m => Equals(m["objectId"], "mira"))["positionType"] = 1L;
         }
-        var member = new Dictionary<string, object>
-        {
-            { "objectId", "anya" }, { "guildId", "lanterns" }, { "userId", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "memberName", "Anya" },
-            { "positionType", positionType }, { "dateJoined", ParseServer.Now }, { "lastActive", ParseServer.Now.AddDays(-3) }, { "dressSkin", "[1,1]" },
-            { "petSkin", 1 }, { "firstTime", false }
-        };
-        foreach (var pair in extra ?? new Dictionary<string, object>())
-        {
-            member[pair.Key] = pair.Value;
-        }
-        ParseServer.Add("GuildMember", member);
-        Play.Start(save, false);
+        Dictionary<string, object> member = extra ?? new Dictionary<string, object>();
+        member["objectId"] = "anya";
+        member["lastActive"] = ParseServer.Now.AddDays(-3);
+        member["firstTime"] = false;
+        GuildTests.JoinAndRestart(save, "lanterns", positionType, member);
         Play.Click(UI + "/m_guildButtonUI");
         Engine.Run(1f);
         Assert.True(Play.Shows(PAGE));

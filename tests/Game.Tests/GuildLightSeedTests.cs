@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Parse;
 using Xunit;
@@ -11,40 +10,22 @@ public class GuildLightSeedTests
     private const string MAIN = UI + "/m_guildMainUI";
     private const string AFFECTION = UI + "/m_guildAffectionPopUp/m_container/m_guildAffectionItemUISample(Clone)";
 
-    // the server's data file: the guild configs and a guild led by Mira
-    private const string SERVER = @"{
- ""GuildConfig"": [ { ""guildCreateCost"": 500, ""guildCreateReward"": 50, ""guildJoinReward"": 20, ""guildMaxLevel"": 10, ""guildMaxAffection"": 5,
-   ""guildMaxFightAgainToken"": 3, ""guildAffectionRefreshTime"": 3600, ""guildAffectionReward"": 5, ""guildLeavePenaltyTime"": 86400,
-   ""guildBossRespawnTime"": 86400, ""guildBossFightCooldown"": 3600, ""guildFightAgainBaseCost"": 20, ""guildBossFightTime"": 30,
-   ""guildChatUpdateTime"": 10, ""guildChatLimit"": 50, ""guildBossMaxHealth"": 100000 } ],
- ""Guild"": [
-   { ""objectId"": ""lanterns"", ""guildName"": ""Lantern Keepers"", ""greeting"": ""Everyone is welcome!"", ""inviteType"": 0, ""emblemData"": ""[1,1,1,1]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" } ],
+    // the server's rows: a guild led by Mira
+    private const string SERVER = @"
+ ""Guild"": [ " + GuildTests.LANTERNS + @" ],
  ""GuildMember"": [
-   { ""objectId"": ""mira"", ""guildId"": ""lanterns"", ""userId"": ""mira-user"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1, ""level"": 1, ""totalExpPoints"": 99 } ]
-}";
+   { ""objectId"": ""mira"", ""guildId"": ""lanterns"", ""userId"": ""mira-user"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1, ""level"": 1, ""totalExpPoints"": 99 } ]";
 
     // a signed-in player past the first prestige, a member of Mira's guild: the store's row for it as the test gives it
     private static Dictionary<string, object> StartInTheGuild(Dictionary<string, object> fields)
     {
-        string save = Play.NewSave();
-        Directory.CreateDirectory(save);
-        File.WriteAllText(Path.Combine(save, "server.json"), SERVER);
-        Play.StartPastTheTutorial(save);
-        ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
-        SaveSystem.SaveGame(false);
-        fields["guildId"] = "lanterns";
-        fields["userId"] = MonoSingleton<CloudSaveManager>.Instance.UserId;
-        fields["memberName"] = "Anya";
-        fields["positionType"] = 1;
-        fields["dateJoined"] = fields["lastActive"] = ParseServer.Now;
-        fields["dressSkin"] = "[1,1]";
-        fields["petSkin"] = 1;
-        Dictionary<string, object> row = ParseServer.Add("GuildMember", fields);
-        Play.Start(save, false);
+        string save = GuildTests.SaveWithServer(SERVER);
+        GuildTests.PastTheFirstPrestige(save);
+        Dictionary<string, object> row = GuildTests.JoinAndRestart(save, "lanterns", 1, fields);
         // the guild's own tutorial is over
+        GuildTests.PastTheGuildsTutorial();
         TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
         tutorial.m_introGuildLightSeed = tutorial.m_introGuildFirstTime = tutorial.m_introJoinGuild = true;
-        tutorial.m_guildBossAttacks = tutorial.m_introLightSeedPool = tutorial.m_introGuildAffection = true;
         return row;
     }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Parse;
 using Xunit;
@@ -14,46 +13,26 @@ public class GuildMemberTests
     private const string MEMBER_ITEM = MEMBERS + "/m_container/m_guildMemberItemUISample(Clone)";
     private const string PROMPT = UI + "/m_guildPromptPopUp";
 
-    // the server's data file: the guild configs, an open guild, and the approving guild "cove" whose leader the player becomes where a test says so,
+    // the server's rows: an open guild, and the approving guild "cove" whose leader the player becomes where a test says so,
     // with two members and two players asking to join
-    private const string SERVER = @"{
- ""GuildConfig"": [ { ""guildCreateCost"": 500, ""guildCreateReward"": 50, ""guildJoinReward"": 20, ""guildMaxLevel"": 10, ""guildMaxAffection"": 5,
-   ""guildMaxFightAgainToken"": 3, ""guildAffectionRefreshTime"": 3600, ""guildAffectionReward"": 5, ""guildLeavePenaltyTime"": 86400,
-   ""guildBossRespawnTime"": 86400, ""guildBossFightCooldown"": 3600, ""guildFightAgainBaseCost"": 20, ""guildBossFightTime"": 30,
-   ""guildChatUpdateTime"": 10, ""guildChatLimit"": 50, ""guildBossMaxHealth"": 100000 } ],
+    private const string SERVER = @"
  ""Guild"": [
-   { ""objectId"": ""lanterns"", ""guildName"": ""Lantern Keepers"", ""greeting"": ""Everyone is welcome!"", ""inviteType"": 0, ""emblemData"": ""[1,1,1,1]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" },
+   " + GuildTests.LANTERNS + @",
    { ""objectId"": ""cove"", ""guildName"": ""Turtle Cove"", ""greeting"": ""Ask first."", ""inviteType"": 1, ""emblemData"": ""[2,2,2,2]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" } ],
  ""GuildMember"": [
-   { ""guildId"": ""lanterns"", ""userId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 },
+   " + GuildTests.MIRA + @",
    { ""guildId"": ""cove"", ""userId"": ""oren"", ""memberName"": ""Oren"", ""positionType"": 1, ""dateJoined"": ""2026-11-02T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 },
    { ""guildId"": ""cove"", ""userId"": ""lia"", ""memberName"": ""Lia"", ""positionType"": 1, ""dateJoined"": ""2026-11-03T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 } ],
  ""GuildRequest"": [
    { ""guildId"": ""cove"", ""userId"": ""kai"", ""memberName"": ""Kai"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 },
-   { ""guildId"": ""cove"", ""userId"": ""zoe"", ""memberName"": ""Zoe"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 } ]
-}";
-
-    private static string SaveWithGuilds()
-    {
-        string save = Play.NewSave();
-        Directory.CreateDirectory(save);
-        File.WriteAllText(Path.Combine(save, "server.json"), SERVER);
-        return save;
-    }
+   { ""guildId"": ""cove"", ""userId"": ""zoe"", ""memberName"": ""Zoe"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 } ]";
 
     // the player leads "cove" (joined first) and opens its main page
     private static GuildManager OpenTheCoveAsItsLeader()
     {
-        string save = SaveWithGuilds();
-        Play.StartPastTheTutorial(save);
-        ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
-        SaveSystem.SaveGame(false);
-        ParseServer.Add("GuildMember", new Dictionary<string, object>
-        {
-            { "guildId", "cove" }, { "userId", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "memberName", "Anya" }, { "positionType", 0 },
-            { "dateJoined", "2026-11-01T10:00:00Z" }, { "lastActive", ParseServer.Now }, { "dressSkin", "[1,1]" }, { "petSkin", 1 }, { "firstTime", false }
-        });
-        Play.Start(save, false);
+        string save = GuildTests.SaveWithServer(SERVER);
+        GuildTests.PastTheFirstPrestige(save);
+        GuildTests.JoinAndRestart(save, "cove", 0, new Dictionary<string, object> { { "dateJoined", "2026-11-01T10:00:00Z" }, { "firstTime", false } });
         Play.Click(UI + "/m_guildButtonUI");
         return ManagerBase<GuildManager>.Instance;
     }
@@ -66,7 +45,7 @@ public class GuildMemberTests
     [Fact]
     public void CreateAGuildForGemsThenNameItGreetAndPickItsEmblemATakenNameIsRefused()
     {
-        Play.StartPastTheTutorial(SaveWithGuilds());
+        Play.StartPastTheTutorial(GuildTests.SaveWithServer(SERVER));
         ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
         ManagerBase<PlayerManager>.Instance.AddGems(600, false);
         int gems = ManagerBase<PlayerManager>.Instance.m_gem;

@@ -11,32 +11,74 @@ public class GuildTests
     private const string MAIN = UI + "/m_guildMainUI";
     private const string SEARCH = UI + "/m_guildSearchUI";
 
-    // the server's data file: the guild configs and two guilds, one that takes anyone and one whose leader approves requests
-    private const string SERVER = @"{
- ""GuildConfig"": [ { ""guildCreateCost"": 500, ""guildCreateReward"": 50, ""guildJoinReward"": 20, ""guildMaxLevel"": 10, ""guildMaxAffection"": 5,
-   ""guildMaxFightAgainToken"": 3, ""guildAffectionRefreshTime"": 3600, ""guildAffectionReward"": 5, ""guildLeavePenaltyTime"": 86400,
-   ""guildBossRespawnTime"": 86400, ""guildBossFightCooldown"": 3600, ""guildFightAgainBaseCost"": 20, ""guildBossFightTime"": 30,
-   ""guildChatUpdateTime"": 10, ""guildChatLimit"": 50, ""guildBossMaxHealth"": 100000 } ],
+    // the open guild the players of the guild tests meet, and its member Mira
+    internal const string LANTERNS = @"{ ""objectId"": ""lanterns"", ""guildName"": ""Lantern Keepers"", ""greeting"": ""Everyone is welcome!"", ""inviteType"": 0, ""emblemData"": ""[1,1,1,1]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" }";
+    internal const string MIRA = @"{ ""guildId"": ""lanterns"", ""userId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 }";
+
+    // the server's rows: two guilds, one that takes anyone and one whose leader approves requests
+    private const string SERVER = @"
  ""Guild"": [
-   { ""objectId"": ""lanterns"", ""guildName"": ""Lantern Keepers"", ""greeting"": ""Everyone is welcome!"", ""inviteType"": 0, ""emblemData"": ""[1,1,1,1]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" },
+   " + LANTERNS + @",
    { ""objectId"": ""moonlit"", ""guildName"": ""Moonlit Grove"", ""greeting"": ""Ask and we will see."", ""inviteType"": 1, ""emblemData"": ""[2,2,2,2]"", ""guildActive"": true, ""lastActive"": ""2026-12-01T10:00:00Z"" } ],
  ""GuildMember"": [
-   { ""guildId"": ""lanterns"", ""userId"": ""mira"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 },
-   { ""guildId"": ""moonlit"", ""userId"": ""oren"", ""memberName"": ""Oren"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 } ]
-}";
+   " + MIRA + @",
+   { ""guildId"": ""moonlit"", ""userId"": ""oren"", ""memberName"": ""Oren"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1 } ]";
 
-    private static string SaveWithGuilds()
+    // a new save whose server data file holds the guild configs (the guild boss's fight lasting that many seconds) and the test's rows
+    internal static string SaveWithServer(string rows, int bossFightTime = 30)
     {
         string save = Play.NewSave();
         Directory.CreateDirectory(save);
-        File.WriteAllText(Path.Combine(save, "server.json"), SERVER);
+        File.WriteAllText(Path.Combine(save, "server.json"), @"{
+ ""GuildConfig"": [ { ""guildCreateCost"": 500, ""guildCreateReward"": 50, ""guildJoinReward"": 20, ""guildMaxLevel"": 10, ""guildMaxAffection"": 5,
+   ""guildMaxFightAgainToken"": 3, ""guildAffectionRefreshTime"": 3600, ""guildAffectionReward"": 5, ""guildLeavePenaltyTime"": 86400,
+   ""guildBossRespawnTime"": 86400, ""guildBossFightCooldown"": 3600, ""guildFightAgainBaseCost"": 20, ""guildBossFightTime"": " + bossFightTime + @",
+   ""guildChatUpdateTime"": 10, ""guildChatLimit"": 50, ""guildBossMaxHealth"": 100000 } ]," + rows + @"
+}");
         return save;
+    }
+
+    // the save's signed-in player past the tutorial and the first prestige (and past the guild's own tutorial where the test says so), saved so
+    internal static void PastTheFirstPrestige(string save, bool pastTheGuildsTutorial = false)
+    {
+        Play.StartPastTheTutorial(save);
+        ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
+        if (pastTheGuildsTutorial)
+        {
+            PastTheGuildsTutorial();
+        }
+        SaveSystem.SaveGame(false);
+    }
+
+    // the guild's own tutorial is over: its boss's attacks, its light seed pool, its affection
+    internal static void PastTheGuildsTutorial()
+    {
+        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
+        tutorial.m_guildBossAttacks = tutorial.m_introLightSeedPool = tutorial.m_introGuildAffection = true;
+    }
+
+    // the signed-in player joins that guild at that position (0 leader, 1 member) and the game restarts: the store's row for it, Anya's with the test's fields over them
+    internal static Dictionary<string, object> JoinAndRestart(string save, string guildId, int positionType, Dictionary<string, object> fields = null)
+    {
+        DateTime now = ParseServer.Now;
+        var member = new Dictionary<string, object>
+        {
+            { "guildId", guildId }, { "userId", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "memberName", "Anya" }, { "positionType", positionType },
+            { "dateJoined", now }, { "lastActive", now }, { "dressSkin", "[1,1]" }, { "petSkin", 1 }
+        };
+        foreach (var pair in fields ?? new Dictionary<string, object>())
+        {
+            member[pair.Key] = pair.Value;
+        }
+        Dictionary<string, object> row = ParseServer.Add("GuildMember", member);
+        Play.Start(save, false);
+        return row;
     }
 
     [Fact]
     public void TheGuildButtonOpensTheUnlockPageNoInternetAccountSyncSearchMainPageOrPenalty()
     {
-        string save = SaveWithGuilds();
+        string save = SaveWithServer(SERVER);
         Environment.SetEnvironmentVariable("GAME_OFFLINE", "1");
         try
         {
@@ -67,12 +109,7 @@ public class GuildTests
         Play.Click(SEARCH, "OnClickClose");
 
         // a member of a guild: its main page
-        ParseServer.Add("GuildMember", new Dictionary<string, object>
-        {
-            { "guildId", "lanterns" }, { "userId", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "memberName", "Anya" }, { "positionType", 1 },
-            { "dateJoined", ParseServer.Now }, { "lastActive", ParseServer.Now }, { "dressSkin", "[1,1]" }, { "petSkin", 1 }
-        });
-        Play.Start(save, false);
+        JoinAndRestart(save, "lanterns", 1);
         Play.Click(UI + "/m_guildButtonUI");
         Assert.True(Play.Shows(MAIN + "/m_guildDefaultPage"));
         Assert.Equal("Lantern Keepers", ManagerBase<GuildManager>.Instance.GuildName);
@@ -90,7 +127,7 @@ public class GuildTests
     [Fact]
     public void SearchPreviewAskToJoinAnApprovingGuildAndJoinAnOpenOne()
     {
-        Play.StartPastTheTutorial(SaveWithGuilds());
+        Play.StartPastTheTutorial(SaveWithServer(SERVER));
         ManagerBase<PlayerManager>.Instance.m_prestigeLevel = 1;
         GuildManager guild = ManagerBase<GuildManager>.Instance;
         Play.Click(UI + "/m_guildButtonUI");
