@@ -47,17 +47,15 @@ namespace Parse
                 if (health > 0 && health <= damage)
                 {
                     bossChanges["bossKillCount"] = Number(boss, "bossKillCount") + 1;
-                    bossChanges["nextSpawnDate"] = ParseServer.Now.AddSeconds(Convert.ToDouble(ParseServer.Objects("GuildConfig").First()["guildBossRespawnTime"]));
+                    bossChanges["nextSpawnDate"] = ParseServer.Now.AddSeconds(Convert.ToDouble(GuildCloudCode.Config("guildBossRespawnTime")));
                     ParseServer.Save("Guild", guildId, new Dictionary<string, object> { { "guildTrophyCount", Number(guild, "guildTrophyCount") + 1 } });
-                    foreach (Dictionary<string, object> fighter in Members(guildId).Where(m => Number(m, "guildBossDamage") > 0).ToList())
+                    foreach (Dictionary<string, object> fighter in GuildCloudCode.Members(guildId).Where(m => Number(m, "guildBossDamage") > 0).ToList())
                     {
                         ParseServer.Save("GuildMember", (string)fighter["objectId"], new Dictionary<string, object> { { "claimReward", false } });
                     }
                 }
                 ParseServer.Save("GuildBoss", (string)boss["objectId"], bossChanges);
-                var guildResult = new Dictionary<string, object>(guild);
-                guildResult["memberCount"] = Members(guildId).Count();
-                return JsonConvert.SerializeObject(new List<object> { guildResult, boss, member });
+                return JsonConvert.SerializeObject(new List<object> { GuildCloudCode.Guild(guild), boss, member });
             });
             ParseServer.RegisterFunction("getMemberInCombat", p =>
             {
@@ -66,7 +64,7 @@ namespace Parse
             // the guild's members by their damage to the boss, the most first
             ParseServer.RegisterFunction("getMemberRanking", p =>
             {
-                return JsonConvert.SerializeObject(Members((string)CloudCode.Decrypt(p)["guildId"])
+                return JsonConvert.SerializeObject(GuildCloudCode.Members((string)CloudCode.Decrypt(p)["guildId"])
                     .OrderByDescending(m => Number(m, "guildBossDamage"))
                     .Select(m => new Dictionary<string, object> { { "objectId", m["objectId"] }, { "memberName", m["memberName"] }, { "guildBossDamage", Number(m, "guildBossDamage") } }));
             });
@@ -82,20 +80,15 @@ namespace Parse
                 {
                     throw new ParseException(ParseException.ErrorCode.ScriptFailed, "No reward to claim");
                 }
-                Dictionary<string, object> member = ParseServer.Objects("GuildMember").Find(m => Equals(m["userId"], values["userId"]));
+                Dictionary<string, object> member = GuildCloudCode.MemberOf((string)values["userId"]);
                 ParseServer.Save("GuildMember", (string)member["objectId"], new Dictionary<string, object> { { "claimReward", true } });
                 return JsonConvert.SerializeObject(new Dictionary<string, object> { { "id", 1 } });
             });
         }
 
-        private static IEnumerable<Dictionary<string, object>> Members(string guildId)
-        {
-            return ParseServer.Objects("GuildMember").Where(m => Equals(m["guildId"], guildId));
-        }
-
         private static Dictionary<string, object> Member(string guildId, string memberId)
         {
-            Dictionary<string, object> member = Members(guildId).FirstOrDefault(m => Equals(m["objectId"], memberId));
+            Dictionary<string, object> member = GuildCloudCode.Members(guildId).FirstOrDefault(m => Equals(m["objectId"], memberId));
             if (member == null)
             {
                 throw new ParseException(ParseException.ErrorCode.ScriptFailed, "Not a member of this guild");
@@ -105,7 +98,7 @@ namespace Parse
 
         private static bool RewardWaits(Dictionary<string, object> values)
         {
-            Dictionary<string, object> member = ParseServer.Objects("GuildMember").Find(m => Equals(m["userId"], values["userId"]));
+            Dictionary<string, object> member = GuildCloudCode.MemberOf((string)values["userId"]);
             return member != null && Equals(member["guildId"], values["guildId"]) && Equals(member.GetValueOrDefault("claimReward"), false);
         }
 

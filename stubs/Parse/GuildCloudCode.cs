@@ -136,11 +136,7 @@ namespace Parse
                     requested.AddRange(RequestsOf(userId));
                     return JsonConvert.SerializeObject(requested);
                 }
-                AddMember((string)guild["objectId"], 1, values);
-                ParseServer.Objects("GuildRequest").RemoveAll(r => Equals(r["userId"], userId));
-                var result = new List<object> { Id(1) };
-                result.AddRange(GuildWithMembers((string)guild["objectId"]));
-                return JsonConvert.SerializeObject(result);
+                return Join((string)guild["objectId"], values);
             });
             // the leaver's row goes; a leader who leaves others behind passes the lead to the longest-serving of them; the last one closes the guild
             ParseServer.RegisterFunction("leaveGuild", p =>
@@ -170,7 +166,7 @@ namespace Parse
                 return JsonConvert.SerializeObject(BossOf((string)CloudCode.Decrypt(p)["guildId"]));
             });
 
-            // g2: the leader's edit (name, greeting, emblem, invitation; a guild becomes active and searchable once edited), kicking, passing the lead
+            // the leader's edit (name, greeting, emblem, invitation; a guild becomes active and searchable once edited), kicking, passing the lead
             // and the join requests. A name is taken when another guild bears it (any case). reloadRequest is not answered: nothing in the game calls it.
             ParseServer.RegisterFunction("editGuild", p =>
             {
@@ -233,11 +229,7 @@ namespace Parse
                 {
                     throw new ParseException(ParseException.ErrorCode.ScriptFailed, "Guild is full");
                 }
-                AddMember(guildId, 1, values);
-                ParseServer.Objects("GuildRequest").RemoveAll(r => Equals(r["userId"], userId));
-                var result = new List<object> { Id(1) };
-                result.AddRange(GuildWithMembers(guildId));
-                return JsonConvert.SerializeObject(result);
+                return Join(guildId, values);
             });
             ParseServer.RegisterFunction("denyRequest", p =>
             {
@@ -320,7 +312,7 @@ namespace Parse
                 }
                 int points = Convert.ToInt32(receiver.GetValueOrDefault("totalExpPoints", 0)) + 1;
                 int level = Convert.ToInt32(receiver.GetValueOrDefault("level", 1));
-                while (level < Convert.ToInt32(ParseServer.Objects("GuildConfig").First()["guildMaxLevel"]) && points >= level * (level + 1) / 2 * 100)
+                while (level < Convert.ToInt32(Config("guildMaxLevel")) && points >= level * (level + 1) / 2 * 100)
                 {
                     level++;
                 }
@@ -382,8 +374,14 @@ namespace Parse
         {
             List<Dictionary<string, object>> chats = ParseServer.Objects("GuildChat").Where(c => Equals(c["guildId"], guildId)).ToList();
             int last = chats.FindIndex(c => Equals(c["objectId"], lastObjectId));
-            int limit = Convert.ToInt32(ParseServer.Objects("GuildConfig").First()["guildChatLimit"]);
+            int limit = Convert.ToInt32(Config("guildChatLimit"));
             return chats.Skip(last + 1).Reverse().Take(limit).ToList();
+        }
+
+        // a number of the guild configs row
+        internal static object Config(string key)
+        {
+            return ParseServer.Objects("GuildConfig").First()[key];
         }
 
         private static Dictionary<string, object> Id(int id)
@@ -391,12 +389,12 @@ namespace Parse
             return new Dictionary<string, object> { { "id", id } };
         }
 
-        private static Dictionary<string, object> MemberOf(string userId)
+        internal static Dictionary<string, object> MemberOf(string userId)
         {
             return ParseServer.Objects("GuildMember").Find(m => Equals(m["userId"], userId));
         }
 
-        private static IEnumerable<Dictionary<string, object>> Members(string guildId)
+        internal static IEnumerable<Dictionary<string, object>> Members(string guildId)
         {
             return ParseServer.Objects("GuildMember").Where(m => Equals(m["guildId"], guildId));
         }
@@ -422,7 +420,7 @@ namespace Parse
         }
 
         // a guild row as the game reads it: its fields and the count of its members
-        private static Dictionary<string, object> Guild(Dictionary<string, object> row)
+        internal static Dictionary<string, object> Guild(Dictionary<string, object> row)
         {
             var guild = new Dictionary<string, object>(row);
             guild["memberCount"] = Members((string)row["objectId"]).Count();
@@ -441,6 +439,16 @@ namespace Parse
         {
             Dictionary<string, object> member = MemberOf(userId);
             return member == null ? null : new List<object> { Id(0), Guild(FindGuild((string)member["guildId"])) };
+        }
+
+        // the player becomes a member and their requests go; answers { id: 1 }, the guild and its members
+        private static string Join(string guildId, Dictionary<string, object> values)
+        {
+            AddMember(guildId, 1, values);
+            ParseServer.Objects("GuildRequest").RemoveAll(r => Equals(r["userId"], values["userId"]));
+            var result = new List<object> { Id(1) };
+            result.AddRange(GuildWithMembers(guildId));
+            return JsonConvert.SerializeObject(result);
         }
 
         private static Dictionary<string, object> AddMember(string guildId, int positionType, Dictionary<string, object> values)
@@ -470,7 +478,7 @@ namespace Parse
             Dictionary<string, object> boss = ParseServer.Objects("GuildBoss").Find(b => Equals(b["guildId"], guildId));
             if (boss == null)
             {
-                object health = ParseServer.Objects("GuildConfig").First()["guildBossMaxHealth"];
+                object health = Config("guildBossMaxHealth");
                 boss = ParseServer.Add("GuildBoss", new Dictionary<string, object>
                 {
                     { "guildId", guildId }, { "bossHealth", health }, { "bossMaxHealth", health }, { "bossKillCount", 0 },

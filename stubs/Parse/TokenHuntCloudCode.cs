@@ -76,7 +76,7 @@ namespace Parse
                     int rankId = Member(hunt, user).rankId;
                     result["rankId"] = rankId;
                     result["completedEventId"] = hunt["objectId"];
-                    result["rewardResult"] = Rewards().Find(r => Convert.ToInt32(r["rankId"]) == rankId);
+                    result["rewardResult"] = Reward(rankId);
                 }
                 return JsonConvert.SerializeObject(result);
             });
@@ -84,13 +84,13 @@ namespace Parse
             {
                 string user = (string)p["userId"];
                 Dictionary<string, object> hunt = Hunt(p["eventId"]);
-                if (hunt == null || ParseServer.Now <= End(hunt) || !Unclaimed(hunt, user) || Member(hunt, user).rankId == 0)
+                int rankId = Member(hunt, user).rankId;
+                if (hunt == null || ParseServer.Now <= End(hunt) || !Unclaimed(hunt, user) || rankId == 0)
                 {
                     return "2001";
                 }
-                int rankId = Member(hunt, user).rankId;
                 ParseServer.Save("TokenHuntScore", (string)Score(hunt, user)["objectId"], new Dictionary<string, object> { { "claimed", true } });
-                return JsonConvert.SerializeObject(new Dictionary<string, object> { { "rewardResult", Rewards().Find(r => Convert.ToInt32(r["rankId"]) == rankId) } });
+                return JsonConvert.SerializeObject(new Dictionary<string, object> { { "rewardResult", Reward(rankId) } });
             });
             ParseServer.RegisterFunction("getTokenHuntRanking", p =>
             {
@@ -144,6 +144,11 @@ namespace Parse
         {
             return ParseServer.Objects("TokenHuntReward").OrderBy(r => Convert.ToInt32(r["rankId"])).Select(r =>
                 new[] { "rankId", "tokenGoalType", "tokenNeeded", "staff", "lightstone", "commonMat", "rareMat", "lightseed" }.ToDictionary(f => f, f => r[f])).ToList();
+        }
+
+        private static Dictionary<string, object> Reward(int rankId)
+        {
+            return Rewards().Find(r => Convert.ToInt32(r["rankId"]) == rankId);
         }
 
         private static Dictionary<string, object> Score(Dictionary<string, object> hunt, string user)
