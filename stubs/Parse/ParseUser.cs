@@ -104,6 +104,7 @@ namespace Parse
             Dictionary<string, object> row = ServerRow();
             ((Dictionary<string, object>)row["authData"])[authType] = ParseServer.Encode(data);
             row["updatedAt"] = ParseServer.Now;
+            ParseServer.Write();
             Load(row);
             Store();
             return Task.CompletedTask;

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -9,9 +11,11 @@ public class MailTests
     public void TheMailListsTheServersGiftsAndClaimingGivesThemOnce()
     {
         string save = Play.NewSave();
+        // the gift for all comes in the server's data file
+        Directory.CreateDirectory(save);
+        File.WriteAllText(Path.Combine(save, "server.json"), JsonConvert.SerializeObject(new { GlobalGift = new[] { new { message = "{\"m_title\":\"Welcome\",\"m_desc\":\"For all\"}", giftData = "[{\"m_type\":6,\"m_amount\":30},{\"m_type\":4,\"m_amount\":1}]" } } }));
         Play.StartPastTheTutorial(save);
         ParseServer.Add("UserGift", new Dictionary<string, object> { { "user", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "message", "{\"m_title\":\"Sorry\",\"m_desc\":\"For the wait\"}" }, { "giftData", "[{\"m_type\":1,\"m_amount\":50}]" } });
-        ParseServer.Add("GlobalGift", new Dictionary<string, object> { { "message", "{\"m_title\":\"Welcome\",\"m_desc\":\"For all\"}" }, { "giftData", "[{\"m_type\":6,\"m_amount\":30},{\"m_type\":4,\"m_amount\":1}]" } });
         Play.Start(save, false);
         PlayerManager player = ManagerBase<PlayerManager>.Instance;
         int gems = player.m_gem;
@@ -36,8 +40,8 @@ public class MailTests
         Assert.Single(ManagerBase<OrbManager>.Instance.m_ownedOrbList);
         Assert.Equal("Claimed", mails[1].GetComponentsInChildren<CommonButton>()[0].m_texts[0].text);
 
-        // claimed on the server: the next start lists no mail
-        Play.Start(save, false);
+        // claimed on the server, which keeps it: the next start (a new process) lists no mail
+        Play.Start(save);
         Play.Click("StageManagerUI/m_settingsBtnUI");
         Play.Click("StageManagerUI/m_pauseMenuUIPopUp", "OpenMailPanel");
         Assert.True(Play.Shows("StageManagerUI/m_pauseMenuUIPopUp/MailPanel/m_noMailTxt"));

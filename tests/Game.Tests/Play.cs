@@ -19,11 +19,12 @@ public static class Play
 
     public static void Start(string save, bool resetServer = true)
     {
-        Engine.Reset();
+        // the server stops first, its clock at the time the engine's last run reached
         if (resetServer)
         {
             ParseServer.Reset();
         }
+        Engine.Reset();
         Engine.DataPath = save;
         // a new process: the save's statics as the game starts them
         SaveSystem.m_lastSaveTime = 0f;

@@ -34,6 +34,11 @@ public class SettingsTests
         Assert.Equal(MonoSingleton<CloudSaveManager>.Instance.UserId, UniPasteBoard.GetClipBoardString());
         Assert.NotEqual(string.Empty, UniPasteBoard.GetClipBoardString());
 
+        // a new process: the server keeps the account, and the new one below gets an id of its own
+        Play.Start(save);
+        Play.Click("StageManagerUI/m_settingsBtnUI");
+        Play.Click(MENU, "OpenSettingsPanel");
+
         // link the game service and Facebook to the account
         Play.Click(SETTINGS, "OnClickGameService");
         Engine.Run(1f);

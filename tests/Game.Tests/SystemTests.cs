@@ -60,6 +60,23 @@ public class SystemTests
     }
 
     [Fact]
+    public void TheServersClockMovesWithTheGamesAndARestartGoesOnFromTheTimeItReached()
+    {
+        string save = Play.NewSave();
+        Play.Start(save);
+        DateTime start = ParseServer.Now;
+        Engine.Run(600f);
+        DateTime reached = MonoSingleton<TimeManager>.Instance.ServerUtcTime;
+        Assert.InRange((ParseServer.Now - start).TotalSeconds, 599, 601);
+        Assert.InRange((reached - ParseServer.Now).TotalSeconds, -1, 1);
+
+        // a new process on the same save folder: the server goes on from there
+        Play.Start(save);
+        Assert.True(MonoSingleton<TimeManager>.Instance.ServerUtcTime >= reached);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void TimeSyncsWithTheServerClockAndPushStarts()
     {
         OneSignal.Calls.Clear();
