@@ -37,4 +37,24 @@ public class FightTests
         Assert.Equal(0.2f, node.m_radialSprite.VisibleAmount, 3);
         Play.NoErrors();
     }
+
+    [Fact]
+    public void ACriticalTapWithTheEnergyStaffGoesThroughWhenItsStardustIsUnderHalfAGold()
+    {
+        Play.StartPastTheTutorial(Play.NewSave());
+        CreatureManager creatures = ManagerBase<CreatureManager>.Instance;
+        // the first stage's monsters give 2 gold: the staff's 10% of it drops as zero coins
+        Play.Click("StageManagerUI/m_staffQuickSlotUI/StaffSlot1", "OnClick");
+        Assert.IsType<StaffEnergy>(ManagerBase<StaffManager>.Instance.m_currEquipStaff.m_staffAbility);
+        int criticals = 0;
+        creatures.m_onTapCriticalDmgDealt += () => criticals++;
+        for (int i = 0; i < 300 && criticals == 0; i++)
+        {
+            Play.Tap(0, 1);
+            Engine.Run(0.5f);
+        }
+
+        Assert.Equal(1, criticals);
+        Play.NoErrors();
+    }
 }

@@ -78,11 +78,12 @@ public struct BigNumber
         return FromScaled(a.m_value * b.m_value / SCALE);
     }
 
+    // x/0 is zero: less than half a gold makes zero coins, and CurrencyManager's share of each goes on to drop none
     public static BigNumber operator /(BigNumber a, BigNumber b)
     {
         if (b.m_value.IsZero)
         {
-            throw new DivideByZeroException();
+            return ZERO;
         }
 
         return FromScaled(a.m_value * SCALE / b.m_value);
