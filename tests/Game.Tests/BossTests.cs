@@ -45,6 +45,40 @@ public class BossTests
     }
 
     [Fact]
+    public void ARestartInTheBossFightOrInLimboComesBackAsTheSaveLeftIt()
+    {
+        string save = Play.NewSave();
+        Play.StartPastTheTutorial(save);
+        PlayerManager player = ManagerBase<PlayerManager>.Instance;
+        for (int i = 0; i < 300 && player.m_progress < 10; i++)
+        {
+            Play.Tap(0, 1);
+        }
+        Engine.Run(3f);
+        SaveSystem.SaveGame(false);
+
+        Play.Start(save, false);
+        Assert.Equal(MONSTER_TYPE.MiniBoss, ManagerBase<MonsterManager>.Instance.CurrentMonster.m_monsterType);
+        Assert.True(Play.Shows(BossTimer) && Play.Shows(BossButton));
+
+        // the timer runs out, then the autosave: the next start is in limbo
+        Engine.Run(65f);
+        Play.Start(save, false);
+        player = ManagerBase<PlayerManager>.Instance;
+        MonsterManager monsters = ManagerBase<MonsterManager>.Instance;
+        Assert.True(player.IsInLimbo);
+        Assert.Equal(MONSTER_TYPE.Normal, monsters.CurrentMonster.m_monsterType);
+
+        Play.Click(BossButton);
+        Engine.Run(3f);
+
+        Assert.False(player.IsInLimbo);
+        Assert.Equal(MONSTER_TYPE.MiniBoss, monsters.CurrentMonster.m_monsterType);
+        Assert.True(Play.Shows(BossTimer));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void TapsFillTheChargeBarAndTheChargeAttackHitsTheMonster()
     {
         string save = Play.NewSave();

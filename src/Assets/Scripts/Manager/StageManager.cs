@@ -104,7 +104,16 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
         ManagerBase<MonsterManager>.Instance.LoadAreaMonsters(m_currArea);
         ManagerBase<CreatureManager>.Instance.InitChargeBarUnlockState();
         m_gameStarted = true;
-        InitSpawnMonster();
+        // the boss fight or limbo as the save left it: in limbo the boss waits aside for the boss button
+        ManagerBase<StageManagerUI>.Instance.DisplayBossButton(player.m_bossFight);
+        if (player.IsInLimbo)
+        {
+            ManagerBase<MonsterManager>.Instance.SetupForLimbo();
+        }
+        else
+        {
+            InitSpawnMonster();
+        }
 
         if (ManagerBase<PrestigeManager>.Instance.isPrestiging)
         {
