@@ -17,7 +17,7 @@ public class GuildLightSeedTests
    { ""objectId"": ""mira"", ""guildId"": ""lanterns"", ""userId"": ""mira-user"", ""memberName"": ""Mira"", ""positionType"": 0, ""dateJoined"": ""2026-11-01T10:00:00Z"", ""lastActive"": ""2026-12-01T10:00:00Z"", ""dressSkin"": ""[1,1]"", ""petSkin"": 1, ""level"": 1, ""totalExpPoints"": 99 } ]";
 
     // a signed-in player past the first prestige, a member of Mira's guild: the store's row for it as the test gives it
-    private static Dictionary<string, object> StartInTheGuild(Dictionary<string, object> fields)
+    internal static Dictionary<string, object> StartInTheGuild(Dictionary<string, object> fields)
     {
         string save = GuildTests.SaveWithServer(SERVER);
         GuildTests.PastTheFirstPrestige(save);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -71,6 +72,32 @@ public class ResumeTests
         Input.SimulateKey(KeyCode.Escape);
         Engine.Step();
         Assert.True(Engine.QuitRequested);
+        Play.Start(save, false);
+        Assert.Equal(played, State());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void TheAppGoingToTheBackgroundSavesAndComingBackCountsTheTimeAway()
+    {
+        GuildLightSeedTests.StartInTheGuild(new Dictionary<string, object>());
+        string save = Engine.DataPath;
+        GuildManager guild = ManagerBase<GuildManager>.Instance;
+        for (int i = 0; i < 20; i++)
+        {
+            Play.Tap(0, 1);
+            Engine.Run(0.2f);
+        }
+        // two hearts left, one more an hour: the app then stays three hours and a half in the background, its frames stopped
+        guild.m_currAffectionPoints = 2;
+        guild.m_firstAffectionRegenTime = MonoSingleton<TimeManager>.Instance.ServerUtcTime.AddHours(-3.5);
+        string played = State();
+
+        Engine.Pause(true);
+        Engine.Pause(false);
+        Assert.Equal(5, (int)guild.m_currAffectionPoints);
+
+        // the phone ended the app in the background, before the autosave: the save on the way there kept the play
         Play.Start(save, false);
         Assert.Equal(played, State());
         Play.NoErrors();

@@ -160,6 +160,30 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
         }
     }
 
+    // the app goes to the background: the game saves, as the phone may end it there; back again, the managers count the time away
+    void OnApplicationPause(bool pause)
+    {
+        if (!m_gameStarted)
+        {
+            return;
+        }
+
+        if (pause)
+        {
+            if (m_autoSaveEnable)
+            {
+                SaveSystem.SaveGame(false);
+            }
+            return;
+        }
+
+        ManagerBase<BirdManager>.Instance.OnAppResume();
+        ManagerBase<DailyGemManager>.Instance.OnAppResume();
+        ManagerBase<GuildManager>.Instance.OnAppResume();
+        ManagerBase<PetManager>.Instance.OnAppResume();
+        ManagerBase<VendorManager>.Instance.OnAppResume();
+    }
+
     public void SetState(STATE state)
     {
         if (m_currState == state)
