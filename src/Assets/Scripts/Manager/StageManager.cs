@@ -104,7 +104,16 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
         ManagerBase<MonsterManager>.Instance.LoadAreaMonsters(m_currArea);
         ManagerBase<CreatureManager>.Instance.InitChargeBarUnlockState();
         m_gameStarted = true;
-        InitSpawnMonster();
+        // the boss fight or limbo as the save left it: in limbo the boss waits aside for the boss button
+        ManagerBase<StageManagerUI>.Instance.DisplayBossButton(player.m_bossFight);
+        if (player.IsInLimbo)
+        {
+            ManagerBase<MonsterManager>.Instance.SetupForLimbo();
+        }
+        else
+        {
+            InitSpawnMonster();
+        }
 
         if (ManagerBase<PrestigeManager>.Instance.isPrestiging)
         {
@@ -149,6 +158,30 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
         {
             SaveSystem.SaveGame();
         }
+    }
+
+    // the app goes to the background: the game saves, as the phone may end it there; back again, the managers count the time away
+    void OnApplicationPause(bool pause)
+    {
+        if (!m_gameStarted)
+        {
+            return;
+        }
+
+        if (pause)
+        {
+            if (m_autoSaveEnable)
+            {
+                SaveSystem.SaveGame(false);
+            }
+            return;
+        }
+
+        ManagerBase<BirdManager>.Instance.OnAppResume();
+        ManagerBase<DailyGemManager>.Instance.OnAppResume();
+        ManagerBase<GuildManager>.Instance.OnAppResume();
+        ManagerBase<PetManager>.Instance.OnAppResume();
+        ManagerBase<VendorManager>.Instance.OnAppResume();
     }
 
     public void SetState(STATE state)
