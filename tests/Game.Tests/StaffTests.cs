@@ -9,7 +9,8 @@ public class StaffTests
     [Fact]
     public void AStaffIsEquippedLevelledUpWithCopiesAndChosenFromTheQuickSlot()
     {
-        Play.StartPastTheTutorial(Play.NewSave());
+        string save = Play.NewSave();
+        Play.StartPastTheTutorial(save);
         StaffManager staffs = ManagerBase<StaffManager>.Instance;
         GlobalStatsManager stats = ManagerBase<GlobalStatsManager>.Instance;
         Staff supercharge = staffs.GetSpecificStaff(staffs.GetStaff(3).m_data);
@@ -18,6 +19,15 @@ public class StaffTests
         Play.Click("StageManagerUI/m_staffQuickSlotUI/StaffSlot3", "OnClick");
         Assert.Same(supercharge, staffs.m_currEquipStaff);
         Assert.Equal(10, stats.m_allCreatureChargeDamageIncrease);
+
+        // a restart equips the staff the save holds, with its ability
+        SaveSystem.SaveGame(false);
+        Play.Start(save, false);
+        staffs = ManagerBase<StaffManager>.Instance;
+        stats = ManagerBase<GlobalStatsManager>.Instance;
+        supercharge = staffs.m_currEquipStaff;
+        Assert.Equal(10, stats.m_allCreatureChargeDamageIncrease);
+        Play.Click("StageManagerUI/m_menuUI/TabStaff");
 
         staffs.GetSpecificStaff(supercharge.m_data);
         Play.Click(StaffMenu, "OnClickMainUpgrade");

@@ -98,6 +98,7 @@ public class StageManager : ManagerBase<StageManager>, ISaveGameDataHandler
             ManagerBase<StageManagerUI>.Instance.DisplayReturnGoldButton(true);
         }
         ManagerBase<PetManager>.Instance.InitPet();
+        ManagerBase<StaffManager>.Instance.InitEquipStaff();
 
         ManagerBase<TutorialManager>.Instance.LoadTutorial();
         ManagerBase<StageManagerUI>.Instance.DisplayMonsterGoldBoostButton(ManagerBase<TutorialManager>.Instance.m_currStep == TutorialManager.TUTORIAL_PREFIX_STEP.EndOfPrefixTutorial);
