@@ -1,5 +1,5 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements), the ad service behind the game's AdManager: once initialised every
-// placement has an ad ready, and each ad shown is printed to standard output and finishes as watched to the end.
+// placement has an ad ready while the network is reachable, and each ad shown is printed to standard output and finishes as watched to the end.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -25,7 +25,7 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string placementId)
         {
-            return isInitialized;
+            return isInitialized && Application.internetReachability != NetworkReachability.NotReachable;
         }
 
         public static void Show(string placementId, ShowOptions showOptions)

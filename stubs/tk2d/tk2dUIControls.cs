@@ -141,6 +141,14 @@ public class tk2dUIScrollbar : MonoBehaviour
             }
         }
     }
+
+    // A finger takes the thumb, drags it to that value (0 to 1) and lifts: the thumb's down, OnScroll, then its up and release.
+    public void SimulateDrag(float value)
+    {
+        thumbBtn.SimulateDown();
+        Value = value;
+        thumbBtn.SimulateUp();
+    }
 }
 
 public class tk2dUIProgressBar : MonoBehaviour

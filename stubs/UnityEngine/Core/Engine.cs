@@ -80,6 +80,13 @@ namespace UnityEngine
         }
 
         public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
+        // the app in the background for that long: the clocks go on, no frame runs
+        public static void Background(float seconds)
+        {
+            Pause(true);
+            Time.Pass(seconds);
+            Pause(false);
+        }
         public static void Quit()
         {
             Broadcast("OnApplicationQuit", null);
@@ -88,15 +95,25 @@ namespace UnityEngine
 
         public static GameObject[] Roots { get { return s_roots.ToArray(); } }
         public static GameObject Find(string path) { return FindIn(s_roots.ConvertAll(g => g.transform), path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries), 0); }
-        public static string PathOf(GameObject go) { return go.transform.m_parent == null ? go.name : PathOf(go.transform.m_parent.gameObject) + "/" + go.name; }
+        // copies of one template under one parent: the second and later are named apart as "Name#2", "Name#3"...
+        public static string PathOf(GameObject go)
+        {
+            var parent = go.transform.m_parent;
+            int nth = (parent == null ? s_roots.ConvertAll(g => g.transform) : parent.m_children).FindAll(t => t.name == go.name).IndexOf(go.transform) + 1;
+            string name = nth > 1 ? go.name + "#" + nth : go.name;
+            return parent == null ? name : PathOf(parent.gameObject) + "/" + name;
+        }
 
         internal static GameObject FindIn(List<Transform> level, string[] parts, int i)
         {
             if (parts.Length == 0) return null;
+            string name = parts[i];
+            int hash = name.LastIndexOf('#'), nth = 0, seen = 0;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
             GameObject found = null;
             foreach (var t in level)
             {
-                if (t.name != parts[i]) continue;
+                if (t.name != name || (nth > 0 && ++seen != nth)) continue;
                 var r = i == parts.Length - 1 ? t.gameObject : FindIn(t.m_children, parts, i + 1);
                 // of objects with the same path (copies of one template), the one that shows
                 if (r != null && r.activeInHierarchy) return r;
