@@ -46,14 +46,13 @@ public class HostTests
     public void PauseSendsTheAppToTheBackgroundWhileItsTimePasses()
     {
         Play.StartPastTheTutorial(Play.NewSave());
-        Run("click StageManagerUI/m_settingsBtnUI", "click StageManagerUI/m_pauseMenuUIPopUp OpenFollowUsPanel",
-            "click StageManagerUI/m_pauseMenuUIPopUp/FollowUsPanel OnClickOnFacebook", "wait 1");
-        Assert.True(Play.Shows("StageManagerUI/m_pauseMenuUIPopUp/FollowUsPanel/facebookFreeDiamond"));
+        int resumed = 0;
+        TimeManager.Instance.OnApplicationResume += () => resumed++;
         DateTime before = TimeManager.Instance.ServerUtcTime;
         int frame = Time.frameCount;
 
         Run("pause 600");
-        Assert.False(Play.Shows("StageManagerUI/m_pauseMenuUIPopUp/FollowUsPanel/facebookFreeDiamond"));
+        Assert.Equal(1, resumed);
         Assert.Equal(frame + 1, Time.frameCount);
         Assert.InRange((TimeManager.Instance.ServerUtcTime - before).TotalSeconds, 600, 601);
         Play.NoErrors();
