@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: the save folder comes from Engine.DataPath, the network (the in-process stand-in server) is reachable unless the environment variable GAME_OFFLINE is 1, Quit goes to the Engine.
+// Stand-in for UnityEngine.Application: the save folder comes from Engine.DataPath, the network (the in-process stand-in server) is reachable unless the environment variable GAME_OFFLINE is 1 (set at the start, or by the host's network command during a run), Quit goes to the Engine.
 using System;
 using System.IO;
 
