@@ -159,4 +159,24 @@ public class GuildTests
         Assert.Empty(ParseServer.Objects("GuildRequest"));
         Play.NoErrors();
     }
+
+    [Fact]
+    public void TheWelcomePopUpShowsOnceOverTheGuildPage()
+    {
+        string save = SaveWithServer(SERVER);
+        PastTheFirstPrestige(save, true);
+        JoinAndRestart(save, "lanterns", 1);
+        Play.Click(UI + "/m_guildButtonUI");
+        Assert.True(Play.Shows(UI + "/m_guildWelcomePopUp"));
+
+        // the back key closes it over the page, which shows without it; the guild button, pressed again, opens the page
+        UnityEngine.Input.SimulateKey(UnityEngine.KeyCode.Escape);
+        UnityEngine.Engine.Run(0.1f);
+        Assert.False(Play.Shows(UI + "/m_guildWelcomePopUp"));
+        Assert.True(Play.Shows(MAIN + "/m_guildDefaultPage"));
+        Play.Click(UI + "/m_guildButtonUI");
+        Assert.False(Play.Shows(UI + "/m_guildWelcomePopUp"));
+        Assert.True(Play.Shows(MAIN + "/m_guildDefaultPage"));
+        Play.NoErrors();
+    }
 }

@@ -27,6 +27,7 @@ public class GuildDefaultPage : MonoBehaviour, IGuildUI
     public ButtonBase m_helpButton;
 
     private Coroutine m_timerRoutine;
+    private bool m_welcomeShown;
 
     public void Init()
     {
@@ -72,8 +73,9 @@ public class GuildDefaultPage : MonoBehaviour, IGuildUI
             }
         }
 
-        if (guildManager.MyMember.m_firstTime)
+        if (guildManager.MyMember.m_firstTime && !m_welcomeShown)
         {
+            m_welcomeShown = true;
             ManagerBase<StageManagerUI>.Instance.DisplayGuildWelcomePopUp(StageManagerUI.POP_STYLE.Stack);
         }
     }
