@@ -179,4 +179,34 @@ public class GuildTests
         Assert.True(Play.Shows(MAIN + "/m_guildDefaultPage"));
         Play.NoErrors();
     }
+
+    [Fact]
+    public void TheShopsPackOfCottonShowsAndAMailedGiftOfFlowersIsGiven()
+    {
+        string save = SaveWithServer(SERVER);
+        PastTheFirstPrestige(save, true);
+        // today's pack of three common cottons (material type 1), and a gift of four common flowers (gift type 10)
+        ParseServer.Add("GuildShopMatBundle", new Dictionary<string, object>
+        {
+            { "endDate", ParseServer.Now.AddHours(5) }, { "valueContent", "[{\"matType\":1,\"rarity\":0,\"amount\":3}]" }
+        });
+        ParseServer.Add("UserGift", new Dictionary<string, object> { { "user", MonoSingleton<CloudSaveManager>.Instance.UserId }, { "message", "{\"m_title\":\"Flowers\",\"m_desc\":\"\"}" }, { "giftData", "[{\"m_type\":10,\"m_amount\":4}]" } });
+        JoinAndRestart(save, "lanterns", 1, new Dictionary<string, object> { { "firstTime", false } });
+        Play.Click(UI + "/m_guildButtonUI");
+        Play.Click(MAIN + "/m_guildDefaultPage", "OnClickShop");
+        ShopMatBundleIAPItemUI pack = ManagerBase<StageManagerUI>.Instance.m_guildShopPopUp.m_materialShopPage.m_shopMatBundleIAPItemUI;
+        Assert.Equal("3", pack.m_iconTxt[0].text.text);
+        Assert.Equal(MaterialData.TYPE_ID.Cotton, ((MaterialPackShopItem)ManagerBase<ShopManager>.Instance.FindItem("com.evmevan.lightaway.specialdailypack")).m_materialDict.Keys.Single().m_typeId);
+        Play.Click(UI + "/m_guildShopPopUp", "OnClickClose");
+        Play.Click(MAIN, "OnClickClose");
+
+        Play.Click(UI + "/m_settingsBtnUI");
+        Play.Click(UI + "/m_pauseMenuUIPopUp", "OpenMailPanel");
+        ManagerBase<StageManagerUI>.Instance.m_pauseMenuUIPopUp.GetComponentsInChildren<MailRewardUI>().Single().SendMessage("OnClaimClick");
+        UnityEngine.Engine.Run(4f);
+        GuildMaterial flowers = ManagerBase<GuildManager>.Instance.GetMaterial(10);
+        Assert.Equal(MaterialData.TYPE_ID.Flower, flowers.m_data.m_typeId);
+        Assert.Equal(4, (int)flowers.m_quantity);
+        Play.NoErrors();
+    }
 }

@@ -13,6 +13,10 @@ public class MaterialData : ScriptableObject
 
     public enum TYPE_ID
     {
+        Amanita,
+        Cotton,
+        Feather,
+        Flower,
     }
 
     public int m_id;
