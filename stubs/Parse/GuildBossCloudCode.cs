@@ -27,15 +27,15 @@ namespace Parse
                 ParseServer.Save("GuildBoss", (string)boss["objectId"], new Dictionary<string, object> { { "memberInCombat", inCombat } });
                 return JsonConvert.SerializeObject(boss);
             });
-            // the boss's hit points fall by the damage sent; the member's damage adds up; answers [guild, boss, member]
+            // the boss's hit points fall by the damage sent; the member's damage adds up (none once the boss is felled); answers [guild, boss, member]
             ParseServer.RegisterFunction("damageGuildBoss", p =>
             {
                 Dictionary<string, object> values = CloudCode.Decrypt(p);
                 string guildId = (string)values["guildId"];
                 Dictionary<string, object> boss = GuildCloudCode.BossOf(guildId);
                 Dictionary<string, object> member = Member(guildId, (string)values["memberId"]);
-                int damage = Convert.ToInt32(values["damage"]);
                 int health = Convert.ToInt32(boss["bossHealth"]);
+                int damage = health > 0 ? Convert.ToInt32(values["damage"]) : 0;
                 ParseServer.Save("GuildMember", (string)member["objectId"], new Dictionary<string, object>
                 {
                     { "guildBossDamage", Number(member, "guildBossDamage") + damage }, { "battleCount", Number(member, "battleCount") + 1 }

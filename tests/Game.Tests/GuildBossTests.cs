@@ -60,7 +60,7 @@ public class GuildBossTests
         Play.Click(UI + "/m_guildButtonUI");
         Play.Click(UI + "/m_guildMainUI/m_guildDefaultPage", "OnClickGuildBoss");
         Assert.True(ManagerBase<ShopManager>.Instance.IsThisLimitedIAPStarted("GUILD_PACK1_2019"));
-        Assert.True(Play.Shows(UI + "/m_guildBossPopUp/m_fightAgainButton"));
+        Assert.True(Play.Shows(UI + "/m_guildBossPopUp/m_alivePanel/m_fightAgainButton"));
         Play.Click(UI + "/m_guildBossPopUp", "OnClickFightAgain");
         Assert.Equal(gems - 20, (int)ManagerBase<PlayerManager>.Instance.m_gem);
         Engine.Run(11f);
@@ -85,6 +85,40 @@ public class GuildBossTests
         Assert.False(ManagerBase<StageManagerUI>.Instance.m_guildChestRewardUI.m_isChestRewardAnimating);
         Assert.True(guild.m_playerMaterials.Values.Sum(m => (int)m.m_quantity) >= materials + 75);
         Assert.Equal(true, ParseServer.Objects("GuildMember").Single(m => Equals(m["objectId"], "anya"))["claimReward"]);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void ABossFelledDuringTheFightCountsNoDamageAndItsPopUpShowsNoHitPointsOrFight()
+    {
+        string save = GuildTests.SaveWithServer(SERVER, bossFightTime: 5);
+        GuildTests.PastTheFirstPrestige(save, true);
+        GuildTests.JoinAndRestart(save, "lanterns", 1, new Dictionary<string, object> { { "objectId", "anya" }, { "firstTime", false } });
+        Play.Click(UI + "/m_guildButtonUI");
+        Play.Click(UI + "/m_guildMainUI/m_guildDefaultPage", "OnClickGuildBoss");
+        Play.Click(UI + "/m_guildBossPopUp", "OnClickFight");
+        Engine.Run(11f);
+
+        // Mira fells the boss while the player fights it: the player's taps count nothing
+        Dictionary<string, object> bossRow = ParseServer.Objects("GuildBoss").Single();
+        bossRow["bossHealth"] = 0L;
+        bossRow["nextSpawnDate"] = ParseServer.Now.AddDays(1);
+        Vector3 at = ManagerBase<GuildBossManager>.Instance.m_tapCollider.transform.position;
+        Play.Tap(at.x, at.y);
+        Engine.Run(12f);
+        Assert.True(ManagerBase<GuildBossManager>.Instance.m_totalDamage > 0);
+        Play.Click(UI + "/m_guildBossDamagePopUp", "OnClickClose");
+        Engine.Run(3f);
+
+        // back at the boss: felled, with no hit points and no fight to press; the player's damage is not in the ranking
+        Play.Click(UI + "/m_guildButtonUI");
+        Play.Click(UI + "/m_guildMainUI/m_guildDefaultPage", "OnClickGuildBoss");
+        GuildBossPopUp popUp = ManagerBase<StageManagerUI>.Instance.m_guildBossPopUp;
+        Assert.True(Play.Shows(UI + "/m_guildBossPopUp/m_defeatedPanel"));
+        Assert.False(popUp.m_bossHpTxt.gameObject.activeInHierarchy);
+        Assert.False(popUp.m_fightButton.gameObject.activeInHierarchy);
+        Assert.False(popUp.m_fightAgainButton.gameObject.activeInHierarchy);
+        Assert.Equal(0, ManagerBase<GuildManager>.Instance.m_memberRanking.Single(r => r.m_name == "Anya").m_totalDamage);
         Play.NoErrors();
     }
 }
