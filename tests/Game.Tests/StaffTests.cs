@@ -121,6 +121,9 @@ public class StaffTests
         Play.Click("StageManagerUI/m_petDetailUI", "OnClickEquip");
         Assert.Same(skin, pets.m_currEquipSkin);
         Assert.Equal(skin.m_petData.SkinName, pets.m_playerPet.m_skeletonAnimation.Skeleton.Skin.Name);
+        // the detail closes on the shop, whose row shows the new level
+        Play.Click("StageManagerUI/m_petDetailUI", "OnClickClose");
+        Assert.Equal("Lv. 2", Engine.Find(PetItem).GetComponent<ShopPetItemUI>().m_levelTxt.text);
 
         PerkItemChargeable tapperFairy = ManagerBase<AbilityManager>.Instance.m_tapperFairyPerk;
         int charge = tapperFairy.m_currCharge;
