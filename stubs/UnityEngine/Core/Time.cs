@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Time: simulated time, advanced by a fixed step each frame (Engine.FrameTime) and, with no frame, while the app is in the background (Engine.Background); timeScale scales time and deltaTime only.
+// Stand-in for UnityEngine.Time: simulated time, advanced by a fixed step each frame (Engine.FrameTime) and, for realtimeSinceStartup alone, while the app is in the background (Engine.Background); timeScale scales time and deltaTime only.
 namespace UnityEngine
 {
     public static class Time
@@ -22,10 +22,9 @@ namespace UnityEngine
             s_unscaled += step;
         }
 
-        // the app in the background: the clocks go on, no frame runs
+        // the app in the background: the real clock goes on, the game's time stands, no frame runs
         internal static void Pass(double seconds)
         {
-            s_time += seconds;
             s_unscaled += seconds;
         }
 
