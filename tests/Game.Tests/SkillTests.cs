@@ -69,6 +69,23 @@ public class SkillTests
     }
 
     [Fact]
+    public void TheGoldSkillsFishGrowsAFinEveryTenthTap()
+    {
+        Play.StartPastTheTutorial(Play.NewSave());
+        AbilityManager abilities = ManagerBase<AbilityManager>.Instance;
+        abilities.UpgradePowerUp(abilities.m_goldPowerUp);
+        Play.Click(SkillTab + "Gold");
+        for (int i = 0; i < 20; i++)
+        {
+            Play.Tap(0, 1);
+            Engine.Run(0.2f);
+        }
+        FishFinScript fish = abilities.m_goldPowerUp.m_fishFinScript;
+        Assert.Equal(2, fish.m_finRootList[0].growthIndex + fish.m_finRootList[1].growthIndex);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void ASkillIsUnlockedAndUpgradedWithGoldAndLearnsATalent()
     {
         Play.StartPastTheTutorial(Play.NewSave());
