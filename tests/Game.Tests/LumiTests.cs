@@ -89,4 +89,37 @@ public class LumiTests
         Assert.True(creatures.m_totalAutoCreatureDPS > dpsBefore);
         Play.NoErrors();
     }
+
+    [Fact]
+    public void TheLumiEndTutorialWaitsForTheFirstLumiToBeBought()
+    {
+        string save = Play.NewSave();
+        Play.Start(save);
+        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
+        tutorial.m_prefixRedFairyIntro = tutorial.m_prefixFirstUmbraIntro = tutorial.m_prefixFirstFairyUpgrade = tutorial.m_prefixFirstBossIntro = true;
+        tutorial.m_prefixAwakenFairy = tutorial.m_prefixLumiCatch = true;
+        tutorial.m_currStep = TutorialManager.TUTORIAL_PREFIX_STEP.LumiCatch;
+        tutorial.ClearAllTutorial();
+        ManagerBase<PlayerManager>.Instance.m_progress = 41;
+        SaveSystem.SaveGame(false);
+        Play.Start(save, false);
+        tutorial = ManagerBase<TutorialManager>.Instance;
+        for (int i = 0; i < 100 && tutorial.m_tutorialPopUp.m_dialogTxt.text != "tutorial_prefix_lumicatch4"; i++)
+        {
+            Play.Tap(0, 1);
+            Engine.Run(0.3f);
+        }
+        Engine.Run(1.2f);
+        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+        Engine.Run(8f);
+        Play.Click("StageManagerUI/m_menuUI/TabAutoCreature");
+        Engine.Run(2f);
+        Assert.Equal("tutorial_prefix_lumicatch7", tutorial.m_tutorialPopUp.m_dialogTxt.text);
+
+        Play.Click(Lumi + "/m_upgradeButtonUI/m_mainBtn");
+        Assert.Equal(1, (int)ManagerBase<CreatureManager>.Instance.m_autoCreatureSlots[0].m_level);
+        Assert.Equal("tutorial_prefix_lumicatch8", tutorial.m_tutorialPopUp.m_dialogTxt.text);
+        Play.NoErrors();
+    }
 }
