@@ -51,6 +51,38 @@ public class QuestTests
     }
 
     [Fact]
+    public void TheFirstChestTutorialsPressesOpenTheFreeChestAndTheTutorialGoesOn()
+    {
+        string save = Play.NewSave();
+        Play.StartPastTheTutorial(save);
+        ManagerBase<TutorialManager>.Instance.m_unlockFirstChest = false;
+        ManagerBase<TutorialManager>.Instance.m_cottageFound = true;
+        ManagerBase<PlayerManager>.Instance.m_progress = 141;
+        SaveSystem.SaveGame(false);
+        Play.Start(save, false);
+        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
+        for (int i = 0; i < 200 && tutorial.m_tutorialPopUp.m_dialogTxt.text != "tutorial_unlockfirstchest1"; i++)
+        {
+            Play.Tap(0, 1);
+            Engine.Run(0.3f);
+        }
+        Engine.Run(1.2f);
+        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+        Engine.Run(5f);
+        Play.Click("StageManagerUI/m_shopBtnUI");
+        Engine.Run(1f);
+
+        Play.Click("StageManagerUI/m_shopUI/m_chestShopUI/m_chestDailyShopItem/m_claimButton");
+        Engine.Run(1f);
+        Play.Click("StageManagerUI/m_chestPopUp/m_claimButton");
+        Engine.Run(6f);
+        Assert.True(Play.Shows("StageManagerUI/m_chestDiscoverPopUp"));
+        Assert.Equal("tutorial_unlockfirstchest4", tutorial.m_tutorialPopUp.m_dialogTxt.text);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void ATutorialMissionKeptInTheSaveTracksFairyLevelsAndItsRewardStartsTheNext()
     {
         string save = Play.NewSave();
