@@ -32,7 +32,7 @@ public class GuildBossTests
         Play.Click(UI + "/m_guildButtonUI");
         Play.Click(UI + "/m_guildMainUI/m_guildDefaultPage", "OnClickGuildBoss");
         Assert.Equal(new[] { "Mira", "Anya" }, guild.m_memberRanking.Select(r => r.m_name));
-        Play.Click(UI + "/m_guildBossPopUp", "OnClickFight");
+        Play.Click(UI + "/m_guildBossPopUp/m_alivePanel/m_fightButton");
         Engine.Run(11f);
         Assert.Equal(MainCameraSystem.CAMERA_TYPE.GuildBoss, MainCameraSystem.CurrCamType);
         Assert.True(boss.m_start);
