@@ -85,8 +85,9 @@ public class HostTests
     {
         Play.StartPastTheTutorial(Play.NewSave());
         Run("click StageManagerUI/m_settingsBtnUI", "click StageManagerUI/m_pauseMenuUIPopUp OpenSettingsPanel", "click " + Settings + " RenamePlayer",
-            "clear " + Settings + "/nameInputUI/m_inputField", "click " + Settings + "/nameInputUI OnClickConfirm");
+            "clear " + Settings + "/nameInputUI/m_inputField", "click " + Settings + "/nameInputUI OnClickConfirm", "screen");
         Assert.True(Play.Shows(Settings + "/nameInputUI"));
+        Assert.Contains(Settings + "/nameInputUI/m_inputField: []", Play.Log.ToString());
         Run("type " + Settings + "/nameInputUI/m_inputField Mira", "click " + Settings + "/nameInputUI OnClickConfirm");
         Assert.Equal("Mira", ManagerBase<PlayerManager>.Instance.m_name);
         Play.NoErrors();
