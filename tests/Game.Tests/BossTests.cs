@@ -6,6 +6,17 @@ public class BossTests
     const string BossTimer = "StageManagerUI/m_bossTimerUI";
     const string BossButton = "StageManagerUI/m_winCountUI/m_bossButtonUI";
 
+    // from limbo, the boss button brings the boss back with its timer
+    static void TheBossButtonBringsTheBossBack(PlayerManager player, MonsterManager monsters)
+    {
+        Play.Click(BossButton);
+        Engine.Run(3f);
+
+        Assert.False(player.IsInLimbo);
+        Assert.Equal(MONSTER_TYPE.MiniBoss, monsters.CurrentMonster.m_monsterType);
+        Assert.True(Play.Shows(BossTimer));
+    }
+
     [Fact]
     public void TheBossComesWithItsTimerAndAfterTheTimeRunsOutTheBossButtonRetriesIt()
     {
@@ -27,12 +38,7 @@ public class BossTests
         Assert.False(Play.Shows(BossTimer));
         Assert.Equal(MONSTER_TYPE.Normal, monsters.CurrentMonster.m_monsterType);
 
-        Play.Click(BossButton);
-        Engine.Run(3f);
-
-        Assert.False(player.IsInLimbo);
-        Assert.Equal(MONSTER_TYPE.MiniBoss, monsters.CurrentMonster.m_monsterType);
-        Assert.True(Play.Shows(BossTimer));
+        TheBossButtonBringsTheBossBack(player, monsters);
 
         for (int i = 0; i < 300 && player.Stage == 1; i++)
         {
@@ -69,12 +75,7 @@ public class BossTests
         Assert.True(player.IsInLimbo);
         Assert.Equal(MONSTER_TYPE.Normal, monsters.CurrentMonster.m_monsterType);
 
-        Play.Click(BossButton);
-        Engine.Run(3f);
-
-        Assert.False(player.IsInLimbo);
-        Assert.Equal(MONSTER_TYPE.MiniBoss, monsters.CurrentMonster.m_monsterType);
-        Assert.True(Play.Shows(BossTimer));
+        TheBossButtonBringsTheBossBack(player, monsters);
         Play.NoErrors();
     }
 

@@ -104,14 +104,7 @@ public class LumiTests
         SaveSystem.SaveGame(false);
         Play.Start(save, false);
         tutorial = ManagerBase<TutorialManager>.Instance;
-        for (int i = 0; i < 100 && tutorial.m_tutorialPopUp.m_dialogTxt.text != "tutorial_prefix_lumicatch4"; i++)
-        {
-            Play.Tap(0, 1);
-            Engine.Run(0.3f);
-        }
-        Engine.Run(1.2f);
-        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
-        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+        Play.TapUntilTheTutorialSays("tutorial_prefix_lumicatch4", 100);
         Engine.Run(8f);
         Play.Click("StageManagerUI/m_menuUI/TabAutoCreature");
         Engine.Run(2f);

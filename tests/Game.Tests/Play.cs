@@ -92,6 +92,20 @@ public static class Play
         Start(save, false);
     }
 
+    // taps on the field until the tutorial says that line, then answers it and the next
+    public static void TapUntilTheTutorialSays(string line, int taps)
+    {
+        TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
+        for (int i = 0; i < taps && tutorial.m_tutorialPopUp.m_dialogTxt.text != line; i++)
+        {
+            Tap(0, 1);
+            Engine.Run(0.3f);
+        }
+        Engine.Run(1.2f);
+        Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+        Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+    }
+
     // the new player's first steps: the red fairy's introduction, then the walk to the first umbra
     public static void FirstFairyIntroduction()
     {

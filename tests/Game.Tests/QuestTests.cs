@@ -61,14 +61,7 @@ public class QuestTests
         SaveSystem.SaveGame(false);
         Play.Start(save, false);
         TutorialManager tutorial = ManagerBase<TutorialManager>.Instance;
-        for (int i = 0; i < 200 && tutorial.m_tutorialPopUp.m_dialogTxt.text != "tutorial_unlockfirstchest1"; i++)
-        {
-            Play.Tap(0, 1);
-            Engine.Run(0.3f);
-        }
-        Engine.Run(1.2f);
-        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
-        Play.Click("TutorialManager/m_tutorialPopUp/m_uiItem");
+        Play.TapUntilTheTutorialSays("tutorial_unlockfirstchest1", 200);
         Engine.Run(5f);
         Play.Click("StageManagerUI/m_shopBtnUI");
         Engine.Run(1f);
