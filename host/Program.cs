@@ -188,6 +188,16 @@ public static class Program
 
     static float Number(string[] words, int index)
     {
-        return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : 0f;
+        float value;
+        if (words.Length <= index)
+        {
+            return 0f;
+        }
+        if (!float.TryParse(words[index], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
+        {
+            Console.WriteLine("not a number: " + words[index]);
+            return 0f;
+        }
+        return value;
     }
 }

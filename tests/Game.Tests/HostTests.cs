@@ -55,6 +55,10 @@ public class HostTests
         Assert.Equal(1, resumed);
         Assert.Equal(frame + 1, Time.frameCount);
         Assert.InRange((TimeManager.Instance.ServerUtcTime - before).TotalSeconds, 600, 601);
+
+        // a mistyped number is told, and the host reads on
+        Run("pause 1O");
+        Assert.Contains("not a number: 1O", Play.Log.ToString());
         Play.NoErrors();
     }
 
