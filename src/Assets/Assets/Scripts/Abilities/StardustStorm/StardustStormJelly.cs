@@ -86,8 +86,8 @@ public class StardustStormJelly : MonoBehaviour
         m_explosionParticle.transform.SetPositionXY(transform.position.x, m_powerUp.m_groundTrans.position.y);
         m_explosionParticle.Play();
 
-        m_totalAmount -= (BigNumber) m_smallCoinCount * m_amountPerCoin;
-        m_bigCoinCount = m_maxCoinCount - m_smallCoinCount;
+        m_totalAmount -= (BigNumber) (m_maxCoinCount / 2) * m_amountPerCoin;
+        m_bigCoinCount = m_maxCoinCount - m_maxCoinCount / 2;
 
         ManagerBase<CurrencyManager>.Instance.CreateStardustRainGoldParticles(m_totalAmount, m_bigCoinCount, transform.position, ManagerBase<StageManagerUI>.Instance.m_currencyUI.m_currencyIcon);
 
