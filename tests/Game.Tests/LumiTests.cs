@@ -76,8 +76,17 @@ public class LumiTests
             }
             else
             {
+                // the price asked is what the levels bought cost, also where the evolve level cuts them short
+                string price = Engine.Find(Lumi + "/m_upgradeButtonUI/m_subBtn1/m_iconText/text").GetComponent<tk2dTextMesh>().text;
+                int level = (int)slot.m_level;
                 Play.Click(Lumi + "/m_upgradeButtonUI/m_subBtn1");
                 Assert.True(creatures.m_totalAutoCreatureDPS > dps);
+                BigNumber cost = new BigNumber(0);
+                for (int l = level; l < (int)slot.m_level; l++)
+                {
+                    cost += CalculationSystem.CalculateAutoCreatureUpgradeCost(slot, l);
+                }
+                Assert.Equal(CalculationSystem.ValueToString(cost), price);
             }
         }
         Assert.Equal(200, (int)slot.m_level);

@@ -719,6 +719,7 @@ public class AutoCreatureItemUI : MonoBehaviour
             if (m_slot.m_isEvolve == false && (int)m_slot.m_level + multipliedLevels > CreatureSettings.Instance.m_autoCreatureEvolveLevel)
             {
                 multipliedLevels = CreatureSettings.Instance.m_autoCreatureEvolveLevel - (int)m_slot.m_level;
+                totalAdditionalCost -= additionalCost;
                 break;
             }
 
