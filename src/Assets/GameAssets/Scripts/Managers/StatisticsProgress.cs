@@ -10,6 +10,8 @@ public class StatisticProgress
 
     protected double progress;
 
+    protected bool hasProgress;
+
 
     public StatisticProgress() : this(StatisticProgressType.Cumulative)
     {
@@ -45,7 +47,7 @@ public class StatisticProgress
                 }
                 break;
             case StatisticProgressType.Lowest:
-                if (newProgress < progress)
+                if (!hasProgress || newProgress < progress)
                 {
                     progress = newProgress;
                     progressChanged = true;
@@ -62,6 +64,11 @@ public class StatisticProgress
                 break;
         }
 
+        if (progressChanged)
+        {
+            hasProgress = true;
+        }
+
         if (progressChanged && this.OnProgressUpdated != null)
         {
             OnProgressUpdated();
@@ -73,6 +80,7 @@ public class StatisticProgress
     public void SetProgress(double newProgress)
     {
         progress = newProgress;
+        hasProgress = true;
     }
 
     public double GetProgress()
@@ -83,6 +91,7 @@ public class StatisticProgress
     public void ResetProgress()
     {
         progress = 0;
+        hasProgress = false;
         if (this.OnProgressUpdated != null)
         {
             OnProgressUpdated();
