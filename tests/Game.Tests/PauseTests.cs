@@ -57,6 +57,8 @@ public class PauseTests
             Engine.Run(0.2f);
             taps++;
         }
+        // an hour and forty minutes played: the hours are counted, not rounded
+        ManagerBase<PlayerManager>.Instance.m_totalPlayTime = System.TimeSpan.FromMinutes(100) - (TimeManager.Instance.ServerUtcTime - ManagerBase<PlayerManager>.Instance.m_gameStartTime);
 
         Play.Click("StageManagerUI/m_settingsBtnUI");
         Play.Click(Pause, "OpenStatisticPanel");
@@ -65,6 +67,7 @@ public class PauseTests
         Assert.Equal(taps.ToString(), panel.totalTapsText.text);
         Assert.Equal("1", panel.totalUmbrasExpelledText.text);
         Assert.Equal("0", panel.totalBossesExpelledText.text);
+        Assert.StartsWith("01:40:", panel.playtimeText.text);
         Play.NoErrors();
     }
 

@@ -67,7 +67,7 @@ public class PauseStatisticUIPanel : PauseMenuPanelUI
 
         if (PlayerManager.Instance.m_prestigeLevel > 0) {
             TimeSpan dt = TimeManager.Instance.ServerUtcTime - PrestigeManager.Instance.lastPrestigeTime;
-            timeSinceLastPrestigeText.text = string.Format ("{0}:{1}:{2}", dt.TotalHours.ToString ("00"), dt.Minutes.ToString ("00"), dt.Seconds.ToString ("00"));
+            timeSinceLastPrestigeText.text = string.Format ("{0}:{1}:{2}", Math.Floor (dt.TotalHours).ToString ("00"), dt.Minutes.ToString ("00"), dt.Seconds.ToString ("00"));
         } else {
             timeSinceLastPrestigeText.text = "-";
         }
@@ -86,7 +86,7 @@ public class PauseStatisticUIPanel : PauseMenuPanelUI
         goldenUmbraExpelledText.text = NumberUtils.ToGameDisplayString(StatisticsManager.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedGoldenMonstersKilled));
 
         TimeSpan dtPlay = TimeManager.Instance.ServerUtcTime - PlayerManager.Instance.m_gameStartTime + PlayerManager.Instance.m_totalPlayTime;
-        playtimeText.text = string.Format("{0}:{1}:{2}", dtPlay.TotalHours.ToString("00"), dtPlay.Minutes.ToString("00"), dtPlay.Seconds.ToString("00"));
+        playtimeText.text = string.Format("{0}:{1}:{2}", Math.Floor(dtPlay.TotalHours).ToString("00"), dtPlay.Minutes.ToString("00"), dtPlay.Seconds.ToString("00"));
 
         aeroliteText.text = NumberUtils.ToGameDisplayString(StatisticsManager.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedAerolite));
         phoenixesText.text = NumberUtils.ToGameDisplayString(StatisticsManager.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedPheonixActivated));
@@ -98,11 +98,11 @@ public class PauseStatisticUIPanel : PauseMenuPanelUI
         while (true) {
             if (PlayerManager.Instance.m_prestigeLevel > 0) {
                 dt = TimeManager.Instance.ServerUtcTime - PrestigeManager.Instance.lastPrestigeTime;
-                timeSinceLastPrestigeText.text = string.Format ("{0}:{1}:{2}", dt.TotalHours.ToString ("00"), dt.Minutes.ToString ("00"), dt.Seconds.ToString ("00"));
+                timeSinceLastPrestigeText.text = string.Format ("{0}:{1}:{2}", Math.Floor (dt.TotalHours).ToString ("00"), dt.Minutes.ToString ("00"), dt.Seconds.ToString ("00"));
             }
 
             dtPlay = TimeManager.Instance.ServerUtcTime - PlayerManager.Instance.m_gameStartTime + PlayerManager.Instance.m_totalPlayTime;
-            playtimeText.text = string.Format("{0}:{1}:{2}", dtPlay.TotalHours.ToString("00"), dtPlay.Minutes.ToString("00"), dtPlay.Seconds.ToString("00"));
+            playtimeText.text = string.Format("{0}:{1}:{2}", Math.Floor(dtPlay.TotalHours).ToString("00"), dtPlay.Minutes.ToString("00"), dtPlay.Seconds.ToString("00"));
 
             yield return new WaitForSeconds (0.5f);
         }
