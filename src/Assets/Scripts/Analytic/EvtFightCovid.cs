@@ -10,6 +10,8 @@ public class EvtFightCovid : EventMission
     private bool m_unlockEvent;
 
     private bool m_firstReminder;
+
+    private bool m_eventEnded;
     public class EventLoadSaveData
     {
         public string m_eventCode;
@@ -232,7 +234,7 @@ public class EvtFightCovid : EventMission
 
     public override void QuitEvent()
     {
-        if(!EventCanQuit)
+        if(!EventCanQuit && !m_eventEnded)
         {
             return;
         }
@@ -310,6 +312,7 @@ public class EvtFightCovid : EventMission
 
             if (!evtStatus)
             {
+                m_eventEnded = true;
                 QuitEvent();
                 yield break;
             }
