@@ -90,7 +90,7 @@ public class PetManager : ManagerBase<PetManager>, ISaveGameDataHandler
         if (ManagerBase<AbilityManager>.Instance.m_tapperFairyPerk.IsStillActive)
             return;
 
-        TimeSpan timeSpan = DateTime.UtcNow - m_lastPauseTime;
+        TimeSpan timeSpan = TimeManager.Instance.ServerUtcTime - m_lastPauseTime;
 
         double totalSeconds = timeSpan.TotalSeconds;
         int chargeToAdd = Mathf.FloorToInt(((float)totalSeconds) / m_playerPet.m_chargeDuration);
