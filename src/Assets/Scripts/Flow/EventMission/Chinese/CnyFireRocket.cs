@@ -62,12 +62,17 @@ public class CnyFireRocket : MonoBehaviour, IFlyingBonusHandler
         m_clicked = true;
         m_spriteObjGO.SetActive(false);
 
+        Coroutine fireworks = null;
         if (m_eventMission.m_spawnFireRocketCount < 5)
         {
-            StartCoroutine(PlayFireworksRoutine());
+            fireworks = StartCoroutine(PlayFireworksRoutine());
         }
 
         m_eventMission.OnClickFireRocket(m_spriteObjGO.transform.position);
+        if (fireworks != null)
+        {
+            yield return fireworks;
+        }
         Despawn();
         yield return null;
     }
