@@ -13,9 +13,18 @@ public class GuildMaterialItemUI : MonoBehaviour
     public tk2dSprite m_glowSprite;
     #endregion
 
+    private Tween m_glowFadeTween;
+
     private void OnDisable()
     {
         transform.DOKill();
+        m_frontGlow.DOKill();
+        m_backGlow.DOKill();
+        if (m_glowFadeTween != null)
+        {
+            m_glowFadeTween.Kill();
+            m_glowFadeTween = null;
+        }
     }
 
     public void Init(MaterialData data, int amount)
@@ -46,7 +55,7 @@ public class GuildMaterialItemUI : MonoBehaviour
         m_backGlow.DOLocalRotate(Vector3.back * 90, 4f, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(int.MaxValue, LoopType.Incremental).SetRelative(true);
 
         m_glowSprite.SetAlpha(1f);
-        m_glowSprite.DoTweenFade(0, 4f).SetLoops(int.MaxValue, LoopType.Yoyo).SetEase(Ease.Linear);
+        m_glowFadeTween = m_glowSprite.DoTweenFade(0, 4f).SetLoops(int.MaxValue, LoopType.Yoyo).SetEase(Ease.Linear);
         transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.OutBack, 2f);
         m_quantityTxt.DoTweenFade(1f, 0.3f);
         yield return null;
