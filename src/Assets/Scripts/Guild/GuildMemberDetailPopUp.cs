@@ -146,7 +146,10 @@ public class GuildMemberDetailPopUp : PopUpBase
                 ManagerBase<AnalyticsManager>.Instance.SendResourceAnalytic(ResourceFlowType.Source, ResourceCurrency.LightSeed,
                     (int)ManagerBase<GuildManager>.Instance.m_guildAffectionReward, "Guild", "GiveAffection");
 
-                PopulateInfo();
+                if (m_turtie != null && m_littleGirl != null)
+                {
+                    PopulateInfo();
+                }
                 SaveSystem.SaveGame(true);
     
             }));
