@@ -45,7 +45,7 @@ public class WaitForClick : IEnumerator {
 
 	public object Current {
 		get {
-			if (m_hasClick || HasTimeRanOut())
+			if (m_hasClick || (m_hasTimeLimit && m_timeLimit < 0f))
 			{
 				m_tk2dUIItem.OnClick -= HasClick;
 				return null;
