@@ -51,6 +51,8 @@ public class FishFinScript : MonoBehaviour
         if (isFullyGrown)
         {
             m_fishTentacles[fishNum]
+                .DOLocalMove(newPos, 0.3f).SetEase(Ease.OutBack);
+            m_fishTentacles[fishNum]
                 .DOPunchScale(m_fishTentacles[fishNum].localScale * 0.3f, 0.2f).SetEase(Ease.OutBack, 25, 2);
         }
         else
