@@ -13,6 +13,7 @@ public class DontDestroyOnLoadManager : MonoBehaviour
 		}
 		else
 		{
+			Instance = this;
 			UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
 		}
 	}
