@@ -176,6 +176,8 @@ public class TextManager : ManagerBase<TextManager>
 
                 //Give out new objects
                 TextDamage textDmg = InstantiateNormalDamageTxt();
+                textDmg.m_pooled = false;
+                textDmg.gameObject.SetActive(true);
                 m_normalTextDamagePool.Add(textDmg);
                 return textDmg;
 
@@ -194,6 +196,8 @@ public class TextManager : ManagerBase<TextManager>
 
                 //Give out new objects
                 TextDamage criticalTextDmg = InstantiateCriticalDamageTxt();
+                criticalTextDmg.m_pooled = false;
+                criticalTextDmg.gameObject.SetActive(true);
                 m_criticalTextDamagePool.Add(criticalTextDmg);
                 return criticalTextDmg;
 
@@ -212,6 +216,8 @@ public class TextManager : ManagerBase<TextManager>
 
                 //Give out new objects
                 TextDamage dodgeTextDmg = InstantiateDodgeTxt();
+                dodgeTextDmg.m_pooled = false;
+                dodgeTextDmg.gameObject.SetActive(true);
                 m_dodgeTextPool.Add(dodgeTextDmg);
                 return dodgeTextDmg;
 
@@ -230,6 +236,8 @@ public class TextManager : ManagerBase<TextManager>
 
                 //Give out new objects
                 TextDamage chargeTextDmg = InstantiateChargeTxt();
+                chargeTextDmg.m_pooled = false;
+                chargeTextDmg.gameObject.SetActive(true);
                 m_chargeTextPool.Add(chargeTextDmg);
                 return chargeTextDmg;
         }
