@@ -18,7 +18,7 @@ public class GuildWelcomePopUp : PopUpBase {
     }
 
     public override void Focus() {
-        gameObject.SetActive(false);
+        gameObject.SetActive(true);
     }
 
     public override bool Close() {
