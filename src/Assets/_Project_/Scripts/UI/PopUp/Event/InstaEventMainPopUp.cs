@@ -377,8 +377,8 @@ public class InstaEventMainPopUp : PopUpBase
         {
             UpdateEventContent();
 
-            m_eventMission.AddFavOwnedCountDress(dressId);
-            m_eventMission.AddFavOwnedCountDress(dressId, (int)DressData.DRESS_TYPE.ACCESSORY);
+            m_eventMission.AddFavOwnedCountDress(dressId, completeCallback: UpdateEventContent);
+            m_eventMission.AddFavOwnedCountDress(dressId, (int)DressData.DRESS_TYPE.ACCESSORY, UpdateEventContent);
         });
     }
 
@@ -388,7 +388,7 @@ public class InstaEventMainPopUp : PopUpBase
         {
             UpdateEventContent();
 
-            m_eventMission.AddFavOwnedCountDress(dressId, (int)type);
+            m_eventMission.AddFavOwnedCountDress(dressId, (int)type, UpdateEventContent);
         });
     }
 
@@ -396,7 +396,7 @@ public class InstaEventMainPopUp : PopUpBase
     {
         m_eventMission.BuyMiniChest(withDiamond, () =>
         {
-            UpdateEventContent();
+            UpdateContent();
         });
     }
 
