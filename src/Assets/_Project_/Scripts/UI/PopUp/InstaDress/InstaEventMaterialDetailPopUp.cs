@@ -225,6 +225,12 @@ public class InstaEventMaterialDetailPopUp : PopUpBase
             {
                 OnClickClose();
             }
+            else if (m_upgradeQuantity > m_eventMission.GetRemainingMaterialCount(m_matData.m_id))
+            {
+                m_upgradeQuantity = m_eventMission.GetRemainingMaterialCount(m_matData.m_id);
+                m_upgradeAmountTxt.text = m_upgradeQuantity.ToString();
+                UpdateBuyButton();
+            }
 
             ManagerBase<AnalyticsManager>.Instance.EventItemExchange(m_matData.AnalyticName, totalCost, "INSTA_DRESS_2020");
             ManagerBase<StageManagerUI>.Instance.DisplayGuildMaterialDiscoverPopUp(guildPurchasedMaterialList);
