@@ -214,6 +214,12 @@ public class SummerDayMaterialDetailPopUp : PopUpBase
 
             if (m_eventMission.GetRemainingMaterialCount(m_matData.m_id) <= 0)
                 OnClickClose();
+            else if (m_upgradeQuantity > m_eventMission.GetRemainingMaterialCount(m_matData.m_id))
+            {
+                m_upgradeQuantity = m_eventMission.GetRemainingMaterialCount(m_matData.m_id);
+                m_upgradeAmountTxt.text = m_upgradeQuantity.ToString();
+                UpdateBuyButton();
+            }
 
             //! Analytics !
             ManagerBase<AnalyticsManager>.Instance.EventItemExchange(m_matData.AnalyticName, totalTokens, "SUMMER_2020");
