@@ -86,8 +86,8 @@ public class StaffPiercing : StaffAbility
             return "-";
         }
 
-        m_totalTapDmgBoost = m_tapDmgBoostPerLvl * nextLvl;
-        m_totalTapNeeded = m_baseNumTapNeeded - (m_tapNeededPerLvl * nextLvl);
-        return string.Format(m_staff.m_data.Description, m_totalTapDmgBoost, m_totalTapNeeded);
+        int nextTapDmgBoost = m_tapDmgBoostPerLvl * nextLvl;
+        int nextTapNeeded = m_baseNumTapNeeded - (m_tapNeededPerLvl * nextLvl);
+        return string.Format(m_staff.m_data.Description, nextTapDmgBoost, nextTapNeeded);
     }
 }
