@@ -70,9 +70,9 @@ public class StaffPixieglow : StaffAbility
             return "-";
         }
 
-        m_totalSkillDurationBuff = m_skillDurationBuffPerLvl * nextLvl;
-        m_totalBirdDamage = m_goldenBirdDmgDealtPerLvl * nextLvl;
+        int nextSkillDurationBuff = m_skillDurationBuffPerLvl * nextLvl;
+        int nextBirdDamage = m_goldenBirdDmgDealtPerLvl * nextLvl;
 
-        return string.Format(m_staff.m_data.Description, m_totalBirdDamage, m_totalSkillDurationBuff);
+        return string.Format(m_staff.m_data.Description, nextBirdDamage, nextSkillDurationBuff);
     }
 }
