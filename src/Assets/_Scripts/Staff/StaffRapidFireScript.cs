@@ -47,7 +47,7 @@ public class StaffRapidFire : StaffAbility
             return "-";
         }
 
-        m_totalBuffStardustGain = m_starDustGainPerLvl * nextLvl;
-        return string.Format(m_staff.m_data.Description, m_totalBuffStardustGain);
+        int nextBuffStardustGain = m_starDustGainPerLvl * nextLvl;
+        return string.Format(m_staff.m_data.Description, nextBuffStardustGain);
     }
 }
