@@ -42,7 +42,7 @@ public class StaffReflection : StaffAbility
             return "-";
         }
 
-        m_totalChargeGain = m_chargeGainFromDodgePerLvl * nextLvl;
-        return string.Format(m_staff.m_data.Description, m_totalChargeGain);
+        int nextChargeGain = m_chargeGainFromDodgePerLvl * nextLvl;
+        return string.Format(m_staff.m_data.Description, nextChargeGain);
     }
 }
