@@ -77,7 +77,7 @@ public class StaffRefraction : StaffAbility
             return "-";
         }
 
-        m_totalKillNeeded = m_baseKillMonsterNeeded - (m_killMonsterNeededPerLvl * nextLvl);
-        return string.Format(m_staff.m_data.Description, m_totalKillNeeded);
+        int nextKillNeeded = m_baseKillMonsterNeeded - (m_killMonsterNeededPerLvl * nextLvl);
+        return string.Format(m_staff.m_data.Description, nextKillNeeded);
     }
 }
