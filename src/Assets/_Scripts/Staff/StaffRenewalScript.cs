@@ -59,7 +59,7 @@ public class StaffRenewal : StaffAbility
             return "-";
         }
 
-        m_totalTimer = m_baseTimer - (m_autoTapTimerReducePerLvl * nextLvl);
-        return string.Format(m_staff.m_data.Description, m_totalTimer);
+        float nextTimer = m_baseTimer - (m_autoTapTimerReducePerLvl * nextLvl);
+        return string.Format(m_staff.m_data.Description, nextTimer);
     }
 }
