@@ -80,7 +80,7 @@ public class StaffSpellweaver : StaffAbility
             return "-";
         }
 
-        m_damageBuffPerAbility = m_allDamageBuffPerLvl * nextLvl;
-        return string.Format(m_staff.m_data.Description, m_damageBuffPerAbility);
+        int nextDamageBuffPerAbility = m_allDamageBuffPerLvl * nextLvl;
+        return string.Format(m_staff.m_data.Description, nextDamageBuffPerAbility);
     }
 }
