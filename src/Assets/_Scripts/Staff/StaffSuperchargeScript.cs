@@ -52,10 +52,10 @@ public class StaffSupercharge : StaffAbility
             return "-";
         }
 
-        m_totalChargeDmgIncrease = m_chargeDmgIncreasePerLvl * nextLvl;
-        m_totalChargeMaxDecrease = m_chargeMaxDecreasePerLvl * nextLvl;
+        int nextChargeDmgIncrease = m_chargeDmgIncreasePerLvl * nextLvl;
+        int nextChargeMaxDecrease = m_chargeMaxDecreasePerLvl * nextLvl;
 
-        return string.Format(m_staff.m_data.Description, m_totalChargeMaxDecrease,
-                                                        m_totalChargeDmgIncrease);
+        return string.Format(m_staff.m_data.Description, nextChargeMaxDecrease,
+                                                        nextChargeDmgIncrease);
     }
 }
