@@ -47,7 +47,7 @@ public class StaffTwilight : StaffAbility
             return "-";
         }
 
-        m_totalStarDustGain = m_starDustGainPerLvl * nextLvl;
-        return string.Format(m_staff.m_data.Description, m_totalStarDustGain);
+        int nextStarDustGain = m_starDustGainPerLvl * nextLvl;
+        return string.Format(m_staff.m_data.Description, nextStarDustGain);
     }
 }
