@@ -165,6 +165,7 @@ public class TimerCooldown
 		{
 			if (m_duration > durationLimit)
 			{
+				m_completeDateTime = m_completeDateTime.AddSeconds(durationLimit - m_duration);
 				m_duration = durationLimit;
 			}
 
