@@ -70,8 +70,9 @@ public class ComicManager : ManagerBase<ComicManager>, ISaveGameDataHandler
 
         if (m_endOfComicScene != null)
         {
-            m_endOfComicScene();
+            var endOfComic = m_endOfComicScene;
             m_endOfComicScene = null;
+            endOfComic();
         }
     }
 
