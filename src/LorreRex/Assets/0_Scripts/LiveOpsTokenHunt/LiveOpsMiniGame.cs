@@ -173,6 +173,11 @@ public class LiveOpsMiniGame : MonoBehaviour
     {
         m_gameplayTimer.SetUpdateCompleteCallback(OnGameplayTimerEnd);
         m_gameplayTimer.SetUpdateSecondCallback(OnGamePlaySecond);
+        if (m_isInit)
+        {
+            ManagerBase<StageManager>.Instance.m_onTap += StageManager_OnTap;
+            ManagerBase<LiveOpsTokenHunt>.Instance.m_onResultAvailable += LiveOpsTokenHunt_OnResultAvailable;
+        }
     }
 
     private void OnDisable()
