@@ -140,6 +140,14 @@ public class GuildMemberTests
         Assert.Empty(ParseServer.Objects("GuildRequest"));
         Assert.Empty(guild.m_guildRequest);
         Assert.DoesNotContain(ParseServer.Objects("GuildMember"), m => Equals(m["userId"], "zoe"));
+
+        // a request withdrawn on the server leaves the list when the members page opens again
+        ParseServer.Add("GuildRequest", new Dictionary<string, object> { { "guildId", "cove" }, { "userId", "mia" }, { "memberName", "Mia" }, { "dressSkin", "[1,1]" }, { "petSkin", 1 } });
+        Play.Click(MAIN + "/m_guildDefaultPage", "OnClickMember");
+        Assert.Single(guild.m_guildRequest);
+        ParseServer.Objects("GuildRequest").Clear();
+        Play.Click(MAIN + "/m_guildDefaultPage", "OnClickMember");
+        Assert.Empty(guild.m_guildRequest);
         Play.NoErrors();
     }
 }

@@ -1703,6 +1703,7 @@ public class GuildManager : ManagerBase<GuildManager>, ISaveGameDataHandler
 		bool success = ParseUtils.CheckTaskSuccess("claimGuildBossReward", task, timeout);
 		if(success == false){
 			Debug.LogWarning("[GUILD_MANAGER] Fail to claim reward!!");
+			StageManagerUI.Instance.DisplayRequestBlockerUI(false, "Loading");
 			if(task.Exception != null)
 			{
 				DisplayError(task.Exception.InnerExceptions[0].Message);
@@ -1918,9 +1919,9 @@ public class GuildManager : ManagerBase<GuildManager>, ISaveGameDataHandler
 		}
 		
 		List<Dictionary<string, object>> result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(task.Result);
+		m_myRequest.Clear();
 		if(result.Count > 0)
 		{
-			m_myRequest.Clear();
 			for(int i=0;i<result.Count;i++)
 			{
 				JoinRequest request = new JoinRequest();
@@ -2316,6 +2317,15 @@ public class GuildManager : ManagerBase<GuildManager>, ISaveGameDataHandler
 		bool success = ParseUtils.CheckTaskSuccess("loadGuildData", task, timeout);
 		if(success == false){
 			Debug.LogWarning("[GUILD_MANAGER] Fail to load guild data!!");
+			if(task.Exception != null)
+			{
+				DisplayError(task.Exception.InnerExceptions[0].Message);
+			}
+			else
+			{
+				DisplayError("Timeout:");
+			}
+			StageManagerUI.Instance.DisplayRequestBlockerUI(false, string.Empty);
 			yield break;
 		}
 		
@@ -2397,9 +2407,9 @@ public class GuildManager : ManagerBase<GuildManager>, ISaveGameDataHandler
 		}
 		
 		List<Dictionary<string, object>> result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(task.Result);
+		m_myRequest.Clear();
 		if(result.Count > 0)
 		{
-			m_myRequest.Clear();
 			for(int i=0;i<result.Count;i++)
 			{
 				JoinRequest request = new JoinRequest();
@@ -2480,9 +2490,9 @@ public class GuildManager : ManagerBase<GuildManager>, ISaveGameDataHandler
 		}
 		
 		List<Dictionary<string, object>> result = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(task.Result);
+		m_guildRequest.Clear();
 		if(result.Count > 0)
 		{
-			m_guildRequest.Clear();
 			for(int i=0;i<result.Count;i++)
 			{
 				if(m_playerGuild.IsGuildMemberExist(result[i]["userId"].ToString()))
