@@ -96,7 +96,7 @@ public class HUDButtonPanel : MonoBehaviour
 				}
 			}
 
-			nextEmergePosition = m_buttonList[lastButtonIndex].transform.position + Vector3.down*m_gap;
+			nextEmergePosition = m_buttonList[lastButtonIndex].transform.position + (m_arrangeType == TYPE.Horizontal ? Vector3.right : Vector3.down)*m_gap;
 		}
 
 		return nextEmergePosition;
