@@ -147,6 +147,17 @@ public static class AudioSystem
     public static void IsBgmActive(bool flag)
     {
         m_bgmOnOff = flag;
+        if (flag == false)
+        {
+            m_bgm1AudioSource.Pause();
+            m_bgm2AudioSource.Pause();
+        }
+        else
+        {
+            m_bgm1AudioSource.UnPause();
+            m_bgm2AudioSource.UnPause();
+        }
+        SaveSettings();
     }
 
     /// <summary>
@@ -158,6 +169,7 @@ public static class AudioSystem
     public static void IsSfxActive(bool flag)
     {
         m_sfxOnOff = flag;
+        SaveSettings();
     }
     
     /// <summary>
