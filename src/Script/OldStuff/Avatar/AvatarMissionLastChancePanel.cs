@@ -85,6 +85,7 @@ public class AvatarMissionLastChancePanel : MonoBehaviour
             }
             else
             {
+                m_resultItemUIList[i].gameObject.SetActive(true);
                 m_resultItemUIList[i].Init(m_dressMission.m_missionList[i], this);
             }
         }
