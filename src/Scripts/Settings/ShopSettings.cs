@@ -37,6 +37,7 @@ public class ShopSettings : ScriptableObject {
 	#endregion
 }
 
+[System.Serializable]
 public class ShopItemSettings {
 	private const string LOCALIZATION_SHEET_NAME = "Shop";
 
