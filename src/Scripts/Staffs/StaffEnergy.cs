@@ -43,9 +43,9 @@ public class StaffEnergy : StaffAbility {
 			return "-";
 		}
 
-		m_totalBuffStardustGain = m_starDustGainBase + (m_starDustGainPerLvl * nextLvl);
+		float nextBuffStardustGain = m_starDustGainBase + (m_starDustGainPerLvl * nextLvl);
 
-		return string.Format(m_staff.m_data.Description, m_totalBuffStardustGain);
+		return string.Format(m_staff.m_data.Description, nextBuffStardustGain);
 	}
 	#endregion
 }
