@@ -679,7 +679,15 @@ public class EvtChristmasCollectCookie : EventMission
 
         if (CanSpawnFairyCookie)
         {
-            m_spawnTimer.SetOutTime(elapsedTime);
+            float remainingTime = COOKIE_SPAWN_BASETIME;
+            if (m_collectedCount > 49)
+            {
+                remainingTime += (m_collectedCount + 1 - 50);
+                remainingTime = Mathf.Clamp(remainingTime, COOKIE_SPAWN_BASETIME, 60);
+            }
+            remainingTime = Mathf.Max(remainingTime - elapsedTime, 0f);
+
+            m_spawnTimer.SetOutTime(remainingTime);
             m_spawnTimer.Start();
         }
     }
