@@ -38,6 +38,7 @@ public class LightSeedPurchasePopUp : PopUpBase
     public override bool Close()
     {
         m_lightSeedSprite.transform.DOKill();
+        m_isAnimating = false;
         gameObject.SetActive(false);
         return true;
     }
