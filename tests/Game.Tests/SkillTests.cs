@@ -197,6 +197,9 @@ public class SkillTests
         Engine.Run(1.5f);
         Assert.Equal(SkillButtonUI.STATE.Normal, Skill("Nuke").m_currentState);
 
+        // in the fight, the golden call turns the umbra golden
+        Play.Tap(0, 1);
+        Engine.Run(0.5f);
         Play.Click("StageManagerUI/m_shopBtnUI");
         ManagerBase<StageManagerUI>.Instance.m_shopUI.m_perkShopUI.m_perkShopItemUIList[2].OnClickPurchase();
         Play.Click(PerkPopUp, "OnClickPurchase");
@@ -204,6 +207,7 @@ public class SkillTests
         Assert.Equal(0, (int)ManagerBase<PlayerManager>.Instance.m_gem);
         Assert.Equal(400, ManagerBase<GlobalStatsManager>.Instance.m_goldenMonsterChanceIncrease);
         Assert.True(ManagerBase<AbilityManager>.Instance.m_goldenMonsterBoostPowerUp.IsActivate);
+        Assert.Equal(MONSTER_TYPE.Golden, ManagerBase<MonsterManager>.Instance.CurrentMonster.m_monsterType);
         Play.NoErrors();
     }
 }

@@ -765,7 +765,13 @@ public class MonsterManager : ManagerBase<MonsterManager>
     private IEnumerator SummonGoldenMonster(Monster monster)
     {
         yield return StartCoroutine(ReturnAnimation(monster));
-        m_currMonster = SpawnMonster();
+        int level = CalculationSystem.GetLevelFromProgress((int)ManagerBase<PlayerManager>.Instance.m_progress);
+        Monster mons = GetGoldenMonsterFromPool();
+        mons.gameObject.SetActive(true);
+        mons.m_skeletonAnimation.transform.localScale = Vector3.one;
+        mons.SetStats(CalculationSystem.CalculateMonsterHealth(level, MONSTER_TYPE.Normal), CalculationSystem.CalculateMonsterGold(level, MONSTER_TYPE.Golden), MONSTER_TYPE.Golden);
+        mons.SetTexture(m_goldenSkinName);
+        m_currMonster = mons;
         yield return StartCoroutine(SpawnAnimation());
     }
 
