@@ -212,6 +212,12 @@ public class CnyMaterialDetailPopUp : PopUpBase
 			{
 				OnClickClose();
 			}
+			else if( m_upgradeQuantity > m_eventMission.GetRemainingMaterialCount(m_matData.m_id) )
+			{
+				m_upgradeQuantity = m_eventMission.GetRemainingMaterialCount(m_matData.m_id);
+				m_upgradeAmountTxt.text = m_upgradeQuantity.ToString();
+				UpdateBuyButton();
+			}
 			
 			ManagerBase<AnalyticsManager>.Instance.EventItemExchange(m_matData.AnalyticName, totalCost, "INSTA_DRESS_2020");
 
