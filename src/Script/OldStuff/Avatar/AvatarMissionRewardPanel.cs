@@ -113,6 +113,7 @@ public class AvatarMissionRewardPanel : MonoBehaviour
             }
             else
             {
+                m_avatarMissionItemUIList[i].gameObject.SetActive(true);
                 m_avatarMissionItemUIList[i].Init(m_dressMission.m_missionList[i], this);
             }
         }
