@@ -55,6 +55,7 @@ public class GemPurchasePopUp : PopUpBase
 
     public override bool Close()
     {
+        m_isAnimating = false;
         gameObject.SetActive(false);
         return true;
     }
