@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The fairies' auras and the Lumis (issue 5, jobs 3 and 4).
+// The fairies' auras and the Lumis.
 public class LumiTests
 {
     const string FairyTab = "StageManagerUI/m_menuUI/m_playerCreatureUI";

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The fairy's skills, the tapper fairy, the perk shop and the special power-ups (issue 5, jobs 6 to 9).
+// The fairy's skills, the tapper fairy, the perk shop and the special power-ups.
 public class SkillTests
 {
     const string SkillTab = "StageManagerUI/m_skillTabUI/";

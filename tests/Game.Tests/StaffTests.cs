@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Staffs, the vendor and pets (issue 6, jobs 8 to 10).
+// Staffs, the vendor and pets.
 public class StaffTests
 {
     const string StaffMenu = "StageManagerUI/m_menuUI/m_staffUI";
