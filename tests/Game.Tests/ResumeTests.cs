@@ -37,6 +37,13 @@ public class ResumeTests
         Play.Click("StageManagerUI/m_returnGoldUI", "OnClickWatchAd");
         Play.Click("StageManagerUI/m_returnGoldUI", "OnClickAdGoldCollect");
         Assert.Equal((gold + offered * 1.5f).ToString(), ((BigNumber)player.m_gold).ToString());
+
+        // five hours on, the vendor's new stock saves before the time away is counted, and the app is killed at once: the next start offers the same time away
+        ParseServer.ClockOffset = TimeSpan.FromHours(7);
+        Play.Start(save, false);
+        offered = ManagerBase<PlayerManager>.Instance.m_uncollectedOfflineGold;
+        Play.Start(save, false);
+        Assert.True(ManagerBase<PlayerManager>.Instance.m_uncollectedOfflineGold < offered * 1.1f);
         Play.NoErrors();
     }
 

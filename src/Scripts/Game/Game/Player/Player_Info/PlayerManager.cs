@@ -781,8 +781,8 @@ public class PlayerManager : ManagerBase<PlayerManager>, ISaveGameDataHandler
         if (m_checkOfflineGold)
         {
             m_lastLoginDate = TimeManager.Instance.ServerUtcTime;
-            saveData.m_lastLoginDate = m_lastLoginDate;
         }
+        saveData.m_lastLoginDate = m_lastLoginDate;
 
         saveData.Timestamp = TimeManager.Instance.ServerUtcTime;
 
