@@ -99,7 +99,7 @@ public class CnyIntroOverlay : OverlayBase
         midPoint.x -= 2f;
         midPoint.y -= 1f;
 
-        GameObject button = StageManagerUI.Instance.m_halloweenButtonUI.gameObject;
+        GameObject button = StageManagerUI.Instance.m_cnyButtonUI.gameObject;
         Vector3 endPoint = StageManagerUI.Instance.m_leftPanel.GetNextEmergePosition(button);
         endPoint.z = m_packetSprite.transform.position.z;
 

@@ -99,7 +99,7 @@ public class ForestDayIntroOverlay : OverlayBase
         midPoint.x -= 2f;
         midPoint.y -= 1.0f;
 
-        GameObject button = ManagerBase<StageManagerUI>.Instance.m_thanksGivingButtonUI.gameObject;
+        GameObject button = ManagerBase<StageManagerUI>.Instance.m_forestDayButtonUI.gameObject;
         Vector3 endPoint = ManagerBase<StageManagerUI>.Instance.m_leftPanel.GetNextEmergePosition(button);
         endPoint.z = m_iconSprite.transform.position.z;
 
