@@ -12,6 +12,7 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
     private GameObject m_pearlDropPrefab;
     private GameObject m_relicPrefab;
     private GameObject m_angelPearlPrefab;
+    private GameObject m_keyPrefab;
     private Transform m_myObjectPoolTransform;
     private Dictionary<CurrencyType, List<LootableBase>> m_lootablePool = new Dictionary<CurrencyType, List<LootableBase>>();
     private BigNumber m_pooledGoldAmount = (BigNumber)0;
@@ -27,6 +28,7 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
         m_pearlDropPrefab = Resources.Load("Objects/PearlDropPrefab") as GameObject;
         m_relicPrefab = Resources.Load("Objects/RelicDropPrefab") as GameObject;
         m_angelPearlPrefab = Resources.Load("Objects/AngelPearlDropPrefab") as GameObject;
+        m_keyPrefab = Resources.Load("Objects/KeyDropPrefab") as GameObject;
         m_myObjectPoolTransform = new GameObject("CurrencyPoolContainer").transform;
         InvokeRepeating("CheckPoolAmount", 0, .25f);
         PopulatePool();    
@@ -78,6 +80,8 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
                         return InstantiateRelic(true).GetComponent<LootableBase>();
                     case CurrencyType.ANGEL_PEARL:
                         return InstantiateAngelPearl(true).GetComponent<LootableBase>();
+                    case CurrencyType.KEYS:
+                        return InstantiateKey(true).GetComponent<LootableBase>();
                     default:
                         Debug.LogWarningFormat("<b>" + this.name + " --> Declare Case to Handle Missing Type From Pool</b> : " + type);
                         return null;
@@ -408,6 +412,7 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
             InstantiatePearl(false);
             InstantiateRelic(false);
             InstantiateAngelPearl(false);
+            InstantiateKey(false);
         }
     }
 
@@ -487,6 +492,25 @@ public class CurrencyManager : ManagerBase<CurrencyManager>
                 m_lootablePool[CurrencyType.RELIC].Add(relic.GetComponent<LootableBase>());
         }
         return relic;
+    }
+
+    GameObject InstantiateKey(bool isActive)
+    {
+        GameObject key = GameObject.Instantiate(m_keyPrefab);
+        key.transform.SetParent(m_myObjectPoolTransform);
+        key.SetActive(isActive);
+        if (m_lootablePool.ContainsKey(CurrencyType.KEYS))
+        {
+            if (!isActive)
+                m_lootablePool[CurrencyType.KEYS].Add(key.GetComponent<LootableBase>());
+        }
+        else
+        {
+            m_lootablePool.Add(CurrencyType.KEYS, new List<LootableBase>());
+            if (!isActive)
+                m_lootablePool[CurrencyType.KEYS].Add(key.GetComponent<LootableBase>());
+        }
+        return key;
     }
     #endregion
 
