@@ -105,7 +105,7 @@ public class CreatureSettings : ScriptableObject
     /// Reteieve the next skill max level. Used to display widths on the skill bar.
     /// </summary>
     /// <param name="currentSkillLevel">Skill ID</param>
-    /// <returns>Int LevelReq of the next skill. The level up bar will then be divided by this number (levelrequirement)</returns>
+    /// <returns>Int LevelReq of the next skill, 0 after the last skill. The level up bar will then be divided by this number (levelrequirement)</returns>
     public int NextSkillLevelReqNeeded(int currentSkillLevel)
     {
         int returnValue = 0;
@@ -113,9 +113,12 @@ public class CreatureSettings : ScriptableObject
         if (currentSkillLevel > 0)
         {
             int nowLevelReq = GetPlayerSkillData(currentSkillLevel).m_levelReq;
-            int nextLevelReq = GetPlayerSkillData(currentSkillLevel + 1).m_levelReq;
+            PlayerSkillData nextSkill = GetPlayerSkillData(currentSkillLevel + 1);
 
-            returnValue = nextLevelReq - nowLevelReq;
+            if (nextSkill != null)
+            {
+                returnValue = nextSkill.m_levelReq - nowLevelReq;
+            }
         }
         else
         {
