@@ -35,6 +35,11 @@ public class FightTests
         Assert.Equal(StageManager.STATE.Idle, ManagerBase<StageManager>.Instance.m_currState);
         StageNodeUI node = ui.m_stageIndicatorUI.GetComponentsInChildren<StageNodeUI>().Single(n => n.m_stageTxt.text == "1");
         Assert.Equal(0.2f, node.m_radialSprite.VisibleAmount, 3);
+
+        // gold past a double's range (10^600) still shows its amount
+        player.AddGold((BigNumber)1e300 * 1e300, true);
+        Engine.Run(1f);
+        Assert.Equal("1hn", ui.m_currencyUI.m_currencyTxt.text);
         Play.NoErrors();
     }
 

@@ -18,7 +18,18 @@ public static class CalculationSystem
 
     public static string ValueToString(BigNumber value)
     {
-        return NumberUtils.ToGameDisplayString(value.ToDouble());
+        // a double stops near 10^308: a bigger value comes down here a thousand at a time, its units counted on
+        int group = 0;
+        if (value >= 1e300 || value <= -1e300)
+        {
+            while (value >= 1000 || value <= -1000)
+            {
+                value /= 1000;
+                group++;
+            }
+        }
+
+        return NumberUtils.ToGameDisplayString(value.ToDouble(), group);
     }
 
     // 10^exponent at any size (a double stops near 10^308)

@@ -6,7 +6,8 @@ public static class NumberUtils
     private static readonly string[] UNITS = { "", "K", "M", "B", "T" };
 
     // 999 -> "999", 1500 -> "1.5K", 2300000 -> "2.3M", after T: aa, ab, ... az, ba ...
-    public static string ToGameDisplayString(this double value)
+    // group: the thousands the value was already divided by
+    public static string ToGameDisplayString(this double value, int group = 0)
     {
         if (double.IsNaN(value) || double.IsInfinity(value))
         {
@@ -14,7 +15,6 @@ public static class NumberUtils
         }
 
         double abs = Math.Abs(value);
-        int group = 0;
         while (abs >= 1000d)
         {
             abs /= 1000d;
