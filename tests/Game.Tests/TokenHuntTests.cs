@@ -232,6 +232,7 @@ public class TokenHuntTests
         Engine.Run(3.5f);
         Assert.True(Play.Shows(UI + "m_liveOpsButtonUI"));
         Play.Click(Dialog + "m_uiItem");
+        Assert.DoesNotContain("guild", ManagerBase<StageManagerUI>.Instance.m_tokenHuntUnlockPopUp.m_descTxt1.text);
         Play.Click(UI + "m_tokenHuntUnlockPopUp", "OnClickOk");
         Assert.True(Play.Shows(UI + "m_pauseMenuUIPopUp/SettingsPanel"));
         Assert.False(Play.Shows(UI + "m_tokenHuntUnlockPopUp"));
